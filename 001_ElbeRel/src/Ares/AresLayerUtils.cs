@@ -1,0 +1,57 @@
+using System.Text;
+using Teigha.Colors;
+using Teigha.DatabaseServices;
+
+namespace ElbeRel.Ares;
+
+/// <summary>
+/// Utilidades para layers de DWG.
+/// </summary>
+internal static class AresLayerUtils
+{
+    private const string InvalidChars = "<>/\\\":;?*|,=`";
+
+    /// <summary>Sanitiza un nombre de layer (',' -> '.', quita caracteres inválidos o devuelve layer "0").</summary>
+    public static string Sanitize(string lay)
+    {
+        if (string.IsNullOrEmpty(lay)) return "0";
+
+        // Reemplazar comas decimales por puntos si las hubiera
+        lay = lay.Trim().Replace(',', '.');
+
+        var sb = new StringBuilder(lay.Length);
+        foreach (var ch in lay)
+            if (InvalidChars.IndexOf(ch) < 0)
+                sb.Append(ch);
+
+        var result = sb.ToString().Trim();
+        return result.Length == 0 ? "0" : result;
+    }
+
+    /// <summary>Asegura que el layer existe, con el color ACI indicado (0 = default del layer).</summary>
+    public static string EnsureLayer(Database db, Transaction tr, string name, short aci = 0)
+    {
+        var lt = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+        if (lt.Has(name))
+        {
+            var existing = (LayerTableRecord)tr.GetObject(lt[name], OpenMode.ForRead);
+            // Asegurarnos de que el layer esté visible y descongelado
+            if (existing.IsFrozen || existing.IsOff)
+            {
+                existing.UpgradeOpen();
+                if (existing.IsFrozen) existing.IsFrozen = false;
+                if (existing.IsOff)    existing.IsOff    = false;
+            }
+            return name;
+        }
+
+        lt.UpgradeOpen();
+        var ltr = new LayerTableRecord { Name = name };
+        if (aci > 0)
+            ltr.Color = Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByAci, aci);
+
+        lt.Add(ltr);
+        tr.AddNewlyCreatedDBObject(ltr, true);
+        return name;
+    }
+}

@@ -1,0 +1,5 @@
+namespace ElbeRel {
+    class Authorize {
+        public Authorize() { }
+    }
+}

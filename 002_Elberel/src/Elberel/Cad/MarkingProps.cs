@@ -1,0 +1,6 @@
+namespace ElbeRel.Cad;
+
+public static class MarkingProps
+{
+    public const string ConstantWidthKey = "Acad.ConstantWidth";
+}

@@ -1,0 +1,7 @@
+namespace ElbeRel.Core.Utils
+{
+    partial class HelpForm
+    {
+        private System.ComponentModel.IContainer components = null;
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElbeRel.Surfaces;
+
+// Operação executada sobre o TIN.
+public enum SurfaceOperation
+{
+    BuildTin,
+    Section,
+    Contours,
+}

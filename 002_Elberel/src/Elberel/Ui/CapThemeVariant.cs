@@ -1,0 +1,8 @@
+namespace ElbeRel.Ui;
+
+// Variante de cor do tema.
+public enum CapThemeVariant
+{
+    Dark,
+    Light,
+}

@@ -1,0 +1,9 @@
+namespace ElbeRel.Utils;
+
+// Eixos afetados ao posicionar pela referência.
+public enum RefPlacerAxis
+{
+    All,
+    OnlyX,
+    OnlyY,
+}

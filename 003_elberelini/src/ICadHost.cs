@@ -1,0 +1,9 @@
+namespace elberel.ini
+{
+    public interface ICadHost
+    {
+        string GetLoginName();
+        void UnloadCapMenugroups();
+        void ReloadCapMenugroup();
+    }
+}
