@@ -7,7 +7,7 @@
 using System;
 using System.Collections.Generic;
 
-using ElbeRel.Geometry;
+using Geometry;
 using Geometry.Marking;
 
 namespace Geometry

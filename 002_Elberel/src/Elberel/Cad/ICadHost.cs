@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ElbeRel.Core.Coordinates;
 using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Cad;
 

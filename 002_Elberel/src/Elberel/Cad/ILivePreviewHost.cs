@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ElbeRel.Coloring;
 using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Cad;
 

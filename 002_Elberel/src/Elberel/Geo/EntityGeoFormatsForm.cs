@@ -12,8 +12,8 @@ using System.IO;
 using System.Windows.Forms;
 using ElbeRel.Core.Coordinates;
 using ElbeRel.Geo.Conversions;
-using ElbeRel.Geometry.Export;
-using ElbeRel.Geometry;
+using Geometry.Export;
+using Geometry;
 using ElbeRel.Ui;
 
 namespace ElbeRel.Geo

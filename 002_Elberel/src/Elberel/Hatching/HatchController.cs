@@ -1,6 +1,6 @@
 using ElbeRel.Cad;
-using ElbeRel.Geometry;
-using ElbeRel.Geometry.Hatching;
+using Geometry;
+using Geometry.Hatching;
 using System;
 
 namespace ElbeRel.Hatching

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ElbeRel.Cad;
-using ElbeRel.Geometry;
+using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Items
 {

@@ -1,5 +1,5 @@
-using ElbeRel.Geometry;
-using Point = ElbeRel.Geometry.Point;
+using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Items
 {

@@ -1,6 +1,6 @@
 using System;
-using ElbeRel.Geometry;
-using Point = ElbeRel.Geometry.Point;
+using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Items
 {

@@ -1,4 +1,5 @@
 using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Items;
 

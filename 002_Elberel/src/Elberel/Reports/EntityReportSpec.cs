@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using NetTopologySuite.Geometries;
-using ElbeRel.Core.Cad;
 
 namespace ElbeRel.Reports
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ElbeRel.Geometry;
+using Geometry;
 
 namespace ElbeRel.Surfaces
 {

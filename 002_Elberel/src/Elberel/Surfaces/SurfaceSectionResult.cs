@@ -1,4 +1,4 @@
-using ElbeRel.Geometry;
+using Geometry;
 
 namespace ElbeRel.Surfaces
 {

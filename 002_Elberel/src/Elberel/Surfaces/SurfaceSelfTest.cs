@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ElbeRel.Geometry;
-using Point = ElbeRel.Geometry.Point;   // disambiguate from System.Drawing.Point
+using Geometry;
+using Point = Geometry.Point;   // disambiguate from System.Drawing.Point
 
 namespace ElbeRel.Surfaces
 {

@@ -1,5 +1,6 @@
 using ElbeRel.Cad;
-using ElbeRel.Geometry;
+using Geometry;
+using Point = Geometry.Point;
 
 namespace ElbeRel.Tools
 {

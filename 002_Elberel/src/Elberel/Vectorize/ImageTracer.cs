@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ElbeRel.Geometry;
+using Geometry;
+using Point = Geometry.Point;
 using OpenCvSharp;
 
 namespace ElbeRel.Vectorize;

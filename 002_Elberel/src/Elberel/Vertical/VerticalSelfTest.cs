@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ElbeRel.Cad;
-using ElbeRel.Core.Messages;
 using ElbeRel.Core.Projects;
-using ElbeRel.Geometry;
+using Geometry;
+using Point = Geometry.Point;
 
 using CoreProject = ElbeRel.Core.Projects.Project;
 

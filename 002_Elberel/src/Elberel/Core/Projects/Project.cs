@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ElbeRel.Core.Geometry;
+using Geometry;
 using ElbeRel.Core.Coordinates;
 using ElbeRel.Core.Styles;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ElbeRel.Core.Geometry;
+using Geometry;
 namespace ElbeRel.Core.Projects;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using ElbeRel.Core.Geometry;
+using Geometry;
 namespace ElbeRel.Core.Projects;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
-using ElbeRel.Core.Geometry;
+using Geometry;
 using ElbeRel.Core.Styles;
 namespace ElbeRel.Core.Projects;
 
