@@ -50,7 +50,7 @@ namespace ElbeRel.Ares
 
             CurveElement eixo = null;
             ObjectId eixoId = ObjectId.Null;
-            string filter = areaMode == OsmAreaMode.Corridor
+            string filter = areaMode == OsmAreaMode.Alignment
                 ? BuildCorridorFilter(doc, ed, cs, corridorRadius, out eixo, out eixoId)
                 : BuildBboxFilter(doc, ed, cs, areaMode);
             if (filter == null) return;
@@ -209,7 +209,7 @@ namespace ElbeRel.Ares
         private static string BuildBboxFilter(Document doc, Editor ed, string cs, OsmAreaMode mode)
         {
             double minX, minY, maxX, maxY;
-            if (mode == OsmAreaMode.Limits)
+            if (mode == OsmAreaMode.Rectangle)
             {
                 var a = ed.GetPoint("\nFirst corner: ");
                 if (a.Status != PromptStatus.OK) return null;

@@ -6,11 +6,9 @@ using Teigha.DatabaseServices;
 using Teigha.EditorInput;
 using Teigha.Geometry;
 using Teigha.Runtime;
-using ElbeRel.Analytics;
 using ElbeRel.Batch;
 using ElbeRel.Core.Projects;
 using ElbeRel.CurveAssistant;
-using ElbeRel.Divider;
 using ElbeRel.LinearSet;
 using ElbeRel.Vertical;
 using ElbeRel.Utils;
@@ -167,11 +165,11 @@ namespace ElbeRel.Ares {
                         return;
                     switch (op)
                     {
-                        case ConsolidadoOp.Intersection:
+                        case ConsolidadoOp.OverlapLfo3:
                             result = ReferenceProjection.Intersection(
                                 restrictions, eixoElement, 1e-6, maxOffset);
                             break;
-                        case ConsolidadoOp.Difference:
+                        case ConsolidadoOp.ExactlyOneLfo4:
                             result = ReferenceProjection.Difference(
                                 restrictions, eixoElement, 1e-6, maxOffset);
                             break;
@@ -179,7 +177,7 @@ namespace ElbeRel.Ares {
                             result = ReferenceProjection.AddInverse(
                                 restrictions, eixoElement, 1e-6, maxOffset);
                             break;
-                        case ConsolidadoOp.FillInGaps:
+                        case ConsolidadoOp.FillGaps:
                             result = ReferenceProjection.FillInGaps(
                                 restrictions, eixoElement, GapOrDefault(form.MinGap),
                                 1e-6, maxOffset);
@@ -225,15 +223,15 @@ namespace ElbeRel.Ares {
         {
             switch (op)
             {
-                case ConsolidadoOp.Intersection:
+                case ConsolidadoOp.OverlapLfo3:
                     return "LFO-3";
-                case ConsolidadoOp.Difference:
+                case ConsolidadoOp.ExactlyOneLfo4:
                     return "LFO-4";
                 case ConsolidadoOp.Subtract:
                     return "CONSOLIDADO_SUBTRACT";
                 case ConsolidadoOp.Inverse:
                     return "ELBEREL_CONSOLIDADO_INVERSE";
-                case ConsolidadoOp.FillInGaps:
+                case ConsolidadoOp.FillGaps:
                     return "PROIBE_CONSOLIDADO_GAPS";
                 default:
                     return "PROIBE_CONSOLIDADO";
@@ -244,15 +242,15 @@ namespace ElbeRel.Ares {
         {
             switch (op)
             {
-                case ConsolidadoOp.Intersection:
+                case ConsolidadoOp.OverlapLfo3:
                     return 6;
-                case ConsolidadoOp.Difference:
+                case ConsolidadoOp.ExactlyOneLfo4:
                     return 2;
                 case ConsolidadoOp.Subtract:
                     return 4;
                 case ConsolidadoOp.Inverse:
                     return 92;
-                case ConsolidadoOp.FillInGaps:
+                case ConsolidadoOp.FillGaps:
                     return 30;
                 default:
                     return 1;
@@ -357,13 +355,13 @@ namespace ElbeRel.Ares {
         {
             switch (cls)
             {
-                case SignableCurveClass.Accented:
+                case SignableCurveClass.Acentuada:
                     layer = "ELBEREL_CURVA_ACENTUADA"; color = 1; break;
-                case SignableCurveClass.Signable:
+                case SignableCurveClass.Sinalizavel:
                     layer = "ELBEREL_CURVA_SINALIZAVEL"; color = 2; break;
-                case SignableCurveClass.LocalU:
+                case SignableCurveClass.CurvaU:
                     layer = "ELBEREL_CURVA_U"; color = 5; break;
-                case SignableCurveClass.Tangent:
+                case SignableCurveClass.Tangente:
                     layer = "ELBEREL_CURVA_TANGENTE"; color = 8; break;
                 default:
                     layer = "ELBEREL_CURVA"; color = 7; break;

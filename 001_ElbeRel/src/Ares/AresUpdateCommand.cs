@@ -20,12 +20,12 @@ namespace ElbeRel.Ares
             try
             {
                 var asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => string.Equals(a.GetName().Name, "elberel.ini", StringComparison.OrdinalIgnoreCase));
-                if (asm is null) { ElbeRelDialog.ShowOk("The ElbeRel bootstrap (elberel.ini) is not loaded — reinstall ElbeRel for ARES.", "ElbeRel", ElbeRelDialog.DialogType.INFO); return; }
+                if (asm is null) { ElbeRelDialog.ShowOk("The ElbeRel bootstrap (elberel.ini) is not loaded — reinstall ElbeRel for ARES.", "ElbeRel", ElbeRelDialog.DialogType.Info); return; }
                 var update = asm.GetType("elberel.ini.ares.Initializer")?.GetMethod(methodName);
-                if (update is null) { ElbeRelDialog.ShowOk("This ElbeRel bootstrap is older than the plugin — run the ElbeRel for ARES installer once to update it.", "ElbeRel", ElbeRelDialog.DialogType.INFO); return; }
+                if (update is null) { ElbeRelDialog.ShowOk("This ElbeRel bootstrap is older than the plugin — run the ElbeRel for ARES installer once to update it.", "ElbeRel", ElbeRelDialog.DialogType.Info); return; }
                 update.Invoke(null, null);
             }
-            catch (Exception ex) { try { ElbeRelDialog.ShowOk(commandName + " failed: " + ex.Message, "ElbeRel", ElbeRelDialog.DialogType.INFO); } catch { } }
+            catch (Exception ex) { try { ElbeRelDialog.ShowOk(commandName + " failed: " + ex.Message, "ElbeRel", ElbeRelDialog.DialogType.Info); } catch { } }
         }
     }
 }
