@@ -122,12 +122,24 @@ namespace CadHost
             _out.Flush();
         }
 
-        /// <summary>Runs the lines through a new session on its own UI thread and returns the transcript.</summary>
+        // Mono's WinForms runs message loops on one thread only: every scripted session shares this UI thread.
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiWork = new System.Collections.Concurrent.BlockingCollection<Action>();
+        private static Thread _uiThread;
+
+        /// <summary>Runs the lines through a new session on the shared UI thread and returns the transcript.</summary>
         public static string RunScript(IEnumerable<Assembly> plugins, IEnumerable<string> lines, int timeoutMs = 60000)
         {
+            lock (UiWork)
+                if (_uiThread == null)
+                {
+                    _uiThread = new Thread(() => { foreach (var work in UiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true };
+                    _uiThread.SetApartmentState(ApartmentState.STA);
+                    _uiThread.Start();
+                }
             var sw = new StringWriter();
             System.Exception error = null;
-            var t = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            UiWork.Add(() =>
             {
                 try
                 {
@@ -138,10 +150,9 @@ namespace CadHost
                     s.Run();
                 }
                 catch (System.Exception e) { error = e; }
+                finally { done.Set(); }
             });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            if (!t.Join(timeoutMs)) throw new TimeoutException("session did not end; transcript:\n" + sw);
+            if (!done.Wait(timeoutMs)) throw new TimeoutException("session did not end; transcript:\n" + sw);
             if (error != null) throw new InvalidOperationException("session failed; transcript:\n" + sw, error);
             return sw.ToString();
         }
