@@ -31,6 +31,7 @@ namespace CadHost
         private readonly List<Assembly> _plugins = new List<Assembly>();
         private readonly List<string> _dirs = new List<string>();
         private readonly List<Form> _seen = new List<Form>();
+        private readonly List<IExtensionApplication> _apps = new List<IExtensionApplication>();
         private bool _ended, _waiting, _quit, _promptShown;
         private int _busy;
         private ApplicationContext _context;
@@ -75,6 +76,16 @@ namespace CadHost
             var dialog = AppDomain.CurrentDomain.GetAssemblies()
                 .Select(x => x.GetType("ElbeRel.Core.Styles.ElbeRelDialog", false)).FirstOrDefault(x => x != null);
             dialog?.GetField("ModalShower")?.SetValue(null, new Func<Form, bool>(f => { CadApp.ShowModalDialog(f); return true; }));
+            foreach (var t in Types(asm).Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+            {
+                try
+                {
+                    var app = (IExtensionApplication)Activator.CreateInstance(t);
+                    app.Initialize();
+                    _apps.Add(app);
+                }
+                catch (System.Exception e) { _out.WriteLine("; error in " + t.Name + ".Initialize: " + (e.InnerException ?? e).Message); }
+            }
         }
 
         private static IEnumerable<Type> Types(Assembly a)
@@ -119,6 +130,8 @@ namespace CadHost
             var timer = NewTimer();
             System.Windows.Forms.Application.Run(_context);
             timer.Dispose();
+            foreach (var app in _apps) { try { app.Terminate(); } catch { } }
+            _out.WriteLine();
             _out.Flush();
         }
 

@@ -17,3 +17,13 @@ namespace Teigha.Runtime
         public CommandFlags Flags { get; }
     }
 }
+
+namespace Teigha.Runtime
+{
+    /// <summary>A plug-in's start and end hooks; the host calls Initialize after loading the assembly.</summary>
+    public interface IExtensionApplication
+    {
+        void Initialize();
+        void Terminate();
+    }
+}
