@@ -77,7 +77,7 @@ namespace CadHost
                 var o = new PromptPointOptions("Specify next point:") { AllowNone = true, BasePoint = prev, UseBasePoint = true };
                 if (n >= 2) o.Keywords.Add("Close");
                 var r = Ed.GetPoint(o);
-                if (r.Status == PromptStatus.Keyword) { Append(new Line(prev, start)); break; }
+                if (r.Status == PromptStatus.Keyword) { Ed.WriteMessage("Line " + Append(new Line(prev, start)).Handle + " created.\n"); break; }
                 if (r.Status != PromptStatus.OK) break;
                 var id = Append(new Line(prev, r.Value));
                 Ed.WriteMessage("Line " + id.Handle + " created.\n");

@@ -226,7 +226,7 @@ namespace CadHost
         public void RunCommandLine(string line)
         {
             var tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            if (tokens.Length == 0) return;
+            if (tokens.Length == 0 || tokens[0].Equals("ESC", StringComparison.OrdinalIgnoreCase)) return;
             string name = tokens[0].TrimStart('_', '.');
             if (!_commands.TryGetValue(name, out var cmd) && !(name.StartsWith("-") && _commands.TryGetValue(name.Substring(1), out cmd)))
             {

@@ -174,7 +174,11 @@ namespace Teigha.EditorInput
         {
             keyword = null;
             string prompt = (message ?? "").TrimStart('\n');
-            if (append && keywords.Count > 0 && !prompt.Contains("[")) prompt += " [" + string.Join("/", keywords) + "]";
+            if (append && keywords.Count > 0 && !prompt.Contains("["))
+            {
+                var kw = " [" + string.Join("/", keywords) + "]";
+                prompt = prompt.TrimEnd().EndsWith(":") ? prompt.TrimEnd().TrimEnd(':') + kw + ":" : prompt + kw;
+            }
             string line = Input(prompt);
             if (line == null || line.Trim().Equals("ESC", StringComparison.OrdinalIgnoreCase)) return null;
             line = line.Trim();
