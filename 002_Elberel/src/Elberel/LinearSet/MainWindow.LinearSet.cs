@@ -9,7 +9,8 @@ namespace ElbeRel.LinearSet;
 /// listing, the local catalog, and the favorites list.</summary>
 public static class DcCatalog
 {
-    public const string ApiUrl = "https://catalog-api.example/";
+    /// <summary>Catalog API base URL: setting "dc.apiUrl" (a stand-in on 127.0.0.1 for runs).</summary>
+    public static string ApiUrl => ElbeRel.Core.UserPreferences.Read("dc.apiUrl", "https://catalogapi.example/");
     public const string Favorites = "*FAVORITES*";
     public const string PrefFavorites = "dc.favorites";
 

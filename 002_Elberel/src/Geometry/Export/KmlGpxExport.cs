@@ -8,7 +8,7 @@ namespace Geometry.Export
     {
         private const string Nl = "\r\n";
 
-        public static string CurveToKml(Curve cv, string coordSys, bool alreadyLatLon = false)
+        public static string CurveToKml(Curve cv, string coordSys, bool geographic = false)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>").Append(Nl);
@@ -44,7 +44,7 @@ namespace Geometry.Export
                     double[] pts = ce.ToXYList();
                     for (int i = 0; i + 1 < pts.Length; i += 2)
                     {
-                        if (!ToLatLon(pts[i], pts[i + 1], coordSys, alreadyLatLon, out double lat, out double lon))
+                        if (!ToLatLon(pts[i], pts[i + 1], coordSys, geographic, out double lat, out double lon))
                             continue;
                         sb.Append("          ").Append(Num(lon)).Append(',').Append(Num(lat)).Append(',').Append(Nl);
                     }
@@ -80,12 +80,6 @@ namespace Geometry.Export
                     for (int i = 0; i + 1 < pts.Length; i += 2)
                     {
                         AppendRtept(sb, pts[i], pts[i + 1], coordSys);
-                    }
-
-                    // Close ring by repeating the first vertex
-                    if (ce.IsClosed(1e-09) && pts.Length >= 2)
-                    {
-                        AppendRtept(sb, pts[0], pts[1], coordSys);
                     }
 
                     sb.Append("</rte>").Append(Nl);

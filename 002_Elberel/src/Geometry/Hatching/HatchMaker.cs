@@ -60,7 +60,7 @@ namespace Geometry.Hatching
             do
             {
                 AddStripes(result, line, line.DoInt(boundaryCCW,
-                                   extendToRef: false, prec: 1e-9),
+                                   false, 1e-9),
                            req.LimitLength, hitsOut);
                 accum += step;
                 line = OffsetLine(line, step);
@@ -75,7 +75,7 @@ namespace Geometry.Hatching
             {
                 line  = OffsetLine(line, stepNeg);
                 AddStripes(result, line, line.DoInt(boundaryCCW,
-                                   extendToRef: false, prec: 1e-9),
+                                   false, 1e-9),
                            req.LimitLength, hitsOut);
                 accum += stepNeg;
             } while (accum > coveringLength);
@@ -109,10 +109,10 @@ namespace Geometry.Hatching
         {
             if (stripes == null) return new Curve();
             if (trimRef == null || !trimRef.IsValid) return stripes;
-            return stripes.AreaTrim(trimRef, topologyStrict: false,
-                                    extendCutSegsToRef: true,
-                                    checkContained: true,
-                                    properlyContained: false);
+            return stripes.AreaTrim(trimRef, false,
+                                    true,
+                                    true,
+                                    false);
         }
 
         /// <summary>Axis-aligned boxes path</summary>
@@ -165,10 +165,10 @@ namespace Geometry.Hatching
 
             if (req.RectanglesTrim)
                 result = result.AreaTrim(boundary,
-                                         topologyStrict: true,
-                                         extendCutSegsToRef: true,
-                                         checkContained: true,
-                                         properlyContained: false);
+                                         true,
+                                         true,
+                                         true,
+                                         false);
 
             return result;
         }

@@ -20,12 +20,13 @@ namespace Geometry.Marking
     public static class RoadCleaner
     {
         /// <summary>Limpa/Quebra a curve pelos dois pontos — limite de distância por ponto
-        /// (<paramref name="limit"/>, 0 = sem limite); <paramref name="prec"/> é o
+        /// (<paramref name="maxDistance"/>, 0 = sem limite); <paramref name="scale"/> é o
         /// comprimento mínimo de um pedaço.</summary>
         public static RoadCleanResult Clean(
             CurveElement ce, Point pt1, Point pt2, RoadCleanMode mode,
-            bool inverse = false, double folga = 0.0, double limit = 0.0, double prec = 1e-9)
+            bool inverse = false, double distance = 0.0, double maxDistance = 0.0, double scale = 1e-9)
         {
+            double folga = distance, limit = maxDistance, prec = scale;
             var r = new RoadCleanResult();
             if (ce == null || !ce.IsValid || pt1 == null || pt2 == null) return r;
 
@@ -53,7 +54,7 @@ namespace Geometry.Marking
             hi = Clamp(hi, 0.0, length);
 
             // Miolo nulo num Clean sem inversão: nada a fazer.
-            if (hi - lo <= prec && mode == RoadCleanMode.Clean && !inverse) return r;
+            if (hi - lo <= prec && mode == RoadCleanMode.Trim && !inverse) return r;
 
             if (mode == RoadCleanMode.Break)
             {

@@ -162,10 +162,10 @@ namespace Geometry.ThreeD
 
         /// <summary>
         /// Planeia o gémeo 3D de um bloco, em função pura (o add-in amostra a superfície no
-        /// ponto e passa o resultado). Insert Z = base +&nbsp;zOffset.
+        /// ponto e passa o resultado). Insert Z = surfaceZ +&nbsp;elevationAdd.
         /// </summary>
-        public static Block3DPlan Plan(Block3DInput input, double baseElevation, bool surfaceFound,
-            double zOffset = DefaultZOffset)
+        public static Block3DPlan Plan(Block3DInput input, double surfaceZ, bool surfaceFound,
+            double elevationAdd = DefaultZOffset)
         {
             var plan = new Block3DPlan
             {
@@ -198,7 +198,7 @@ namespace Geometry.ThreeD
             plan.NormalizedName = Normalize(input.Name, input.FlipState);
             plan.Counterpart3DName = plan.NormalizedName + Suffix3D;
             plan.Counterpart3DNameDollar = plan.NormalizedName + Suffix3DDollar;
-            plan.InsertZ = baseElevation + zOffset;
+            plan.InsertZ = surfaceZ + elevationAdd;
             plan.ShouldConvert = true;
             return plan;
         }
