@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Geometry.Rendering;
+using Timer = System.Windows.Forms.Timer;
 using ElbeRel.Ui;
 
 namespace Geometry.Capsign
