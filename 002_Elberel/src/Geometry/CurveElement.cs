@@ -139,18 +139,34 @@ public class CurveElement : ICurve, IGeometry
     /// element at <paramref name="curveSeqIndex"/>.
     /// </summary>
     /// <returns><c>true</c> when the load succeeded.</returns>
-    public bool FromCapJson(string json, int curveSeqIndex = 0)
+    public bool FromCapJson(string json, int curveSeqIndex = 0, bool detectLegacy = true)
     {
         // build a temporary Curve and reuse its parser, then copy the
         // element fields back into this instance.
         var scratch = new Curve();
-        if (!scratch.FromCapJson(json, 0, true)) return false;
+        if (!scratch.FromCapJson(json, 0, detectLegacy)) return false;
         if (curveSeqIndex < 0 || curveSeqIndex >= scratch.CurveElements.Count) return false;
 
         var ce = scratch.CurveElements[curveSeqIndex];
         this.Vertices = ce.Vertices;
         this.Properties = ce.Properties;
         return true;
+    }
+
+    /// <summary>Writes <see cref="ToCapJson"/> to <paramref name="path"/>; false on failure.</summary>
+    public bool ToCapJsonFile(string path, bool formatted = true)
+    {
+        var wrapper = new Curve();
+        wrapper.CurveElements.Add(this);
+        return wrapper.ToCapJsonFile(path, formatted);
+    }
+
+    /// <summary>Reads <paramref name="path"/> and calls <see cref="FromCapJson"/>; false when the file is missing or invalid.</summary>
+    public bool FromCapJsonFile(string path, int curveSeqIndex = 0, bool detectLegacy = true)
+    {
+        if (string.IsNullOrWhiteSpace(path) || !System.IO.File.Exists(path)) return false;
+        try { return FromCapJson(System.IO.File.ReadAllText(path), curveSeqIndex, detectLegacy); }
+        catch { return false; }
     }
 
     /// <summary>

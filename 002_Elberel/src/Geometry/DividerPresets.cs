@@ -23,7 +23,7 @@ namespace Geometry
             req.AngleAddRad = AngleAddDeg * Math.PI / 180.0;
             req.BlockScale = BlockScale;
             req.OnlyOne = OnlyOne;
-            req.SpacingMode = DivideMode ? DividerSpacingMode.Divide : DividerSpacingMode.Length;
+            req.SpacingMode = DivideMode ? DividerSpacingMode.Divide : DividerSpacingMode.Measure;
             req.Rotate = Rotate;
             req.AddInitial = AddInitial;
             req.AddFinal = AddFinal;

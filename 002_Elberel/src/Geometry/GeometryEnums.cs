@@ -34,6 +34,8 @@ namespace Geometry
         WasNotFound = 1,
         Perpendicular = 2,
         ClosedCurve = 3,
+        OnCurveClosed = 4,
+        OnCurveOpen = 5,
     }
 
     // Posição de um ponto em relação à curva.
@@ -57,5 +59,24 @@ namespace Geometry
         Y,
         DistFromRefPt,
         PolarAngle,
+    }
+}
+
+namespace Geometry
+{
+    // Taxonomia de um eixo (o "Tipo" da curva em texto).
+    public enum CurveType
+    {
+        Undefined,
+        Rodoviario,
+        Ferroviario,
+        Hidroviario,
+    }
+
+    // Interpolação de um segmento entre um vértice e o próximo.
+    public enum InterpolationTypes
+    {
+        Linear,
+        Arc,
     }
 }

@@ -247,7 +247,7 @@ namespace Geometry
         }
 
         /// <summary>Reads CAP JSON (a "MultiCurve" or "Geometry" array), replacing Curves.</summary>
-        public bool FromCapJson(string json)
+        public bool FromCapJson(string json, int elementIndex1Based = 0, bool detectLegacy = true)
         {
             if (string.IsNullOrWhiteSpace(json)) { return false; }
 
@@ -263,12 +263,15 @@ namespace Geometry
 
             JArray arr = null;
             if (root[K_MULTI_CURVE] is JArray mc) arr = mc;
-            else if (root[K_GEOMETRY] is JArray g) arr = g;
+            else if (detectLegacy && root[K_GEOMETRY] is JArray g) arr = g;
             if (arr == null) return false;
 
             Reset();
+            int idx = 0;
             foreach (var tok in arr)
             {
+                idx++;
+                if (elementIndex1Based > 0 && idx != elementIndex1Based) continue;
                 if (!(tok is JObject featObj)) continue;
                 var c = new Curve();
                 c.HydrateFromBody(featObj, 0);
@@ -277,12 +280,12 @@ namespace Geometry
             return Curves.Count > 0;
         }
 
-        public bool FromCapJsonFile(string path)
+        public bool FromCapJsonFile(string path, int elementIndex1Based = 0, bool detectLegacy = true)
         {
             if (string.IsNullOrWhiteSpace(path) || !File.Exists(path)) return false;
             try
             {
-                return FromCapJson(File.ReadAllText(path));
+                return FromCapJson(File.ReadAllText(path), elementIndex1Based, detectLegacy);
             }
             catch
             {
