@@ -53,13 +53,13 @@ public static class AlignmentTypeSelfTest
               notAcesso.Count == 1 && notAcesso.CurveElements[0].Tipo == "rodoviário",
               $"got {notAcesso.Count}");
 
-        var withEmpties = c.GetSubEixo("acesso", includeEmptyTipo: true);
+        var withEmpties = c.GetSubEixo("acesso", includeEmptyOnes: true);
         Check("subeixo: acesso + empties = 3", withEmpties.Count == 3,
               $"got {withEmpties.Count}");
 
         var none = c.GetSubEixo("inexistente");
         Check("subeixo: no match → 0", none.Count == 0);
-        var fallback = c.GetSubEixo("inexistente", fallback: true);
+        var fallback = c.GetSubEixo("inexistente", returnWholeCurveIfEmpty: true);
         Check("subeixo: no match + fallback → whole", fallback.Count == 4);
 
         Check("hasTipos: rodovia true", c.HasTipos("rodoviário"));

@@ -38,7 +38,7 @@ namespace Geometry
 
         public static string ProcvFromCsv(object probe, object csv, out bool success, bool firstColumnNumericAscending = true)
         {
-            success = true;
+            success = false;
             string raw = ExtractDataString(csv);
             if (raw == null) return "";
 
@@ -56,13 +56,14 @@ namespace Geometry
                 foreach (string line in lines)
                 {
                     if (string.Equals(FieldAt(line, 0), key, StringComparison.OrdinalIgnoreCase))
-                        return FieldAt(line, 1);
+                    { success = true; return FieldAt(line, 1); }
                 }
                 return "";
             }
 
             double p = ToDouble(probe);
             double lastKey = ToDouble(FieldAt(lines[lines.Length - 1], 0));
+            success = true;
             if (p >= lastKey) return FieldAt(lines[lines.Length - 1], 1);
 
             for (int i = 0; i < lines.Length - 1; i++)

@@ -53,7 +53,7 @@ namespace Geometry
             tf("kmFromPt: tangent angle = 0 on +X line", Feq(ang, 0));
             tf("ptToKm: shorthand agrees", Feq(seg.PtToKm(new Point(200, 10)), km));
             tf("kmFormatted: 0+000 string", seg.GetKmFromPointFormatted(new Point(200, 10)) == "46+684", "got '" + seg.GetKmFromPointFormatted(new Point(200, 10)) + "'");
-            seg.GetKmFromPoint(new Point(200, 10), out bool succLim, out _, out _, limiteMetros: 5);
+            seg.GetKmFromPoint(new Point(200, 10), out bool succLim, out _, out _, limit: 5);
             tf("kmFromPt: limit excludes distant probe", !succLim);
             seg.AddStationEquation(100, 50);
             double kmEq = seg.GetKmFromPoint(new Point(200, 10), out bool succE, out double offE, out _);

@@ -19,7 +19,7 @@ namespace Geometry
             tally.lines = new System.Collections.Generic.List<string>(); tally.pass = 0; tally.fail = 0;
             // ---- Case 1: empty curve emits empty CurveElement array, Id auto-injected ----
             var emptyCurve = new Curve();
-            string emptyJson = emptyCurve.ToCapJson(writeIndented: false);
+            string emptyJson = emptyCurve.ToCapJson(formatted: false);
             var emptyDoc = JObject.Parse(emptyJson);
             string geometryArrayCheck = "empty: top-level Geometry array";
             var emptyGeom = emptyDoc["Geometry"] as JArray;
@@ -33,7 +33,7 @@ namespace Geometry
                emptyFirst["Properties"]?["Id"] != null && !string.IsNullOrEmpty((string)emptyFirst["Properties"]["Id"]), null, ref tally);
             // Round trip empty: load returns false (nothing to load) but top-level Id still gets back-filled.
             var emptyLoaded = new Curve();
-            bool emptyOk = emptyLoaded.FromCapJson(emptyJson, elementIndex1Based: 0, loadAll: true);
+            bool emptyOk = emptyLoaded.FromCapJson(emptyJson, elementIndex1Based: 0, detectLegacy: true);
             Check("empty: FromCapJson returns false when no elements", !emptyOk && emptyLoaded.Properties.ContainsKey("Id"), null, ref tally);
 
             // ---- Case 2: single-element curve, vertex + property preservation ----
@@ -45,9 +45,9 @@ namespace Geometry
             ce0.AppendVertXYB(50, 60, 0.0);
             ce0.Properties["RgbColor"] = "255,0,0";
             single.AddCurveElement(ce0);
-            string singleJson = single.ToCapJson(writeIndented: false);
+            string singleJson = single.ToCapJson(formatted: false);
             var singleLoaded = new Curve();
-            bool singleOk = singleLoaded.FromCapJson(singleJson, 0, loadAll: true);
+            bool singleOk = singleLoaded.FromCapJson(singleJson, 0, detectLegacy: true);
             Check("single: load returns true", singleOk, null, ref tally);
             Check("single: 1 element loaded", singleLoaded.CurveElements.Count == 1, null, ref tally);
             if (singleLoaded.CurveElements.Count == 1)
@@ -72,11 +72,11 @@ namespace Geometry
                 ce.Properties["Tag"] = "E" + i;
                 multi.AddCurveElement(ce);
             }
-            string multiJson = multi.ToCapJson(writeIndented: false);
+            string multiJson = multi.ToCapJson(formatted: false);
 
             // Pick the SECOND element (1-based) via Curve.FromCapJson.
             var multiPick = new Curve();
-            bool multiPicked = multiPick.FromCapJson(multiJson, elementIndex1Based: 2, loadAll: true);
+            bool multiPicked = multiPick.FromCapJson(multiJson, elementIndex1Based: 2, detectLegacy: true);
             Check("multi: Curve.FromCapJson elementIndex1Based=2 picks 1 element", multiPicked && multiPick.CurveElements.Count == 1, null, ref tally);
             if (multiPick.CurveElements.Count == 1)
                 Check("multi: picked element has Tag=E1", multiPick.CurveElements[0].Properties.TryGetValue("Tag", out var tag) && (tag?.ToString() ?? null) == "E1", null, ref tally);
@@ -89,7 +89,7 @@ namespace Geometry
 
             // Load-all: Curve.FromCapJson with loadAll=true must bring all 3.
             var multiAll = new Curve();
-            bool allOk = multiAll.FromCapJson(multiJson, elementIndex1Based: 0, loadAll: true);
+            bool allOk = multiAll.FromCapJson(multiJson, elementIndex1Based: 0, detectLegacy: true);
             Check("multi: load-all returns 3 elements", allOk && multiAll.CurveElements.Count == 3, null, ref tally);
 
             // ---- Case 4: caller-supplied Id flows through (no overwrite) ----
@@ -100,7 +100,7 @@ namespace Geometry
             idElem.AppendVertXYB(0, 0, 0.0);
             idElem.AppendVertXYB(1, 1, 0.0);
             idCurve.AddCurveElement(idElem);
-            string idJson = idCurve.ToCapJson(writeIndented: false);
+            string idJson = idCurve.ToCapJson(formatted: false);
             var idDoc = JObject.Parse(idJson);
             var idFirst = (JObject)((JArray)idDoc["Geometry"])[0];
             Check("id: curve Id preserved", (string)idFirst["Properties"]["Id"] == "FIXED-CURVE-ID", null, ref tally);

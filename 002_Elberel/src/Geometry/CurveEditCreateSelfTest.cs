@@ -20,7 +20,7 @@ namespace Geometry
 
             // ---- vertex edit (Border Vertices surface) ---------------------------------------
             var line = CurveElement.CreateLine(0, 0, 10, 0);   // V0 (0,0,0) V1 (10,0,0)
-            th("addVertex: insert mid", line.AddVertex(5, 1) && line.Vertices.Count == 3 && line.Vertices[1].X == 5 && line.Vertices[1].Y == 1);
+            th("addVertex: insert mid", line.AddVertexClosest(5, 1) && line.Vertices.Count == 3 && line.Vertices[1].X == 5 && line.Vertices[1].Y == 1);
             th("addVertex: out-of-range rejected", !line.AddVertex(0, 0, -1) && !line.AddVertex(0, 0, 99));
             th("substitute: position-only keeps bulge", line.SubstituteVertex(5, 2, 1, null) && line.Vertices[1].Y == 2);
             th("removeVertex: mid", line.RemoveVertex(1) && line.Vertices.Count == 2);

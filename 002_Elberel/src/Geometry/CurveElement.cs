@@ -1456,7 +1456,7 @@ public class CurveElement : ICurve, IGeometry
             for (int j = 1; j <= subN; j++)
             {
                 double samp = segLen * j / subN;
-                var cur = PointAlongSegment(v1, v2, samp);
+                var cur = j == subN ? new Point(v2.X, v2.Y) : PointAlongSegment(v1, v2, samp);
                 crossings += StraightRayCrossings(prev.x, prev.y, cur.x, cur.y, px, py);
                 prev = cur;
             }
@@ -2202,7 +2202,7 @@ public class CurveElement : ICurve, IGeometry
             int decPoint = pattern.IndexOf('.');
             if (decPoint >= 0) fracLen = pattern.Length - decPoint - 1;
             double sign = station < 0 ? -1 : 1;
-            double abs = Math.Abs(station);
+            double abs = Math.Round(Math.Abs(station), fracLen);
             long kmPart = (long)Math.Floor(abs / 1000.0);
             double frac = abs - kmPart * 1000.0;
             string fracFmt = "000";
@@ -2292,9 +2292,9 @@ public class CurveElement : ICurve, IGeometry
     /// Returns all recorded station equations in insertion order as a fresh
     /// <c>(raw, delta)</c> list.
     /// </summary>
-    public List<(double raw, double delta)> GetStationEquations()
+    public List<(double RawBreak, double Delta)> GetStationEquations()
     {
-        var result = new List<(double raw, double delta)>();
+        var result = new List<(double RawBreak, double Delta)>();
         if (Properties == null || !Properties.TryGetValue(K_STATION_EQUATIONS, out var raw) || raw is null)
             return result;
 

@@ -156,9 +156,9 @@ namespace Geometry
             origCe.AppendVertXYB(100, 0, 0);
             origCe.LengthFactor = 0.97;
             origCe.LengthInitial = 46483.8985353041;
-            string json = origCe.ToCapJson(noElementProperties: true);
+            string json = origCe.ToCapJson(formatted: true);
             var rtCe = new CurveElement();
-            bool rtOk = rtCe.FromCapJson(json, levelOffset: 0);
+            bool rtOk = rtCe.FromCapJson(json, curveSeqIndex: 0);
             Rec("capjson: round-trip parse succeeds", rtOk);
             Rec("capjson: LengthFactor survives round-trip",
                 rtCe.LengthFactor == 0.97);

@@ -123,7 +123,7 @@ namespace Geometry
                 Tr("esriIn: attributes → curve Properties",
                     (string)c.Properties["NAME"] == "BR-010" && Convert.ToDouble(c.Properties["KM"]) == 46.5);
                 var noAttr = new Curve();
-                noAttr.FromEsriJsonItem(js, importAttributes: false);
+                noAttr.FromEsriJsonItem(js, addFeaturesAttributesAsProperties: false);
                 Tr("esriIn: attributes skippable", !noAttr.Properties.ContainsKey("NAME"));
             }
 
@@ -145,8 +145,8 @@ namespace Geometry
             // 13 — EsriOut polygon for closed-by-area curve. The closing vertex is dropped on output.
             {
                 var c = TestCurve();        // two closed rects
-                string outJson = c.ToEsriJson(forcePolyline: false, addAttributes: false,
-                    featurePost: false);
+                string outJson = c.ToEsriJson(forcePolyline: false, formatted: false,
+                    featurePostService: false);
 
                 Tr("esriOut: polygon type for closed curve",
                     outJson.Contains("esriGeometryPolygon"));
@@ -163,24 +163,24 @@ namespace Geometry
             {
                 var c = new Curve();
                 c.AddCurveElement(CurveElement.CreateLine(0, 0, 10, 0));
-                string outJson = c.ToEsriJson(forcePolyline: false, addAttributes: false,
-                    featurePost: false);
+                string outJson = c.ToEsriJson(forcePolyline: false, formatted: false,
+                    featurePostService: false);
                 Tr("esriOut: polyline for open", outJson.Contains("esriGeometryPolyline"));
             }
 
             // 15 — EsriOut forcePolyline=true forces polyline even for closed curves
             {
                 var c = TestCurve();
-                string outJson = c.ToEsriJson(forcePolyline: true, addAttributes: false,
-                    featurePost: false);
+                string outJson = c.ToEsriJson(forcePolyline: true, formatted: false,
+                    featurePostService: false);
                 Tr("esriOut: forcePolyline override", outJson.Contains("esriGeometryPolyline"));
             }
 
             // 16 — EsriOut featurePost=true uses "attributes"+"geometry" (no "geometries" wrapper)
             {
                 var c = TestCurve();
-                string outJson = c.ToEsriJson(forcePolyline: false, addAttributes: false,
-                    featurePost: true);
+                string outJson = c.ToEsriJson(forcePolyline: false, formatted: false,
+                    featurePostService: true);
                 Tr("esriOut: featurePost shape",
                     outJson.Contains("\"attributes\"") && outJson.Contains("\"geometry\"")
                     && !outJson.Contains("\"geometries\""));
@@ -190,8 +190,8 @@ namespace Geometry
             {
                 var c = new Curve();
                 c.AddCurveElement(CurveElement.CreateLine(0, 0, 10, 0));
-                string outJson = c.ToEsriJson(forcePolyline: false, addAttributes: false,
-                    featurePost: false);
+                string outJson = c.ToEsriJson(forcePolyline: false, formatted: false,
+                    featurePostService: false);
 
                 var roundtrip = new Curve();
                 roundtrip.FromEsriJsonWhole(outJson);

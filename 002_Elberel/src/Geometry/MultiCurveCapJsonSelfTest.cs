@@ -4,12 +4,10 @@ using System.Runtime.CompilerServices;
 using System.Drawing.Text;
 using NetTopologySuite.Operation.Union;
 using System.Drawing.Imaging;
-using DotSpatial.Projections.Transforms;
 using NetTopologySuite.Noding;
 using Geometry.Capsign;
 using System.Drawing.Drawing2D;
 using Space = Geometry.Space;
-using Util;
 
 // =============================================================
 //  MultiCurveCapJsonSelfTest  (29 apr 2026)

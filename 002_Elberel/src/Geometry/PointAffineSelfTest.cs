@@ -39,25 +39,25 @@ namespace Geometry
             // internal angle = π/2 (90° from POC), no extra angle, not inverted.
             var ta1 = new Point(0, 0);
             ta1.ParametersOnCurveAdd(new PointParamsOnCurve { AngleAlongLine = Math.PI / 2, WasFound = true });
-            ta1.TranslateAngle(10, null, false, internalAngle: true);
+            ta1.TranslateAngle(10, null, false, useInternalAngleIfPresent: true);
             Check("TranslateAngle uses internal angle → (0,10)", Near(ta1.x, 0) && Near(ta1.y, 10));
 
             // internal π/2 + supplied −π/2 = 0 → moves along +X.
             var ta2 = new Point(0, 0);
             ta2.ParametersOnCurveAdd(new PointParamsOnCurve { AngleAlongLine = Math.PI / 2 });
-            ta2.TranslateAngle(10, -Math.PI / 2, false, internalAngle: true);
+            ta2.TranslateAngle(10, -Math.PI / 2, false, useInternalAngleIfPresent: true);
             Check("TranslateAngle adds supplied to internal → (10,0)", Near(ta2.x, 10) && Near(ta2.y, 0), $"{ta2.x},{ta2.y}");
 
             // inversion: angle 0, inverted → moves along −X.
             var ta3 = new Point(0, 0);
             ta3.ParametersOnCurveAdd(new PointParamsOnCurve { AngleAlongLine = 0 });
-            ta3.TranslateAngle(10, 0.0, invert: true, internalAngle: true);
+            ta3.TranslateAngle(10, 0.0, invertAngle: true, useInternalAngleIfPresent: true);
             Check("TranslateAngle invert → (−10,0)", Near(ta3.x, -10) && Near(ta3.y, 0));
 
             // internalAngle=false uses raw angle, ignores internal POC angle.
             var ta4 = new Point(0, 0);
             ta4.ParametersOnCurveAdd(new PointParamsOnCurve { AngleAlongLine = Math.PI / 2 });
-            ta4.TranslateAngle(10, 0.0, false, internalAngle: false);
+            ta4.TranslateAngle(10, 0.0, false, useInternalAngleIfPresent: false);
             Check("TranslateAngle raw angle ignores internal → (10,0)", Near(ta4.x, 10) && Near(ta4.y, 0));
 
             var ta5 = new Point(0, 0);

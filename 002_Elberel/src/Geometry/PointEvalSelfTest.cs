@@ -5,13 +5,11 @@ using System.Runtime.CompilerServices;
 using System.Drawing.Text;
 using NetTopologySuite.Operation.Union;
 using System.Drawing.Imaging;
-using DotSpatial.Projections.Transforms;
 using NetTopologySuite.Noding;
 using System.Drawing;
 using Geometry.Capsign;
 using System.Drawing.Drawing2D;
 using Space = Geometry.Space;
-using Util;
 
 namespace Geometry
 {
