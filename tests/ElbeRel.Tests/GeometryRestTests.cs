@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using CapTrack;
+using Geometry;
+using Geometry.Capsign;
+using Geometry.Export;
+using Geometry.Rendering;
+using Xunit;
+
+namespace ElbeRel.Tests
+{
+    /// <summary>Jobs of Geometry Capsign/Export/Rendering and CapTrack beyond their self-tests.</summary>
+    public class GeometryRestTests
+    {
+        private const string SignJson =
+            "{\"sign\":{\"colorScheme\":\"orientação\",\"modules\":[{\"lines\":[" +
+            "{\"text\":\"SÃO JOSÉ\",\"fontSize\":150},{\"text\":\"BR-101 KM 12\",\"fontSize\":150}]}]}}";
+
+        [Fact]
+        public void SignCompose_DrawsBackgroundBorderAndEveryCharacterOfEachLine()
+        {
+            var font = SignFont.LoadDefaultSerieD();
+            foreach (char c in "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789ÁÀÂÃÉÊÍÓÔÕÚÜÇ.,-/:()")
+                Assert.True(font.TryGet(c.ToString(), out Glyph g) && g.HasGeometry, "no glyph for " + c);
+
+            Space sign = SignCompose.FromSignJson(SignJson, font);
+
+            Assert.Equal(4, sign.Count);
+            var items = sign.EnumerateDrawables().ToList();
+            var back = Assert.IsType<CurveElement>(items[0]);
+            Assert.Equal("0,88,63", back.Properties["Acad.RgbColor"]);
+            Assert.True(GeometryRenderer.IsHatched(back));
+            Assert.Equal(7, Assert.IsType<MultiCurve>(items[2]).Curves.Count);   // SÃO JOSÉ without the space
+            Assert.Equal(10, Assert.IsType<MultiCurve>(items[3]).Curves.Count);  // BR-101 KM 12
+            // Lines are centred on x = 0 and the first line is on top.
+            GeometryRenderer.TryGetCombinedBBox(new object[] { items[2] }, out double x0, out double x1, out double y0, out _);
+            GeometryRenderer.TryGetCombinedBBox(new object[] { items[3] }, out _, out _, out _, out double y1b);
+            Assert.True(Math.Abs(x0 + x1) < 1e-9);
+            Assert.True(y1b < y0);
+        }
+
+        [Fact]
+        public void GeometryViewer_FitsAndPaintsAComposedSign()
+        {
+            Space sign = SignCompose.FromSignJson(SignJson, SignFont.LoadDefaultSerieD());
+            using (var viewer = new GeometryViewer { Width = 400, Height = 200 })
+            {
+                viewer.Add(sign);
+                viewer.FitAll();
+                GeometryRenderer.TryGetCombinedBBox(sign.EnumerateDrawables(), out double x0, out double x1, out double y0, out double y1);
+                Assert.True(Math.Abs(viewer.Camera.WorldCenterX - (x0 + x1) / 2) < 1e-9);
+                Assert.True(Math.Abs(viewer.Camera.WorldCenterY - (y0 + y1) / 2) < 1e-9);
+
+                using (var bmp = new Bitmap(400, 200))
+                {
+                    viewer.DrawToBitmap(bmp, new Rectangle(0, 0, 400, 200));
+                    // Between the border and the text, half-way up: the green background fill.
+                    PointF p = viewer.Camera.WorldToScreen(x0 + 0.05, (y0 + y1) / 2);
+                    Assert.Equal(Color.FromArgb(0, 88, 63).ToArgb(), bmp.GetPixel((int)p.X, (int)p.Y).ToArgb());
+                }
+            }
+        }
+
+        [Fact]
+        public void CapStyleResolver_MapsAciThroughTheColourTable()
+        {
+            var style = RenderStyle.Default;
+            string Aci(int i, bool white) =>
+                CapStyleResolver.Resolve(0, new Dictionary<string, object> { ["Acad.IndexColor"] = i }, style, white).Stroke;
+            Assert.Equal("#ff7f00", Aci(30, true));    // hue 30°, full colour
+            Assert.Equal("#333333", Aci(250, true));   // first grey
+            Assert.Equal("#ffffff", Aci(7, false));    // white on a dark background
+            Assert.Equal("#0066cc", Aci(0, true));     // ByBlock: palette
+        }
+
+        [Fact]
+        public void PolylinePathSource_NeedsTwoDistinctPointsAndClampsStations()
+        {
+            Assert.Throws<ArgumentException>(() => new PolylinePathSource(new List<Geometry.Point> { new Geometry.Point(1, 1), new Geometry.Point(1, 1) }));
+            var path = new PolylinePathSource(new List<Geometry.Point> { new Geometry.Point(0, 0), new Geometry.Point(3, 4), new Geometry.Point(3, 10) });
+            Assert.Equal(11, path.Length, 9);
+            PathSample end = path.SampleAt(50);
+            Assert.Equal(3, end.Position.x, 9);
+            Assert.Equal(10, end.Position.y, 9);
+            Assert.Equal(1, end.Tangent.y, 9);
+            PathSample mid = path.SampleAt(2.5);
+            Assert.Equal(1.5, mid.Position.x, 9);
+            Assert.Equal(0.8, mid.Tangent.y, 9);
+        }
+    }
+}
