@@ -18,6 +18,7 @@ namespace elberel.ini.acad
         // Set in LoadElberelDlls when a ElbeRel .dll turns out to be unreadable: the file is
         // reported and skipped, never thrown, so the remaining loads still run.
         private static bool _corruptDllSeen;
+        private static readonly string Sep = Path.DirectorySeparatorChar.ToString();   // the install folder's separator
 
         /// <summary>Diagnostics appended to %TEMP%/elberel.ini.acad.log.</summary>
         internal static void Log(string msg)
@@ -33,7 +34,7 @@ namespace elberel.ini.acad
             Log("ELBEREL_UPDATE start (force=" + force + ")");
             string path = Updater.GetCadPath("ELBEREL_PATH");
             if (string.IsNullOrEmpty(path)) { MessageBox.Show("It wasn't possible to determine ElbeRel initial folder. Have you run the first (.bat) file?", "ElbeRel"); return; }
-            if (!path.EndsWith("\\")) path += "\\";
+            if (!path.EndsWith(Sep)) path += Sep;
             var host = new Initializer { _path = path };
             var info = DetectCad();
 
@@ -86,7 +87,7 @@ namespace elberel.ini.acad
             string path = Updater.GetCadPath("ELBEREL_PATH");
             Log("ELBEREL_PATH=[" + path + "]");
             if (string.IsNullOrEmpty(path)) { MessageBox.Show("It wasn't possible to determine ElbeRel initial folder. Have you run the first (.bat) file?", "ElbeRel"); return; }
-            if (!path.EndsWith("\\")) path += "\\";
+            if (!path.EndsWith(Sep)) path += Sep;
 
             string loadedPath = AssemblyDir();   // where this copy was NETLOADed from
             var host = new Initializer { _path = path };
@@ -97,13 +98,13 @@ namespace elberel.ini.acad
             { AddTrustedPath(loadedPath); AddTrustedPath(loadedPath + "..."); }
             TryAppUpdate();
             AddSupportPath(path + "Support");
-            AddSupportPath(path + "Support\\dwg");
+            AddSupportPath(path + "Support" + Sep + "dwg");
             if (loadedPath.Length > 0 && !string.Equals(loadedPath, path, StringComparison.OrdinalIgnoreCase))
-            { AddSupportPath(loadedPath + "Support"); AddSupportPath(loadedPath + "Support\\dwg"); }
+            { AddSupportPath(loadedPath + "Support"); AddSupportPath(loadedPath + "Support" + Sep + "dwg"); }
             Log("trusted + support paths set");
 
             // Apply downloads staged as <file>_tmp by a previous session.
-            ConsumeStagedTmp(path + "2027\\");
+            ConsumeStagedTmp(path + "2027" + Sep);
 
             // Live-code refresh: copy the locally built DLLs over the runtime copies when elberel.dev is present.
             DevCopyLocalBuilds(path);
@@ -310,7 +311,7 @@ namespace elberel.ini.acad
         }
 
         /// <summary>Value of a FLAT JSON string property (<c>"key": "value"</c>) by plain text search — no JSON library.</summary>
-        private static string ExtractJsonString(string config, string key)
+        internal static string ExtractJsonString(string config, string key)
         {
             if (string.IsNullOrEmpty(config)) return "";
             string tag = key + "\": \"";
@@ -377,7 +378,7 @@ namespace elberel.ini.acad
         /// <summary>Directory this executing assembly was NETLOADed from (per-version folder e.g. path/2027/, or the root); empty when unresolvable.</summary>
         private static string AssemblyDir()
         {
-            try { string d = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) ?? ""; if (d.Length > 0 && !d.EndsWith("\\")) d += "\\"; return d; }
+            try { string d = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) ?? ""; if (d.Length > 0 && !d.EndsWith(Sep)) d += Sep; return d; }
             catch { return ""; }
         }
 
@@ -392,7 +393,7 @@ namespace elberel.ini.acad
             // AutoCAD 2027+ (ACADVER 26 and up) or a .NET 9+ runtime loads the build in the
             // per-version folder path + "2027\\"; older versions load the 2023 build at the root.
             string verTag = "2023", loadPath = path;
-            try { var acadVer = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("ACADVER") as string ?? ""; int maj; bool net10 = System.Environment.Version.Major >= 9; if ((acadVer.Length >= 2 && int.TryParse(acadVer.Substring(0, 2), out maj) && maj >= 26) || net10) { verTag = "2027"; loadPath = path + "2027\\"; } }
+            try { var acadVer = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("ACADVER") as string ?? ""; int maj; bool net10 = System.Environment.Version.Major >= 9; if ((acadVer.Length >= 2 && int.TryParse(acadVer.Substring(0, 2), out maj) && maj >= 26) || net10) { verTag = "2027"; loadPath = path + "2027" + Sep; } }
             catch { /* keep the 2023 defaults */ }
             Log("LoadElberelDlls: verTag=" + verTag + ", loadPath=" + loadPath);
             TryNetload(loadPath + "elberel.acad." + verTag + ".dll");

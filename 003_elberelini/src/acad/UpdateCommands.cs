@@ -9,10 +9,10 @@ namespace elberel.ini.acad
 	{
 		[CommandMethod("ELBEREL_UPDATE", CommandFlags.Session)]
 		public void CheckUpdate()
-			=> Initializer.RunInteractive(forceUpdate: false);
+			=> Initializer.RunInteractive(force: false);
 
 		[CommandMethod("ELBEREL_FORCE_UPDATE", CommandFlags.Session)]
 		public void ForceUpdate()
-			=> Initializer.RunInteractive(forceUpdate: true);
+			=> Initializer.RunInteractive(force: true);
 	}
 }

@@ -1,0 +1,2 @@
+; stand-in support file served by stubs/Servers
+(princ)

@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using ElbeRel.Server;
+using Microsoft.Win32;
+using Xunit;
+
+namespace ElbeRel.Tests
+{
+    /// <summary>Server files and updates: package download (ELBEREL_PROFILES), the AutoCAD loader and its update command,
+    /// each against the file-server stand-in started here on a free 127.0.0.1 port.</summary>
+    public class UpdateTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-update-" + Guid.NewGuid().ToString("N"));
+        private readonly Servers.StandInServer _server;
+
+        public UpdateTests()
+        {
+            Directory.CreateDirectory(_dir);
+            var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            _server = new Servers.StandInServer(port, Served(""));
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            try { Directory.Delete(_dir, true); } catch { }
+        }
+
+        private string Served(string rel) => Path.Combine(_dir, "served", rel);
+
+        private void Serve(string rel, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Served(rel)));
+            File.WriteAllText(Served(rel), text);
+        }
+
+        /// <summary>Runs <paramref name="run"/>, closing every dialog it opens; returns how many were closed.</summary>
+        private static int ClosingDialogs(Action run)
+        {
+            int closed = 0;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().ToList()) { f.Close(); closed++; } };
+                timer.Start();
+                run();
+            }
+            return closed;
+        }
+
+        [Fact]
+        public void PackageDownload_SecondRunSkipsUnchanged_SyncMirrorsTheServer()
+        {
+            Serve("signs-brasil/regulamentacao/R-1.txt", "PARE");
+            Serve("signs-brasil/R-2.txt", "DE A PREFERENCIA");
+            string dest = Path.Combine(_dir, "library", CapServerFiles.PackageFolder("signs", "Brasil"));
+
+            var first = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _server.BaseUrl, 10000);
+            Assert.Equal((2, 0, 0), (first.Downloaded, first.Skipped, first.Failed));
+            Assert.Equal("PARE", File.ReadAllText(Path.Combine(dest, "regulamentacao", "R-1.txt")));
+
+            Serve("signs-brasil/R-2.txt", "DE A PREFERENCIA!");          // changed on the server
+            File.WriteAllText(Path.Combine(dest, "stray.txt"), "local only");
+            var second = CapServerFiles.DownloadPackage("signs-brasil", dest, true, false, _server.BaseUrl, 10000);
+            Assert.Equal((1, 1, 0), (second.Downloaded, second.Skipped, second.Failed));
+            Assert.True(File.Exists(Path.Combine(dest, "stray.txt")));     // no sync: kept
+
+            var synced = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _server.BaseUrl, 10000);
+            Assert.Equal((0, 2, 0), (synced.Downloaded, synced.Skipped, synced.Failed));
+            Assert.False(File.Exists(Path.Combine(dest, "stray.txt")));
+        }
+
+        [Fact]
+        public void PackageDownload_FailedListingLeavesTheFolderAndSaysWhy()
+        {
+            string dest = Path.Combine(_dir, "library", "dwg-xx");
+            Directory.CreateDirectory(dest);
+            File.WriteAllText(Path.Combine(dest, "mine.dwg"), "x");
+
+            var r = CapServerFiles.DownloadPackage("dwg-xx", dest, true, true, _server.BaseUrl, 10000);
+
+            Assert.Equal((0, 0, 0), (r.Downloaded, r.Skipped, r.Failed));
+            Assert.Contains("listing of dwg-xx failed", r.Log[0]);
+            Assert.True(File.Exists(Path.Combine(dest, "mine.dwg")));
+        }
+
+        [Fact]
+        public void AutoCadLoader_UpdateFetchesChangedFiles_InitializeAppliesStagedFilesAndRestoresTheMenu()
+        {
+            string install = Path.Combine(_dir, "install") + Path.DirectorySeparatorChar;
+            string log = Path.Combine(Path.GetTempPath(), "elberel.ini.acad.log");
+            var acad = (Autodesk.AutoCAD.Interop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
+            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\ElbeRel"))
+            {
+                try
+                {
+                    // no install path: the loader's own message, nothing else runs
+                    key.DeleteValue("ELBEREL_PATH", false);
+                    File.Delete(log);
+                    Assert.Equal(1, ClosingDialogs(() => new elberel.ini.acad.ExtensionApp().Initialize()));
+                    Assert.DoesNotContain("Initialize complete", File.ReadAllText(log));
+
+                    key.SetValue("ELBEREL_PATH", install);
+                    Directory.CreateDirectory(Path.Combine(install, "2027"));
+                    File.WriteAllText(install + "elberel.config", "{\n  \"FileServerUrl\": \"" + _server.BaseUrl + "\"\n}");
+                    File.WriteAllText(install + "elberel.dvb", "old");
+                    Serve("elberel/elberel.dvb", "new");
+                    Serve("elberel/elberel.cuix", "menu");
+                    Serve("elberel/Support/elberel.lsp", "(princ)");
+
+                    Assert.Equal(1, ClosingDialogs(() => new elberel.ini.acad.UpdateCommands().CheckUpdate()));
+                    Assert.Equal("new", File.ReadAllText(install + "elberel.dvb"));
+                    Assert.Equal("(princ)", File.ReadAllText(Path.Combine(install, "Support", "elberel.lsp")));
+                    Assert.Equal("ELBEREL", acad.MenuGroups.Item(0).Name);        // the new menu file was loaded
+
+                    // nothing changed since: nothing written, no dialog
+                    Assert.Equal(0, ClosingDialogs(() => new elberel.ini.acad.UpdateCommands().CheckUpdate()));
+                    Assert.Contains("0 updated, 3 up to date", File.ReadAllText(log));
+
+                    // a file held by the session is staged, and the next load applies it
+                    Serve("elberel/2027/elberel.core.dll", "v2");
+                    File.WriteAllText(install + "2027/elberel.core.dll".Replace('/', Path.DirectorySeparatorChar), "v1");
+                    using (new FileStream(Path.Combine(install, "2027", "elberel.core.dll"), FileMode.Open, FileAccess.Read, FileShare.None))
+                        ClosingDialogs(() => new elberel.ini.acad.UpdateCommands().ForceUpdate());
+                    Assert.Equal("v1", File.ReadAllText(Path.Combine(install, "2027", "elberel.core.dll")));
+                    acad.MenuGroups.Item(0).Unload();
+
+                    new elberel.ini.acad.ExtensionApp().Initialize();
+                    Assert.Equal("v2", File.ReadAllText(Path.Combine(install, "2027", "elberel.core.dll")));
+                    Assert.Contains(install, (string)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("TRUSTEDPATHS"));
+                    Assert.Equal("ELBEREL", acad.MenuGroups.Item(0).Name);        // self-heal restored the menu
+                    Assert.Contains("Initialize complete", File.ReadAllText(log));
+                }
+                finally { key.DeleteValue("ELBEREL_PATH", false); }
+            }
+        }
+    }
+}
