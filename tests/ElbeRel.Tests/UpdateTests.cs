@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Windows.Forms;
 using ElbeRel.Server;
 using Microsoft.Win32;
 using Xunit;
@@ -40,17 +39,13 @@ namespace ElbeRel.Tests
             File.WriteAllText(Served(rel), text);
         }
 
-        /// <summary>Runs <paramref name="run"/>, closing every dialog it opens; returns how many were closed.</summary>
-        private static int ClosingDialogs(Action run)
+        // Mono runs WinForms on one thread: the AutoCAD loader's steps run as a command of the host stand-in, on its UI thread.
+        private static Action _step;
+        public sealed class HostStep { [Teigha.Runtime.CommandMethod("TEST_STEP")] public void Run() => _step(); }
+        private static string OnHost(Action step, params string[] answers)
         {
-            int closed = 0;
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().ToList()) { f.Close(); closed++; } };
-                timer.Start();
-                run();
-            }
-            return closed;
+            _step = step;
+            return CadHost.CadSession.RunScript(new[] { typeof(UpdateTests).Assembly }, new[] { "TEST_STEP" }.Concat(answers));
         }
 
         [Fact]
@@ -102,7 +97,7 @@ namespace ElbeRel.Tests
                     // no install path: the loader's own message, nothing else runs
                     key.DeleteValue("ELBEREL_PATH", false);
                     File.Delete(log);
-                    Assert.Equal(1, ClosingDialogs(() => new elberel.ini.acad.ExtensionApp().Initialize()));
+                    Assert.Contains("It wasn't possible to determine ElbeRel initial folder", OnHost(() => new elberel.ini.acad.ExtensionApp().Initialize(), "@click OK"));
                     Assert.DoesNotContain("Initialize complete", File.ReadAllText(log));
 
                     key.SetValue("ELBEREL_PATH", install);
@@ -113,30 +108,53 @@ namespace ElbeRel.Tests
                     Serve("elberel/elberel.cuix", "menu");
                     Serve("elberel/Support/elberel.lsp", "(princ)");
 
-                    Assert.Equal(1, ClosingDialogs(() => new elberel.ini.acad.UpdateCommands().CheckUpdate()));
+                    Assert.Contains("ElbeRel update: 3 updated", OnHost(() => new elberel.ini.acad.UpdateCommands().CheckUpdate(), "@click OK"));
                     Assert.Equal("new", File.ReadAllText(install + "elberel.dvb"));
                     Assert.Equal("(princ)", File.ReadAllText(Path.Combine(install, "Support", "elberel.lsp")));
                     Assert.Equal("ELBEREL", acad.MenuGroups.Item(0).Name);        // the new menu file was loaded
 
                     // nothing changed since: nothing written, no dialog
-                    Assert.Equal(0, ClosingDialogs(() => new elberel.ini.acad.UpdateCommands().CheckUpdate()));
+                    Assert.DoesNotContain("[dialog]", OnHost(() => new elberel.ini.acad.UpdateCommands().CheckUpdate()));
                     Assert.Contains("0 updated, 3 up to date", File.ReadAllText(log));
 
                     // a file held by the session is staged, and the next load applies it
                     Serve("elberel/2027/elberel.core.dll", "v2");
                     File.WriteAllText(install + "2027/elberel.core.dll".Replace('/', Path.DirectorySeparatorChar), "v1");
                     using (new FileStream(Path.Combine(install, "2027", "elberel.core.dll"), FileMode.Open, FileAccess.Read, FileShare.None))
-                        ClosingDialogs(() => new elberel.ini.acad.UpdateCommands().ForceUpdate());
+                        Assert.Contains("1 staged", OnHost(() => new elberel.ini.acad.UpdateCommands().ForceUpdate(), "@click OK"));
                     Assert.Equal("v1", File.ReadAllText(Path.Combine(install, "2027", "elberel.core.dll")));
                     acad.MenuGroups.Item(0).Unload();
 
-                    new elberel.ini.acad.ExtensionApp().Initialize();
+                    OnHost(() => new elberel.ini.acad.ExtensionApp().Initialize());
                     Assert.Equal("v2", File.ReadAllText(Path.Combine(install, "2027", "elberel.core.dll")));
                     Assert.Contains(install, (string)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("TRUSTEDPATHS"));
                     Assert.Equal("ELBEREL", acad.MenuGroups.Item(0).Name);        // self-heal restored the menu
                     Assert.Contains("Initialize complete", File.ReadAllText(log));
                 }
                 finally { key.DeleteValue("ELBEREL_PATH", false); }
+            }
+        }
+
+        [Fact]
+        public void AresUpdate_FromTheHostFetchesIntoTheAresInstallAndQueuesTheActiveMenu()
+        {
+            string install = Path.Combine(_dir, "ares") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(install);
+            File.WriteAllText(install + "elberel.config", "{\n  \"FileServerUrl\": \"" + _server.BaseUrl + "\"\n}");
+            File.WriteAllText(install + "elberel.menu.state", "elberel-br.xml");
+            Serve("ares/elberel-br.xml", "<menu/>");
+            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\ElbeRel"))
+            {
+                try
+                {
+                    key.SetValue("ELBEREL_PATH_ARES", install);
+                    var t = CadHost.CadSession.RunScript(new[] { typeof(ElbeRel.Ares.AresUpdateCommand).Assembly, typeof(elberel.ini.ares.Initializer).Assembly },
+                                                         new[] { "ELBEREL_FORCE_UPDATE", "@click OK" });
+                    Assert.Contains("ElbeRel update: 1 updated, 0 up to date", t);
+                    Assert.Contains("(command \"_menuload\" \"" + install.Replace('\\', '/') + "elberel-br.xml\")", t);
+                    Assert.Equal("<menu/>", File.ReadAllText(install + "elberel-br.xml"));
+                }
+                finally { key.DeleteValue("ELBEREL_PATH_ARES", false); }
             }
         }
     }

@@ -52,7 +52,7 @@ namespace ElbeRel.Ares
         // ---------------------------------------------------------------- ElberelPath — HKCU
 
         // HKCU\Software\ElbeRel\ELBEREL_PATH_ARES, falling back to HKCU\ELBEREL_PATH_ARES;
-        // forward slashes become backslashes and a trailing \ is guaranteed.
+        // separators become the system's own and a trailing one is guaranteed.
         private static string ElberelPath()
         {
             try
@@ -61,8 +61,8 @@ namespace ElbeRel.Ares
                 string raw = key == null ? null : key.GetValue("ELBEREL_PATH_ARES") as string;
                 if (string.IsNullOrEmpty(raw))
                     raw = Registry.CurrentUser.GetValue("ELBEREL_PATH_ARES") as string;
-                raw = (raw == null ? "" : raw).Trim().Replace('/', '\\');
-                if (raw.Length > 0 && !raw.EndsWith("\\")) raw += "\\";
+                raw = (raw == null ? "" : raw).Trim().Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
+                if (raw.Length > 0 && !raw.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) raw += System.IO.Path.DirectorySeparatorChar;
                 return raw;
             }
             catch { return ""; }
