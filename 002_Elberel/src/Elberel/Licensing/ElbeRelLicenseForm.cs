@@ -78,16 +78,15 @@ namespace ElbeRel.Licensing
             LicensingGlobals.LastLicenseCheckTime = DateTime.Now;
             LicensingGlobals.NewUser = false;
             ApplyCulture();
-            LicenseService.FormNotLogged(this, doWrite: true);
+            LicenseService.FormNotLogged(this, clearUsername: true);
             // Setting Text raises TextBox_user_TextChanged, which enables the code and key
             // controls according to the stored user's format, unless the box has already been made
             // read-only.
             TextBox_user.Text = UserPreferences.Read("ElbeRel.User", "");
             // An empty stored user means first use, so no server call is made.
             if (TextBox_user.Text == "") return;
-            // Passes true for both popup flags so that expiry and hardware warnings may appear as
-            // the form opens.
-            LicenseService.LicenseAndUserValidate(UserPreferences.Read("ElbeRel.User", ""), activateTrial: false, registerNofX: false, popupExireWarning: true, popupHardware: true, form: this);
+            // Validates silently; a licence linked to this machine may still be looked up.
+            LicenseService.LicenseAndUserValidate(UserPreferences.Read("ElbeRel.User", ""), msg: false, newUser: false, tryToFindRemoteLicense: true, clearUsernameForm: true, view: this);
         }
 
         /// <summary>
@@ -291,7 +290,7 @@ namespace ElbeRel.Licensing
         /// </summary>
         private void CommandButton_validate_Click(object sender, EventArgs e)
         {
-            if (LicenseService.ValidateLicense(TextBox_user.Text.Trim(), TextBox_key.Text.Trim(), doWrite: true, form: this))
+            if (LicenseService.ValidateLicense(TextBox_user.Text.Trim(), TextBox_key.Text.Trim(), showMsg: true, view: this))
                 Close();
         }
 
@@ -303,7 +302,7 @@ namespace ElbeRel.Licensing
             if (!LicenseService.IsValidEmail(TextBox_user.Text.Trim()))
                 ElbeRelDialog.ShowOk("Trial only possible for an email address user, not a corporative one", "", ElbeRelDialog.DialogType.Warning);
             else
-                LicenseService.TrialActivate(UserPreferences.Read("ElbeRel.User", ""), throwError: true, form: this);
+                LicenseService.TrialActivate(UserPreferences.Read("ElbeRel.User", ""), msg: true, view: this);
         }
 
         private void CommandButton_buy_Click(object sender, EventArgs e) => OpenWebsite("https://vendor.example/buy");
@@ -329,8 +328,8 @@ namespace ElbeRel.Licensing
                 {
                     LicenseApi.RestApiQueryBlueways("FreeUpSlot", "key=&CapId=" + capId + "&user=" + text);
                 }
-                LicenseService.LicenseAndUserValidate("", activateTrial: false, registerNofX: false, popupExireWarning: false, popupHardware: false, form: this);
-                LicenseService.FormNotLogged(this, doWrite: false);
+                LicenseService.LicenseAndUserValidate("", msg: false, newUser: false, tryToFindRemoteLicense: false, clearUsernameForm: false, view: this);
+                LicenseService.FormNotLogged(this, clearUsername: false);
                 // After the view reset, sending is re-enabled if the box still holds an email.
                 if (LicenseService.IsValidEmail(TextBox_user.Text))
                     CommandButton_SendKey.Enabled = true;

@@ -7,6 +7,7 @@ namespace ElbeRel.Licensing;
 public enum ElberelLicenseType
 {
     Free_Elberel = 0,
+    Trial = 1,
     Urbano_Elberel = 2,
     Rodoviario_Elberel = 4,
     CapSign_Elberel = 8,

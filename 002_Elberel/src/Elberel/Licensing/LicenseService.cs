@@ -504,7 +504,7 @@ namespace ElbeRel.Licensing
             LicenseApi lic = new LicenseApi
             {
                 Service = "trial",
-                Query = "user=" + elberelUser + "&mac=" + LicenseApi.UrlEncode(MachineIdentity.GetMacAddressActiveIp())
+                Query = "user=" + LicenseApi.UrlEncode(elberelUser) + "&mac=" + LicenseApi.UrlEncode(MachineIdentity.GetMacAddressActiveIp())
             };
             lic.Run(false);
 
@@ -531,8 +531,8 @@ namespace ElbeRel.Licensing
             string user = UserPreferences.Read("ElbeRel.User", "");
             if (user == "") user = providedUserIfNotLogged;
             if (user == "") user = "xyz";
-            lic.Properties["user"] = user;
-            lic.Properties["code"] = code;
+            lic.Properties["user"] = LicenseApi.UrlEncode(user);
+            lic.Properties["code"] = LicenseApi.UrlEncode(code);
             lic.Run(false);
             return ToBool(lic.Answer);
         }

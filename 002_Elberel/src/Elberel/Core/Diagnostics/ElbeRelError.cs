@@ -66,7 +66,7 @@ namespace ElbeRel.Core.Diagnostics
                   "If it keeps happening, please contact us with this reference.";
             // Dev gets the raw cause inline for fast diagnosis; end users stay clean.
             bool dev = false;
-            try { dev = DevMode.IsAlan; } catch { }
+            try { dev = DevMode.IsMelranor; } catch { }
             if (dev) msg += "\n\n[dev] " + Flatten(ex);
             try { ElbeRelDialog.ShowOk(msg, "ElbeRel", ElbeRelDialog.DialogType.Error); } catch { }
         }
