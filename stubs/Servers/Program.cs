@@ -1,82 +1,89 @@
-// Stand-in for the product's web services: one small HTTP program bound to 127.0.0.1 that does their work on local data.
-// Usage: mono servers.exe [--port N] [--files DIR]   (defaults: 8787, the files folder beside the program)
+// Stand-in for the outside web servers the plug-in calls (no machine here has internet): one HTTP program
+// bound to 127.0.0.1. Each server is one handler under its own path prefix; point the plug-in's settings at
+// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N] [--files DIR]   (default 8790 and the files
+// folder beside the program; Enter or end of input stops it)
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Net;
+using System.Text;
 using System.Threading;
 
-namespace Servers
+namespace Stubs.Servers
 {
-    /// <summary>The listener: each request goes to the first service that takes its path.</summary>
-    public sealed class StandInServer : IDisposable
+    public static class Program
     {
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly string _files;
-
-        public StandInServer(int port, string filesFolder)
-        {
-            _files = filesFolder;
-            BaseUrl = "http://127.0.0.1:" + port + "/";
-            _listener.Prefixes.Add(BaseUrl);
-        }
-
-        public string BaseUrl { get; }
-
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "stand-in server" }.Start();
-        }
-
-        private void Loop()
-        {
-            while (_listener.IsListening)
+        /// <summary>Path prefix -> handler returning (status, body) for the request.</summary>
+        private static readonly Dictionary<string, Func<HttpListenerRequest, string, (int, string)>> Handlers =
+            new Dictionary<string, Func<HttpListenerRequest, string, (int, string)>>
             {
-                HttpListenerContext ctx;
-                try { ctx = _listener.GetContext(); } catch { return; }
-                ThreadPool.QueueUserWorkItem(_ => Serve(ctx));
-            }
-        }
+                ["/license/"] = LicenseServer.Handle,
+            };
 
-        private void Serve(HttpListenerContext ctx)
-        {
-            try
+        /// <summary>Path prefix -> handler returning (status, bytes): servers that send files.</summary>
+        private static readonly Dictionary<string, Func<HttpListenerRequest, string, (int, byte[])>> FileHandlers =
+            new Dictionary<string, Func<HttpListenerRequest, string, (int, byte[])>>
             {
-                if (!FileServer.Handle(ctx, _files)) Reply(ctx, 404, "text/plain", "no such service: " + ctx.Request.Url.AbsolutePath);
-            }
-            catch (Exception ex) { try { Reply(ctx, 500, "text/plain", ex.Message); } catch { } }
-        }
-
-        internal static void Reply(HttpListenerContext ctx, int status, string contentType, string text) =>
-            Reply(ctx, status, contentType, System.Text.Encoding.UTF8.GetBytes(text));
-
-        internal static void Reply(HttpListenerContext ctx, int status, string contentType, byte[] body)
-        {
-            ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = contentType;
-            ctx.Response.ContentLength64 = body.Length;
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
-            ctx.Response.OutputStream.Close();
-        }
-
-        public void Dispose() { try { _listener.Stop(); _listener.Close(); } catch { } }
+                ["/files/"] = FileServer.Handle,
+            };
 
         public static int Main(string[] args)
         {
-            int port = 8787;
-            string files = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files");
-            for (int i = 0; i + 1 < args.Length; i++)
+            int port = 8790;
+            int i = Array.IndexOf(args, "--port");
+            if (i >= 0 && i + 1 < args.Length) port = int.Parse(args[i + 1]);
+            i = Array.IndexOf(args, "--files");
+            if (i >= 0 && i + 1 < args.Length) FileServer.Root = System.IO.Path.GetFullPath(args[i + 1]);
+            using (HttpListener listener = Start(port))
             {
-                if (args[i] == "--port") port = int.Parse(args[++i]);
-                else if (args[i] == "--files") files = args[++i];
-            }
-            using (var server = new StandInServer(port, Path.GetFullPath(files)))
-            {
-                server.Start();
-                Console.WriteLine("stand-in server on " + server.BaseUrl + " serving " + Path.GetFullPath(files) + " (Ctrl-C to stop)");
-                Thread.Sleep(Timeout.Infinite);
+                Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ", /files/ from " + FileServer.Root + ")");
+                Console.ReadLine();
             }
             return 0;
+        }
+
+        /// <summary>Starts answering on 127.0.0.1:port on a background thread; dispose the listener to stop.</summary>
+        public static HttpListener Start(int port)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() => Serve(listener)) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        private static void Serve(HttpListener listener)
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = listener.GetContext(); } catch { return; }
+                int status = 404;
+                string body = "";
+                byte[] bytes = null;
+                try
+                {
+                    string path = ctx.Request.Url.AbsolutePath;
+                    foreach (var h in FileHandlers)
+                        if (path.StartsWith(h.Key, StringComparison.OrdinalIgnoreCase))
+                            (status, bytes) = h.Value(ctx.Request, path.Substring(h.Key.Length));
+                    foreach (var h in Handlers)
+                        if (bytes == null && path.StartsWith(h.Key, StringComparison.OrdinalIgnoreCase))
+                        {
+                            (status, body) = h.Value(ctx.Request, path.Substring(h.Key.Length));
+                            break;
+                        }
+                }
+                catch (Exception ex) { status = 500; body = ex.Message; }
+                try
+                {
+                    if (bytes == null) ctx.Response.ContentType = body.StartsWith("{") ? "application/json" : "text/plain";
+                    bytes = bytes ?? Encoding.UTF8.GetBytes(body);
+                    ctx.Response.StatusCode = status;
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    ctx.Response.Close();
+                }
+                catch { }
+            }
         }
     }
 }

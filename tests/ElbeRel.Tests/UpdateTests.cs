@@ -14,20 +14,22 @@ namespace ElbeRel.Tests
     public class UpdateTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-update-" + Guid.NewGuid().ToString("N"));
-        private readonly Servers.StandInServer _server;
+        private readonly HttpListener _server;
+        private readonly string _url;
 
         public UpdateTests()
         {
             Directory.CreateDirectory(_dir);
             var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            _server = new Servers.StandInServer(port, Served(""));
-            _server.Start();
+            Stubs.Servers.FileServer.Root = Served("");
+            _server = Stubs.Servers.Program.Start(port);
+            _url = "http://127.0.0.1:" + port + "/files/";
         }
 
         public void Dispose()
         {
-            _server.Dispose();
+            ((IDisposable)_server).Dispose();
             try { Directory.Delete(_dir, true); } catch { }
         }
 
@@ -55,17 +57,17 @@ namespace ElbeRel.Tests
             Serve("signs-brasil/R-2.txt", "DE A PREFERENCIA");
             string dest = Path.Combine(_dir, "library", CapServerFiles.PackageFolder("signs", "Brasil"));
 
-            var first = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _server.BaseUrl, 10000);
+            var first = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _url, 10000);
             Assert.Equal((2, 0, 0), (first.Downloaded, first.Skipped, first.Failed));
             Assert.Equal("PARE", File.ReadAllText(Path.Combine(dest, "regulamentacao", "R-1.txt")));
 
             Serve("signs-brasil/R-2.txt", "DE A PREFERENCIA!");          // changed on the server
             File.WriteAllText(Path.Combine(dest, "stray.txt"), "local only");
-            var second = CapServerFiles.DownloadPackage("signs-brasil", dest, true, false, _server.BaseUrl, 10000);
+            var second = CapServerFiles.DownloadPackage("signs-brasil", dest, true, false, _url, 10000);
             Assert.Equal((1, 1, 0), (second.Downloaded, second.Skipped, second.Failed));
             Assert.True(File.Exists(Path.Combine(dest, "stray.txt")));     // no sync: kept
 
-            var synced = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _server.BaseUrl, 10000);
+            var synced = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _url, 10000);
             Assert.Equal((0, 2, 0), (synced.Downloaded, synced.Skipped, synced.Failed));
             Assert.False(File.Exists(Path.Combine(dest, "stray.txt")));
         }
@@ -77,7 +79,7 @@ namespace ElbeRel.Tests
             Directory.CreateDirectory(dest);
             File.WriteAllText(Path.Combine(dest, "mine.dwg"), "x");
 
-            var r = CapServerFiles.DownloadPackage("dwg-xx", dest, true, true, _server.BaseUrl, 10000);
+            var r = CapServerFiles.DownloadPackage("dwg-xx", dest, true, true, _url, 10000);
 
             Assert.Equal((0, 0, 0), (r.Downloaded, r.Skipped, r.Failed));
             Assert.Contains("listing of dwg-xx failed", r.Log[0]);
@@ -102,7 +104,7 @@ namespace ElbeRel.Tests
 
                     key.SetValue("ELBEREL_PATH", install);
                     Directory.CreateDirectory(Path.Combine(install, "2027"));
-                    File.WriteAllText(install + "elberel.config", "{\n  \"FileServerUrl\": \"" + _server.BaseUrl + "\"\n}");
+                    File.WriteAllText(install + "elberel.config", "{\n  \"FileServerUrl\": \"" + _url + "\"\n}");
                     File.WriteAllText(install + "elberel.dvb", "old");
                     Serve("elberel/elberel.dvb", "new");
                     Serve("elberel/elberel.cuix", "menu");
@@ -140,7 +142,7 @@ namespace ElbeRel.Tests
         {
             string install = Path.Combine(_dir, "ares") + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(install);
-            File.WriteAllText(install + "elberel.config", "{\n  \"FileServerUrl\": \"" + _server.BaseUrl + "\"\n}");
+            File.WriteAllText(install + "elberel.config", "{\n  \"FileServerUrl\": \"" + _url + "\"\n}");
             File.WriteAllText(install + "elberel.menu.state", "elberel-br.xml");
             Serve("ares/elberel-br.xml", "<menu/>");
             using (var key = Registry.CurrentUser.CreateSubKey(@"Software\ElbeRel"))
