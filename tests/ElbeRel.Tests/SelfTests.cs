@@ -5,6 +5,9 @@ using System.Reflection;
 using Xunit;
 using Xunit.Abstractions;
 
+// The program's hooks (dialog shower, licence UI, preferences path) are static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ElbeRel.Tests
 {
     /// <summary>The first commit's own checks: every <c>*SelfTest.Run(out bool)</c> in the build passes.</summary>
