@@ -422,8 +422,33 @@ namespace ElbeRel.Data
         public DataSource FromCsv(string csv, bool firstRowAsHeader = true) => FromText(csv, ",", "\n", firstRowAsHeader);
         public DataSource FromTabbed(string text, bool firstRowAsHeader = true) => FromText(text, "\t", "\n", firstRowAsHeader);
 
-        static string[] SplitFields(string line, string sep) =>
-            line.Split(new[] { sep }, StringSplitOptions.None).Select(f => f.Trim()).ToArray();
+        static string[] SplitFields(string line, string sep)
+        {
+            // A field in double quotes may hold the separator; "" inside it is one quote.
+            var fields = new List<string>();
+            var sb = new StringBuilder();
+            bool inQ = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                char ch = line[i];
+                if (ch == '"' && (inQ || sb.ToString().Trim().Length == 0))
+                {
+                    if (inQ && i + 1 < line.Length && line[i + 1] == '"') { sb.Append('"'); i++; }
+                    else { if (!inQ) sb.Clear(); inQ = !inQ; }
+                }
+                else if (!inQ && string.CompareOrdinal(line, i, sep, 0, sep.Length) == 0)
+                {
+                    fields.Add(sb.ToString().Trim()); sb.Clear(); i += sep.Length - 1;
+                }
+                else sb.Append(ch);
+            }
+            fields.Add(sb.ToString().Trim());
+            return fields.ToArray();
+        }
+
+        static string Quote(string field, string sep) =>
+            field.Contains(sep) || field.Contains("\"") || field.Contains("\n")
+                ? "\"" + field.Replace("\"", "\"\"") + "\"" : field;
 
         public bool FromJsonString(string json)
         {
@@ -465,12 +490,12 @@ namespace ElbeRel.Data
             var header = GetHeaderItems();
             var sb = new StringBuilder();
             if (includeHeader)
-                sb.Append(string.Join(columnSep, header)).Append(lineSep);
+                sb.Append(string.Join(columnSep, header.Select(h => Quote(h, columnSep)))).Append(lineSep);
             foreach (var row in Rows)
             {
                 sb.Append(string.Join(columnSep, header.Select(h =>
                 {
-                    return GetDataFormatted(row.TryGetValue(h, out var v) ? v : "");
+                    return Quote(GetDataFormatted(row.TryGetValue(h, out var v) ? v : ""), columnSep);
                 }))).Append(lineSep);
             }
             var s = sb.ToString();
@@ -601,12 +626,12 @@ namespace ElbeRel.Data
                 if (wb != null)
                 {
                     if (!keepOpen) { try { wb.Close(false, Type.Missing, Type.Missing); } catch { } }
-                    Marshal.ReleaseComObject(wb);
+                    if (Marshal.IsComObject(wb)) Marshal.ReleaseComObject(wb);
                 }
                 if (app != null)
                 {
                     if (!keepOpen) { try { app.Quit(); } catch { } }
-                    Marshal.ReleaseComObject(app);
+                    if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
                 }
             }
         }
