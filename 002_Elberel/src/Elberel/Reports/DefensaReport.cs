@@ -74,20 +74,20 @@ namespace ElbeRel.Reports
         }
 
         /// <summary>
-        /// Quantitative summary: GROUP BY def.item, def.acao (ExtractMergeSum, numericSums=[def.comprimento],
-        /// colliding=false, countAsQuantity=true, countColumn="qtd" → "qtd" per group).
+        /// Quantitative summary: GROUP BY def.item, def.acao (ExtractMergeSum, sumColumns=[def.comprimento],
+        /// caseSensitive=false, sortFirst=true, quantityColumnName="qtd" → "qtd" per group).
         /// </summary>
         public static DataSource Summarize(DataSource detail)
         {
             if (detail == null) return new DataSource();
             return detail.ExtractMergeSum(
-                groupColumns: new[] { "def.item", "def.acao" },
-                numericSums: new[] { "def.comprimento" },
-                classifierMap: null,
-                colliding: false,
-                countColumn: "qtd",
-                countAsQuantity: true,
-                options: null);
+                keyColumns: new[] { "def.item", "def.acao" },
+                sumColumns: new[] { "def.comprimento" },
+                keepColumns: null,
+                caseSensitive: false,
+                quantityColumnName: "qtd",
+                sortFirst: true,
+                integerFormatColumns: null);
         }
 
         /// <summary>Run + Summarize together.</summary>
