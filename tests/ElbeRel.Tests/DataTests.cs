@@ -1,11 +1,13 @@
 using System.IO;
 using ClosedXML.Excel;
 using ElbeRel.Data;
+using ElbeRel.Reports;
+using Geometry;
 using Xunit;
 
 namespace ElbeRel.Tests
 {
-    /// <summary>DataSource text I/O and the Excel export (through the Excel stand-in).</summary>
+    /// <summary>DataSource text I/O, the Excel export (through the Excel stand-in) and the defensa report.</summary>
     public class DataTests
     {
         private static DataSource Sample()
@@ -14,6 +16,46 @@ namespace ElbeRel.Tests
             ds.AddRow(("def.item", "DEFENSA"), ("obs", "km 12, lado \"D\""), ("def.comprimento", new DataCell(175.0, "0.0", null)));
             ds.AddRow(("def.item", "BARREIRA"), ("obs", "ok"), ("def.comprimento", new DataCell(20.0, "0.0", null)));
             return ds;
+        }
+
+        private static CurveElement Rail(string layer, double x1, double y1, double x2, double y2)
+        {
+            var ce = new CurveElement();
+            ce.AppendVertXYB(x1, y1, 0.0);
+            ce.AppendVertXYB(x2, y2, 0.0);
+            ce.Properties["Acad.Layer"] = layer;
+            return ce;
+        }
+
+        [Fact]
+        public void DefensaReportGroupsCountsAndSumsThenExportsCsvAndXlsx()
+        {
+            var sp = new Space();
+            sp.Add(Rail("DEFENSA_IMP", 0, 0, 100, 0));
+            sp.Add(Rail("BARREIRA_REM", 0, 0, 30, 40));
+            sp.Add(Rail("EIXO", 0, 0, 999, 0));
+            var cv = new Curve();
+            cv.AddCurveElement(Rail("DEFENSA_IMP", 0, 10, 0, 60));
+            sp.Add(cv);
+
+            var (detail, summary) = DefensaReport.RunWithSummary(sp);
+            Assert.Equal(3, detail.RowsCount());
+            Assert.Equal("def.item,def.acao,def.comprimento,qtd\r\nBARREIRA,REMOVER,50.0,1\r\nDEFENSA,IMPLANTAR,150.0,2\r\n",
+                summary.ToTextCsv());
+
+            string path = Path.Combine(Path.GetTempPath(), "elberel-defensa-" + System.Guid.NewGuid().ToString("N") + ".xlsx");
+            try
+            {
+                Assert.True(summary.ToExcel(path).Success);
+                using (var wb = new XLWorkbook(path))
+                {
+                    var ws = wb.Worksheet(1);
+                    Assert.Equal("IMPLANTAR", ws.Cell(3, 2).GetString());
+                    Assert.Equal(150.0, ws.Cell(3, 3).GetDouble());
+                    Assert.Equal(2.0, ws.Cell(3, 4).GetDouble());
+                }
+            }
+            finally { File.Delete(path); }
         }
 
         [Fact]
