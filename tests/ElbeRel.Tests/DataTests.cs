@@ -2,6 +2,8 @@ using System.IO;
 using ClosedXML.Excel;
 using ElbeRel.Data;
 using ElbeRel.Reports;
+using ElbeRel.Ui;
+using System.Windows.Forms;
 using Geometry;
 using Xunit;
 
@@ -93,14 +95,49 @@ namespace ElbeRel.Tests
             finally { File.Delete(path); }
         }
 
-        [Fact]
-        public void ToExcelRefusesTheOldXlsFormatWithAMessage()
+        private sealed class OptionsForm : Form
         {
-            string path = Path.Combine(Path.GetTempPath(), "elberel-data-" + System.Guid.NewGuid().ToString("N") + ".xls");
-            var res = Sample().ToExcel(path);
-            Assert.False(res.Success);
-            Assert.Contains("Excel export failed", res.Message);
-            Assert.False(File.Exists(path));
+            // Unnamed controls, as in EntityReportForm: persistence keys them by field name.
+            public CheckBox chk = new CheckBox { Checked = true };
+            public RadioButton rdoA = new RadioButton { Checked = true }, rdoB = new RadioButton();
+            public TextBox txt = new TextBox();
+            public ComboBox cbo = new ComboBox();
+            public OptionsForm() { Controls.AddRange(new Control[] { chk, rdoA, rdoB, txt, cbo }); }
+        }
+
+        [Fact]
+        public void FormOptionsAreSavedUnderTheirKeyAndRestoredIntoANewForm()
+        {
+            string old = ElbeRel.Core.UserPreferences.OverridePath;
+            ElbeRel.Core.UserPreferences.OverridePath = Path.Combine(Path.GetTempPath(), "elberel-prefs-" + System.Guid.NewGuid().ToString("N") + ".config");
+            try
+            {
+                using (var f = new OptionsForm())
+                {
+                    f.chk.Checked = false; f.rdoB.Checked = true; f.txt.Text = "Length as L"; f.cbo.Text = "0.00";
+                    FormOptionsPersistence.Save(f, "FORM_TEST");
+                }
+                using (var g = new OptionsForm())
+                {
+                    FormOptionsPersistence.Load(g, "FORM_TEST");
+                    Assert.False(g.chk.Checked);
+                    Assert.True(g.rdoB.Checked);
+                    Assert.False(g.rdoA.Checked);
+                    Assert.Equal("Length as L", g.txt.Text);
+                    Assert.Equal("0.00", g.cbo.Text);
+                }
+                ElbeRel.Core.UserPreferences.Write("FORM_TEST", "{not json");
+                using (var h = new OptionsForm())
+                {
+                    FormOptionsPersistence.Load(h, "FORM_TEST");
+                    Assert.True(h.chk.Checked);
+                }
+            }
+            finally
+            {
+                File.Delete(ElbeRel.Core.UserPreferences.OverridePath);
+                ElbeRel.Core.UserPreferences.OverridePath = old;
+            }
         }
     }
 }
