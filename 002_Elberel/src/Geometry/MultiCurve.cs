@@ -14,9 +14,11 @@ namespace Geometry
         //   { "features": [ { "geometry": { "paths": [ [ [x, y], ... ], ... ] }, "attributes": { ... } }, ... ] }
         //   A "geometries" array is accepted in place of "features".
         //   Without either array the root itself is read as a single item.
-        //   Every item that yields a non-empty Curve is added; returns the number of Curves added.
-        public int FromEsriJsonFeatures(string json, bool addFeaturesAttributesAsProperties = true)
+        //   Every item that yields a non-empty Curve is added (after the Curves held, unless append is false);
+        //   returns the number of Curves added.
+        public int FromEsriJsonFeatures(string json, bool addFeaturesAttributesAsProperties = true, bool append = true)
         {
+            if (!append) Curves.Clear();
             JObject root;
             try
             {
