@@ -95,6 +95,12 @@ namespace ElbeRel.Tests
             finally { File.Delete(path); }
         }
 
+    }
+
+    /// <summary>Dialog choices kept in the user preferences (FormOptionsPersistence, used by EntityReportForm).</summary>
+    [Collection("UserPreferences")]
+    public class FormOptionsTests
+    {
         private sealed class OptionsForm : Form
         {
             // Unnamed controls, as in EntityReportForm: persistence keys them by field name.
