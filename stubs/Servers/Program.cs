@@ -1,6 +1,6 @@
 // Stand-in for the outside web servers the plug-in calls (no machine here has internet): one HTTP program
 // bound to 127.0.0.1. Each server is one handler under its own path prefix; point the plug-in's settings at
-// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N]   (default 8790; Enter or end of input stops it)
+// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N]   (default 8790; runs until killed)
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -26,7 +26,7 @@ namespace Stubs.Servers
             using (HttpListener listener = Start(port))
             {
                 Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ")");
-                Console.ReadLine();
+                Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }
