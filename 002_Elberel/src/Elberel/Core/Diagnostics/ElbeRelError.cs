@@ -127,7 +127,7 @@ namespace ElbeRel.Core.Diagnostics
                         PresetValue = LicenseApi.Preset.WriteLog
                     };
                     api.Properties["Action"] = action;
-                    api.Properties["ExtraInfo"] = part;
+                    api.Properties["ExtraInfo"] = LicenseApi.UrlEncode(part);
                     api.Run(false);
 
                     remaining = remaining.Length > chunk
