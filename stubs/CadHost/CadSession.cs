@@ -31,6 +31,7 @@ namespace CadHost
         private readonly List<Assembly> _plugins = new List<Assembly>();
         private readonly List<string> _dirs = new List<string>();
         private readonly List<Form> _seen = new List<Form>();
+        private readonly List<IExtensionApplication> _apps = new List<IExtensionApplication>();
         private bool _ended, _waiting, _quit, _promptShown;
         private int _busy;
         private ApplicationContext _context;
@@ -75,6 +76,16 @@ namespace CadHost
             var dialog = AppDomain.CurrentDomain.GetAssemblies()
                 .Select(x => x.GetType("ElbeRel.Core.Styles.ElbeRelDialog", false)).FirstOrDefault(x => x != null);
             dialog?.GetField("ModalShower")?.SetValue(null, new Func<Form, bool>(f => { CadApp.ShowModalDialog(f); return true; }));
+            foreach (var t in Types(asm).Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+            {
+                try
+                {
+                    var app = (IExtensionApplication)Activator.CreateInstance(t);
+                    app.Initialize();
+                    _apps.Add(app);
+                }
+                catch (System.Exception e) { _out.WriteLine("; error in " + t.Name + ".Initialize: " + (e.InnerException ?? e).Message); }
+            }
         }
 
         private static IEnumerable<Type> Types(Assembly a)
@@ -119,15 +130,29 @@ namespace CadHost
             var timer = NewTimer();
             System.Windows.Forms.Application.Run(_context);
             timer.Dispose();
+            foreach (var app in _apps) { try { app.Terminate(); } catch { } }
+            _out.WriteLine();
             _out.Flush();
         }
 
-        /// <summary>Runs the lines through a new session on its own UI thread and returns the transcript.</summary>
+        // Mono's WinForms runs message loops on one thread only: every scripted session shares this UI thread.
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiWork = new System.Collections.Concurrent.BlockingCollection<Action>();
+        private static Thread _uiThread;
+
+        /// <summary>Runs the lines through a new session on the shared UI thread and returns the transcript.</summary>
         public static string RunScript(IEnumerable<Assembly> plugins, IEnumerable<string> lines, int timeoutMs = 60000)
         {
+            lock (UiWork)
+                if (_uiThread == null)
+                {
+                    _uiThread = new Thread(() => { foreach (var work in UiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true };
+                    _uiThread.SetApartmentState(ApartmentState.STA);
+                    _uiThread.Start();
+                }
             var sw = new StringWriter();
             System.Exception error = null;
-            var t = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            UiWork.Add(() =>
             {
                 try
                 {
@@ -138,10 +163,9 @@ namespace CadHost
                     s.Run();
                 }
                 catch (System.Exception e) { error = e; }
+                finally { done.Set(); }
             });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            if (!t.Join(timeoutMs)) throw new TimeoutException("session did not end; transcript:\n" + sw);
+            if (!done.Wait(timeoutMs)) throw new TimeoutException("session did not end; transcript:\n" + sw);
             if (error != null) throw new InvalidOperationException("session failed; transcript:\n" + sw, error);
             return sw.ToString();
         }
@@ -202,7 +226,7 @@ namespace CadHost
         public void RunCommandLine(string line)
         {
             var tokens = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            if (tokens.Length == 0) return;
+            if (tokens.Length == 0 || tokens[0].Equals("ESC", StringComparison.OrdinalIgnoreCase)) return;
             string name = tokens[0].TrimStart('_', '.');
             if (!_commands.TryGetValue(name, out var cmd) && !(name.StartsWith("-") && _commands.TryGetValue(name.Substring(1), out cmd)))
             {
