@@ -1,7 +1,7 @@
 // Stand-in for the outside web servers the plug-in calls (no machine here has internet): one HTTP program
 // bound to 127.0.0.1. Each server is one handler under its own path prefix; point the plug-in's settings at
 // http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N] [--files DIR]   (default 8790 and the files
-// folder beside the program; Enter or end of input stops it)
+// folder beside the program; runs until killed)
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -36,7 +36,7 @@ namespace Stubs.Servers
             using (HttpListener listener = Start(port))
             {
                 Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ", /files/ from " + FileServer.Root + ")");
-                Console.ReadLine();
+                Thread.Sleep(Timeout.Infinite);
             }
             return 0;
         }
