@@ -19,7 +19,7 @@ public static class EpsgResolver
     }
 
     // SIRGAS2000 UTM: 31960+zone (South 17..25), 31954+zone (North 11..22). SAD69 legacy:
-    // 29170+zone (South), 29157+zone (North), same zone ranges.
+    // 29170+zone (South), 29150+zone (North), same zone ranges.
     private static bool SouthZoneOk(int z) => z >= 17 && z <= 25;
     private static bool NorthZoneOk(int z) => z >= 11 && z <= 22;
 
@@ -45,7 +45,7 @@ public static class EpsgResolver
         if (datum == ElbeRelCsParser.Datum.Sad69)
         {
             if (south && SouthZoneOk(zone)) { int e = 29170 + zone; return Ok(e, $"SAD69 S z{zone}"); }
-            if (!south && NorthZoneOk(zone)) { int e = 29157 + zone; return Ok(e, $"SAD69 N z{zone}"); }
+            if (!south && NorthZoneOk(zone)) { int e = 29150 + zone; return Ok(e, $"SAD69 N z{zone}"); }
             return No($"SAD69 zone {zone} {(south ? "S" : "N")} out of EPSG range");
         }
         return No($"datum {datum} not handled");
