@@ -88,7 +88,7 @@ namespace Elberel.Core.Coordinates
             AddUtmRange(list, "UTM SAD 69", "SAD 69",
                 29170, 17, 25, true, Brazil, sadTags);
             AddUtmRange(list, "UTM SAD 69", "SAD 69",
-                29150, 11, 22, false, Brazil, sadTags);
+                29150, 18, 22, false, Brazil, sadTags);
 
             // Corrego Alegre 1970-72 - different datum from SIRGAS/SAD 69,
             // still used in legacy Brazilian cadastral data; zones 23-24.

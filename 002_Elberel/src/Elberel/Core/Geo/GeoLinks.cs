@@ -112,8 +112,8 @@ namespace ElbeRel.Core.Geo
             if (f < 256000) z = 7;
             if (f < 128000) z = 8;
             if (f < 64000) z = 9;
-            if (f < 32000) z = 10;
-            if (f < 48000) z = 11;
+            if (f < 48000) z = 10;
+            if (f < 32000) z = 11;
             if (f < 24000) z = 12;
             if (f < 12000) z = 13;
             if (f < 6000) z = 14;

@@ -249,8 +249,9 @@ namespace ElbeRel.Core.Projects
                 using (var sr = new StreamReader(path))
                 using (var reader = new JsonTextReader(sr))
                 {
-                    // Geometry -> Properties
+                    // Geometry[0] -> Properties
                     if (!AdvanceToPropertyValue(reader, "Geometry")) return "";
+                    if (reader.TokenType == JsonToken.StartArray && !reader.Read()) return ""; // first curve of the array
                     if (reader.TokenType == JsonToken.StartObject)
                     {
                         if (!reader.Read() || reader.TokenType != JsonToken.PropertyName) return "";
@@ -549,7 +550,7 @@ namespace ElbeRel.Core.Projects
         /// Resolution order: non-empty in-memory cache → project config → current alignment file →
         /// DWG dictionary → <see cref="PARADIGMA_ELBEREL_DEFAULT"/>.
         /// </summary>
-        public string GetStyleCloudNameOrFilePath(out string approach, bool useCached = true, bool fromEixoFirst = true, bool useDefaultIfNotFound = true)
+        public string GetStyleCloudNameOrFilePath(out string approach, bool useCached = true, bool fromEixoFirst = true, bool defaultIfNoParadigm = false)
         {
             approach = "not found";
 
@@ -571,7 +572,7 @@ namespace ElbeRel.Core.Projects
                 str = _host.ReadDwgConfigItem(DWG_STYLE) ?? "";
                 if (str != "") approach = "dwg";
             }
-            if (str == "" & useDefaultIfNotFound) { str = PARADIGMA_ELBEREL_DEFAULT; approach = "default"; }
+            if (str == "" & defaultIfNoParadigm) { str = PARADIGMA_ELBEREL_DEFAULT; approach = "default"; }
             if (useCached && str != "") _paradigmCache = str;
             return str;
         }
@@ -616,7 +617,7 @@ namespace ElbeRel.Core.Projects
             if (reload) { _styleBase = null; _paradigmCache = ""; }
             if (_styleBase != null) return _styleBase;
 
-            string paradigm = GetStyleCloudNameOrFilePath(out _, !reload);
+            string paradigm = GetStyleCloudNameOrFilePath(out _, !reload, defaultIfNoParadigm: true);
             if (string.IsNullOrEmpty(paradigm)) return null;
 
             var local = new CapStyleService();
@@ -662,11 +663,11 @@ namespace ElbeRel.Core.Projects
             catch { return false; }
         }
 
-        /// <summary>Ensures a trailing backslash.</summary>
+        /// <summary>Ensures a trailing separator.</summary>
         private static string ConcatenatePaths(string path)
         {
             if (string.IsNullOrEmpty(path)) return path;
-            return path.EndsWith("\\") || path.EndsWith("/") ? path : path + "\\";
+            return path.EndsWith("\\") || path.EndsWith("/") ? path : path + Path.DirectorySeparatorChar;
         }
 
         /// <summary>Concatenates two path fragments normalising separators.</summary>
@@ -674,7 +675,7 @@ namespace ElbeRel.Core.Projects
         {
             a = ConcatenatePaths(a);
             if (string.IsNullOrEmpty(b)) return a;
-            b = b.Replace('/', '\\').TrimStart('\\');
+            b = b.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar).TrimStart(Path.DirectorySeparatorChar);
             return ConcatenatePaths(a + b);
         }
 

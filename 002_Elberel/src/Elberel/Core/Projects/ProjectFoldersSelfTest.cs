@@ -120,7 +120,7 @@ public static class ProjectFoldersSelfTest
     }
 
     internal static bool Same(string? a, string? b) =>
-        string.Equals(a?.TrimEnd('\\'), b?.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase);
+        string.Equals(a?.TrimEnd('\\', '/'), b?.TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase);
 
     private sealed class Host : IProjectHost
     {

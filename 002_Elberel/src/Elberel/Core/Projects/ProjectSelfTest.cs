@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
 using Geometry;
 namespace ElbeRel.Core.Projects;
 
@@ -31,7 +30,7 @@ public static class ProjectSelfTest
 
         host.WriteDwgConfigItem("elberel.dwg.coordsys", "UTM-23S");
         string cs = p.GetCoordinateSystem(out string src,
-            onlyProject: false, useCached: false, useDwg: true, useAlignment: true, useLastUsed: true);
+            promptIfNotDefined: false, tryLastUsedOneIfNotFound: false, onErrorTryByInsertingACoord: true, overrideCapCsIfInternalPresent: true, includeEixo: true);
         Check("dwg-internal wins", cs == "UTM-23S" && src == "dwg", $"got {cs}/{src}");
 
         // stale "internal:" value in dwg (C3D value, project not C3D) -> blanked
@@ -43,7 +42,7 @@ public static class ProjectSelfTest
         host.UseC3d = true;
         host.Civil3dCs = "internal:active";
         string cs2 = p.GetCoordinateSystem(out string src2,
-            onlyProject: false, useCached: false, useDwg: true, useAlignment: true, useLastUsed: true);
+            promptIfNotDefined: false, tryLastUsedOneIfNotFound: false, onErrorTryByInsertingACoord: true, overrideCapCsIfInternalPresent: true, includeEixo: true);
         Check("civil3d acquired (prefix kept)", cs2 == "internal:active" && src2 == "dwg acquired", $"got {cs2}/{src2}");
         Check("civil3d acquire persisted to dwg", host.ReadDwgConfigItem("elberel.dwg.coordsys") == "internal:active");
 
@@ -54,7 +53,7 @@ public static class ProjectSelfTest
         // lastUsed fallback: prefix stripped when project is not C3D
         Project.GlobalLastUsedCoordSys = "internal:UTM-24S";
         string cs3 = p.GetCoordinateSystem(out string src3,
-            onlyProject: false, useCached: true, useDwg: true, useAlignment: true, useLastUsed: true);
+            promptIfNotDefined: false, tryLastUsedOneIfNotFound: true, onErrorTryByInsertingACoord: true, overrideCapCsIfInternalPresent: true, includeEixo: true);
         Check("last-used, prefix stripped (not c3d)", cs3 == "UTM-24S" && src3 == "last used", $"got {cs3}/{src3}");
         Project.GlobalLastUsedCoordSys = "";
 
@@ -87,7 +86,7 @@ public static class ProjectSelfTest
 
             // GetCoordinateSystem project layer
             string csP = p3.GetCoordinateSystem(out string srcP,
-                onlyProject: true, useCached: false, useDwg: true, useAlignment: true, useLastUsed: true);
+                promptIfNotDefined: true, tryLastUsedOneIfNotFound: false, onErrorTryByInsertingACoord: true, overrideCapCsIfInternalPresent: true, includeEixo: true);
             Check("GetCoordinateSystem(prompt) uses project config", csP == "UTM-21S");
 
             // project name persistence
@@ -115,8 +114,8 @@ public static class ProjectSelfTest
             h2.WriteDwgConfigItem("elberel.dwg.coordsys", "UTM-99S"); // decoy: a lower layer
             Check("eixo coordsys read via Curve", p3.CurrentAlignmentCoordSys() == "UTM-22S",
                 $"got '{p3.CurrentAlignmentCoordSys()}'");
-            string csA = p3.GetCoordinateSystem(out string srcA, onlyProject: false, useCached: false,
-                useDwg: true, useAlignment: true, useLastUsed: true);
+            string csA = p3.GetCoordinateSystem(out string srcA, promptIfNotDefined: false, tryLastUsedOneIfNotFound: false,
+                onErrorTryByInsertingACoord: true, overrideCapCsIfInternalPresent: true, includeEixo: true);
             Check("alignment (eixo file) beats dwg", csA == "UTM-22S" && srcA == "alignment", $"got {csA}/{srcA}");
 
             Check("DrawAlignment draws the eixo element(s)", p3.DrawAlignment() == 1 && h2.LastDrawn == 1,
