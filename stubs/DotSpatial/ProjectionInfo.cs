@@ -12,7 +12,7 @@ namespace DotSpatial.Projections
     {
         private static readonly CoordinateSystemFactory Factory = new CoordinateSystemFactory();
 
-        internal CoordinateSystem System { get; private set; }
+        internal CoordinateSystem Cs { get; private set; }
 
         /// <summary>EPSG code, or 0 when the system was given as text without one.</summary>
         public int AuthorityCode { get; set; }
@@ -25,7 +25,7 @@ namespace DotSpatial.Projections
 
         private double? Parameter(string name)
         {
-            if (!(System is ProjectedCoordinateSystem p)) return null;
+            if (!(Cs is ProjectedCoordinateSystem p)) return null;
             var par = p.Projection.GetParameter(name);
             return par == null ? (double?)null : par.Value;
         }
@@ -46,7 +46,7 @@ namespace DotSpatial.Projections
             var cs = Factory.CreateFromWkt(esriString);
             int code = 0;
             if (string.Equals(cs.Authority, "EPSG", StringComparison.OrdinalIgnoreCase)) code = (int)cs.AuthorityCode;
-            return new ProjectionInfo { System = cs, Name = cs.Name, AuthorityCode = code };
+            return new ProjectionInfo { Cs = cs, Name = cs.Name, AuthorityCode = code };
         }
 
         public override string ToString() => Name;
@@ -59,7 +59,7 @@ namespace DotSpatial.Projections
 
         public static void ReprojectPoints(double[] xy, double[] z, ProjectionInfo source, ProjectionInfo dest, int startIndex, int numPoints)
         {
-            var math = Factory.CreateFromCoordinateSystems(source.System, dest.System).MathTransform;
+            var math = Factory.CreateFromCoordinateSystems(source.Cs, dest.Cs).MathTransform;
             for (int i = startIndex; i < startIndex + numPoints; i++)
             {
                 double x = xy[2 * i], y = xy[2 * i + 1], h = z == null ? 0 : z[i];

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Drawing.Text;
 using NetTopologySuite.Operation.Union;
 using System.Drawing.Imaging;
-using DotSpatial.Projections.Transforms;
 using NetTopologySuite.Noding;
 using Geometry.Capsign;
 using System.Drawing.Drawing2D;

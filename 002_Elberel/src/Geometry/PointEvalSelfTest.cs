@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Drawing.Text;
 using NetTopologySuite.Operation.Union;
 using System.Drawing.Imaging;
-using DotSpatial.Projections.Transforms;
 using NetTopologySuite.Noding;
 using System.Drawing;
 using Geometry.Capsign;
