@@ -139,18 +139,34 @@ public class CurveElement : ICurve, IGeometry
     /// element at <paramref name="curveSeqIndex"/>.
     /// </summary>
     /// <returns><c>true</c> when the load succeeded.</returns>
-    public bool FromCapJson(string json, int curveSeqIndex = 0)
+    public bool FromCapJson(string json, int curveSeqIndex = 0, bool detectLegacy = true)
     {
         // build a temporary Curve and reuse its parser, then copy the
         // element fields back into this instance.
         var scratch = new Curve();
-        if (!scratch.FromCapJson(json, 0, true)) return false;
+        if (!scratch.FromCapJson(json, 0, detectLegacy)) return false;
         if (curveSeqIndex < 0 || curveSeqIndex >= scratch.CurveElements.Count) return false;
 
         var ce = scratch.CurveElements[curveSeqIndex];
         this.Vertices = ce.Vertices;
         this.Properties = ce.Properties;
         return true;
+    }
+
+    /// <summary>Writes <see cref="ToCapJson"/> to <paramref name="path"/>; false on failure.</summary>
+    public bool ToCapJsonFile(string path, bool formatted = true)
+    {
+        var wrapper = new Curve();
+        wrapper.CurveElements.Add(this);
+        return wrapper.ToCapJsonFile(path, formatted);
+    }
+
+    /// <summary>Reads <paramref name="path"/> and calls <see cref="FromCapJson"/>; false when the file is missing or invalid.</summary>
+    public bool FromCapJsonFile(string path, int curveSeqIndex = 0, bool detectLegacy = true)
+    {
+        if (string.IsNullOrWhiteSpace(path) || !System.IO.File.Exists(path)) return false;
+        try { return FromCapJson(System.IO.File.ReadAllText(path), curveSeqIndex, detectLegacy); }
+        catch { return false; }
     }
 
     /// <summary>
@@ -1440,7 +1456,7 @@ public class CurveElement : ICurve, IGeometry
             for (int j = 1; j <= subN; j++)
             {
                 double samp = segLen * j / subN;
-                var cur = PointAlongSegment(v1, v2, samp);
+                var cur = j == subN ? new Point(v2.X, v2.Y) : PointAlongSegment(v1, v2, samp);
                 crossings += StraightRayCrossings(prev.x, prev.y, cur.x, cur.y, px, py);
                 prev = cur;
             }
@@ -2186,7 +2202,7 @@ public class CurveElement : ICurve, IGeometry
             int decPoint = pattern.IndexOf('.');
             if (decPoint >= 0) fracLen = pattern.Length - decPoint - 1;
             double sign = station < 0 ? -1 : 1;
-            double abs = Math.Abs(station);
+            double abs = Math.Round(Math.Abs(station), fracLen);
             long kmPart = (long)Math.Floor(abs / 1000.0);
             double frac = abs - kmPart * 1000.0;
             string fracFmt = "000";
@@ -2276,9 +2292,9 @@ public class CurveElement : ICurve, IGeometry
     /// Returns all recorded station equations in insertion order as a fresh
     /// <c>(raw, delta)</c> list.
     /// </summary>
-    public List<(double raw, double delta)> GetStationEquations()
+    public List<(double RawBreak, double Delta)> GetStationEquations()
     {
-        var result = new List<(double raw, double delta)>();
+        var result = new List<(double RawBreak, double Delta)>();
         if (Properties == null || !Properties.TryGetValue(K_STATION_EQUATIONS, out var raw) || raw is null)
             return result;
 

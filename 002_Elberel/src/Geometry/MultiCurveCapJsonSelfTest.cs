@@ -8,7 +8,6 @@ using NetTopologySuite.Noding;
 using Geometry.Capsign;
 using System.Drawing.Drawing2D;
 using Space = Geometry.Space;
-using Util;
 
 // =============================================================
 //  MultiCurveCapJsonSelfTest  (29 apr 2026)

@@ -10,7 +10,6 @@ using System.Drawing;
 using Geometry.Capsign;
 using System.Drawing.Drawing2D;
 using Space = Geometry.Space;
-using Util;
 
 namespace Geometry
 {
