@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ElbeRel.Core.Core;
+using ElbeRel.Core.Styles;
 using Microsoft.Office.Interop.Excel;
 
 namespace ElbeRel.Core.Export

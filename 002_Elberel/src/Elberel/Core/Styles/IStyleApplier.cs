@@ -1,9 +1,6 @@
 using ElbeRel.Cad;
-using ElbeRel.Drawing;
-using ElbeRel.Drawing.Cad;
 using Geometry;
 using Microsoft.Win32;
-using ElbeRel.Topology;
 using System;
 using System.Collections.Generic;
 

@@ -4,7 +4,7 @@ using ElbeRel.Ui;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using static ElbeRel.Core.Diagnostics.LayerQaService;
+using static ElbeRel.Core.Styles.LayerQaService;
 
 namespace ElbeRel.Core.Styles.Forms
 {
