@@ -15,7 +15,7 @@ namespace ElbeRel.Core.Export
     public class ReportPreviewService
     {
         // Server that holds template files
-        private const string ApiBaseUrl = "https://styleapi.example/";
+        private static string ApiBaseUrl => UserPreferences.Read("ElbeRel.StyleApiUrl", "https://styleapi.example").TrimEnd('/') + "/";
 
         /// <summary>
         /// Preview the template. capstyleFolder is the IN folder containing the capstyle JSON;

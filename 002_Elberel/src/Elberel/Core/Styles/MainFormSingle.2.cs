@@ -1,5 +1,3 @@
-using ElbeRel.Core.Common;
-using DotSpatial.Projections;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using ElbeRel.Core.Utils;
 using System.Linq;
 using System.Text.RegularExpressions;
-using ElbeRel.Core.Services;
 
 namespace ElbeRel.Core.Styles
 {

@@ -1,11 +1,3 @@
-using ElbeRel.Core.CaValidation;
-using ElbeRel.Core.Converters;
-using ElbeRel.Core.Cmd;
-using ElbeRel.Core.CT;
-using ElbeRel.Core.Elements;
-using ElbeRel.Core.Exports;
-using ElbeRel.Core.Models;
-using ElbeRel.Core.Services;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

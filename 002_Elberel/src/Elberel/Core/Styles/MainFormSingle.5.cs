@@ -284,10 +284,10 @@ namespace ElbeRel.Core.Styles
 
             if (nameExists)
             {
-                bool overwrite = ElbeRel.Core.ElbeRelDialog.ShowYesNo(
+                bool overwrite = ElbeRelDialog.ShowYesNo(
                     "'" + name + "' already exists in cloud. Overwrite?",
                     ElbeRel.Resources.Constants.Message,
-                    ElbeRel.Core.ElbeRelDialog.DialogType.Warning);
+                    ElbeRelDialog.DialogType.Warning);
                 if (!overwrite) return;
             }
 
@@ -471,7 +471,7 @@ namespace ElbeRel.Core.Styles
             if (_styleApplier != null && !_loadedToDwg)
             {
                 string _msg = "Estilo salvo. Deseja aplicá-lo ao desenho atual agora?";
-                bool _opt = ElbeRel.Core.ElbeRelDialog.ShowYesNo(_msg);
+                bool _opt = ElbeRelDialog.ShowYesNo(_msg);
                 if (_opt) ApplyToDrawing(silent: true);
             }
             else if (_loadedToDwg && _styleApplier != null)
@@ -559,7 +559,7 @@ namespace ElbeRel.Core.Styles
                 if (_styleApplier != null && !_loadedToDwg)
                 {
                     string _msg = "Estilo salvo. Deseja aplicá-lo ao desenho atual agora?";
-                    bool _opt = ElbeRel.Core.ElbeRelDialog.ShowYesNo(_msg);
+                    bool _opt = ElbeRelDialog.ShowYesNo(_msg);
                     if (_opt) ApplyToDrawing(silent: true);
                 }
                 else if (_loadedToDwg && _styleApplier != null)
@@ -627,7 +627,7 @@ namespace ElbeRel.Core.Styles
             if (!_isDirty) return true;
             string msg   = "Você tem alterações não salvas. Deseja " + action + "?\nAs alterações não salvas serão perdidas.";
             string title = "Alterações não salvas";
-            return ElbeRel.Core.ElbeRelDialog.ShowYesNo(msg, title, ElbeRel.Core.ElbeRelDialog.DialogType.Warning);
+            return ElbeRelDialog.ShowYesNo(msg, title, ElbeRelDialog.DialogType.Warning);
         }
 
         private void MainFormSingle_FormClosing(object sender, FormClosingEventArgs e)
@@ -675,7 +675,7 @@ namespace ElbeRel.Core.Styles
                 if (_isDirty || string.IsNullOrEmpty(_currentFilePath))
                 {
                     string _msg = "O estilo deve ser salvo antes de ser carregado no desenho.\n\nSalvar agora?";
-                    bool _opt = ElbeRel.Core.ElbeRelDialog.ShowYesNo(_msg);
+                    bool _opt = ElbeRelDialog.ShowYesNo(_msg);
                     if (!_opt) return;
 
                     if (string.IsNullOrEmpty(_currentFilePath)) SaveAs();
@@ -691,7 +691,7 @@ namespace ElbeRel.Core.Styles
                     : Path.GetFileNameWithoutExtension(_currentFilePath);
 
                 string confirmMsg = $"Carregar estilo '{styleName}' no {drawingName}?";
-                bool confirm = ElbeRel.Core.ElbeRelDialog.ShowYesNo(confirmMsg);
+                bool confirm = ElbeRelDialog.ShowYesNo(confirmMsg);
                 if (!confirm) return;
             }
 

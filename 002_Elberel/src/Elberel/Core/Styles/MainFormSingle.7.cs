@@ -236,13 +236,13 @@ namespace ElbeRel.Core.Styles
                     try { split.SplitterDistance = split.Width / 2; } catch { }
                 };
 
-                var origBox = MakeReadOnlyTextBox(original);
-                var curBox  = MakeReadOnlyTextBox(current);
+                var origBox = CreateReadOnlyTextBox(original);
+                var curBox  = CreateReadOnlyTextBox(current);
 
                 split.Panel1.Controls.Add(origBox);
-                split.Panel1.Controls.Add(MakeSidecar("Original (last loaded / refreshed)"));
+                split.Panel1.Controls.Add(CreateHeaderLabel("Original (last loaded / refreshed)"));
                 split.Panel2.Controls.Add(curBox);
-                split.Panel2.Controls.Add(MakeSidecar("Current (textbox)"));
+                split.Panel2.Controls.Add(CreateHeaderLabel("Current (textbox)"));
 
                 dlg.Controls.Add(split);
                 dlg.ShowDialog();

@@ -600,7 +600,7 @@ namespace ElbeRel.Core.Styles
 
         public static Color CustomColumnColor = Color.FromArgb(180, 100, 0);
 
-        public static Dictionary<string, (string SheetTitle, string[] AllowedPrefixes)> PsetMap = new Dictionary<string, (string, string[])>()
+        public static Dictionary<string, (string ReportColumn, string[] Prefixes)> PsetMap = new Dictionary<string, (string, string[])>()
         {
             { "pset.vertical.placa", ("Vertical.Aplicação", new[] { "placa." }) },
             { "pset.vertical.suporte", ("Vertical.Aplicação", new[] { "suporte." }) },

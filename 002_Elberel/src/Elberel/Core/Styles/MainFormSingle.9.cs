@@ -3,9 +3,6 @@ using Newtonsoft.Json;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using ElbeRel.Core.Core;
-using ElbeRel.Core.Services.Interfaces;
-using ElbeRel.Core.PluginContracts;
 using ElbeRel.Core;
 using ElbeRel.Core.Export;
 

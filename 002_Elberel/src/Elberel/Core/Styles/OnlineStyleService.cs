@@ -15,9 +15,10 @@ namespace ElbeRel.Core.Styles
     /// </summary>
     public class OnlineStyleService
     {
-        private const string BaseUrl = "https://styleapi.example";
-        private const string ListUrl = BaseUrl + "/Paradigms?";
-        private const string GetUrl  = BaseUrl + "/Paradigm?name={0}";
+        // Setting "ElbeRel.StyleApiUrl" points the client at another server (a local stand-in).
+        private static string BaseUrl => UserPreferences.Read("ElbeRel.StyleApiUrl", "https://styleapi.example").TrimEnd('/');
+        private static string ListUrl => BaseUrl + "/Paradigms?";
+        private static string GetUrl  => BaseUrl + "/Paradigm?name={0}";
         /// <summary>
         /// One static client is shared by every instance and call, so each request uses the same
         /// 15-second timeout.
