@@ -15,6 +15,9 @@ namespace ElbeRel.Core.Export
     public class ReportPreviewService
     {
         // Server that holds template files
+        // Releases a COM reference; objects of an in-process Excel (not COM) need no release.
+        private static void Release(object o) { if (System.Runtime.InteropServices.Marshal.IsComObject(o)) System.Runtime.InteropServices.Marshal.ReleaseComObject(o); }
+
         private static string ApiBaseUrl => UserPreferences.Read("ElbeRel.StyleApiUrl", "https://styleapi.example").TrimEnd('/') + "/";
 
         /// <summary>
@@ -242,10 +245,10 @@ namespace ElbeRel.Core.Export
                     // Clean-up is done here because the method returns early. The references are
                     // set to null so the finally block does not close or release them a second
                     // time.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(workbook);
+                    Release(workbook);
                     workbook = null;
                     excelApp.Quit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
+                    Release(excelApp);
                     excelApp = null;
                     return ServiceResult.Fail(
                         "This template contains merged cells in the data area.\n\n" +
@@ -272,7 +275,7 @@ namespace ElbeRel.Core.Export
                 // The read-only template is closed before the saved copy is opened in the
                 // now-visible Excel.
                 workbook.Close(false);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workbook);
+                Release(workbook);
                 workbook = null;
 
                 // Excel is left running and visible, so the finally block only releases the COM
@@ -293,10 +296,10 @@ namespace ElbeRel.Core.Export
                 if (workbook != null)
                 {
                     workbook.Close(false);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(workbook);
+                    Release(workbook);
                 }
                 if (excelApp != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
+                    Release(excelApp);
             }
         }
 
@@ -360,7 +363,7 @@ namespace ElbeRel.Core.Export
             {
                 // Only the COM reference is released. Excel stays open for the user.
                 if (excelApp != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(excelApp);
+                    Release(excelApp);
             }
         }
 
