@@ -14,9 +14,12 @@ namespace ElbeRel.Core.Styles
         // ------------------------------------------------------------------ Geral
         public void PopulateGeral(CapStyle style)
         {
-            cmbSheetSplit.Items.AddRange(new object[] { "none", "bottom", "double", "upper" });
-            cmbSheetGroup.Items.AddRange(new object[] { "none", "custom", "byAlignment" });
-            cmbSheetNumbering.Items.AddRange(new object[] { "global", "withinGroup" });
+            if (cmbSheetSplit.Items.Count == 0)
+            {
+                cmbSheetSplit.Items.AddRange(new object[] { "none", "bottom", "double", "upper" });
+                cmbSheetGroup.Items.AddRange(new object[] { "none", "custom", "byAlignment" });
+                cmbSheetNumbering.Items.AddRange(new object[] { "global", "withinGroup" });
+            }
             txtKmFormat.Text = style.KmFormat ?? "";
             cmbDecimalSeparator.Text = style.DecimalSeparator ?? "Comma";
             txtCtbFiles.Text = style.CtbFiles != null ? string.Join(";", style.CtbFiles) : "";
@@ -196,19 +199,32 @@ namespace ElbeRel.Core.Styles
 
         private void g_RaiseChanged() => OnTabDataChanged();
 
-        private void txtCtbFiles_TextChanged_1(object sender, EventArgs e)
+        private void txtCtbFiles_TextChanged_1(object sender, EventArgs e) => txtCtbFiles_TextChanged(sender, e);
+
+        private void cmbDecimalSeparator_SelectedIndexChanged_1(object sender, EventArgs e) => cmbDecimalSeparator_SelectedIndexChanged(sender, e);
+
+        private void txtKmFormat_TextChanged_1(object sender, EventArgs e) => txtKmFormat_TextChanged(sender, e);
+
+        // The Geral controls the designer leaves unwired.
+        private void WireGeralHandlers()
         {
-
-        }
-
-        private void cmbDecimalSeparator_SelectedIndexChanged_1(object sender, EventArgs e)
-        {
-
-        }
-
-        private void txtKmFormat_TextChanged_1(object sender, EventArgs e)
-        {
-
+            txtScaleDefault.TextChanged += txtScaleDefault_TextChanged;
+            txtVpGap.TextChanged += txtVpGap_TextChanged;
+            txtUsualScales.TextChanged += txtUsualScales_TextChanged;
+            cmbModelspaceUnits.SelectedIndexChanged += cmbModelspaceUnits_SelectedIndexChanged;
+            cmbPaperspaceUnits.SelectedIndexChanged += cmbPaperspaceUnits_SelectedIndexChanged;
+            cmbSheetSplit.SelectedIndexChanged += cmbSheetSplit_SelectedIndexChanged;
+            cmbSheetGroup.SelectedIndexChanged += cmbSheetGroup_SelectedIndexChanged;
+            cmbSheetNumbering.SelectedIndexChanged += cmbSheetNumbering_SelectedIndexChanged;
+            chkMultipleTitleFrames.CheckedChanged += chkMultipleTitleFrames_CheckedChanged;
+            chkUseMcinModel.CheckedChanged += chkUseMcinModel_CheckedChanged;
+            chkUseMcinPaper.CheckedChanged += chkUseMcinPaper_CheckedChanged;
+            chkUseWipeOuts.CheckedChanged += chkUseWipeOuts_CheckedChanged;
+            chkUseMatchlinesModel.CheckedChanged += chkUseMatchlinesModel_CheckedChanged;
+            chkUseMatchlinesPaper.CheckedChanged += chkUseMatchlinesPaper_CheckedChanged;
+            dgvDisciplines.CellValueChanged += dgvDisciplines_CellValueChanged;
+            dgvDisciplines.UserAddedRow += dgvDisciplines_UserAddedRow;
+            dgvDisciplines.UserDeletedRow += dgvDisciplines_UserDeletedRow;
         }
 
         private void txtLayerPrefix_TextChanged_1(object sender, EventArgs e)

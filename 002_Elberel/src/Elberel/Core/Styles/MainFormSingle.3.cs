@@ -108,8 +108,8 @@ namespace ElbeRel.Core.Styles
 
         public void CollectLayers(CapStyle style)
         {
-            // Collect all layers first (grid may show filtered subset), then filter
-            _allLayers.Clear();
+            // The grid may show a filtered subset: layers it hides are kept as they are.
+            var inGrid = new List<LayerEntry>();
 
             foreach (DataGridViewRow row in l_dgv.Rows)
             {
@@ -123,10 +123,11 @@ namespace ElbeRel.Core.Styles
                 layer.Description = SafeCell(row, "Description")?.ToString() ?? layer.Description;
                 layer.CapVar = SafeCell(row, "Var")?.ToString() ?? layer.CapVar;
 
-                if (!string.IsNullOrWhiteSpace(layer.Name))
-                    _allLayers.Add(layer);
+                inGrid.Add(layer);
             }
 
+            _allLayers = _allLayers.Where(l => !inGrid.Contains(l)).Concat(inGrid)
+                                   .Where(l => !string.IsNullOrWhiteSpace(l.Name)).ToList();
             style.Layers = _allLayers;
         }
 

@@ -338,6 +338,7 @@ namespace ElbeRel.Core.Styles
         {
             _styleApplier = styleApplier;
             InitializeComponent();
+            WireGeralHandlers();
             InitTabInfo();
             InitTabVerticalEstilo();
             InitTabLayers();
