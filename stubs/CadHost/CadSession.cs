@@ -139,34 +139,46 @@ namespace CadHost
         private static readonly System.Collections.Concurrent.BlockingCollection<Action> UiWork = new System.Collections.Concurrent.BlockingCollection<Action>();
         private static Thread _uiThread;
 
-        /// <summary>Runs the lines through a new session on the shared UI thread and returns the transcript.</summary>
-        public static string RunScript(IEnumerable<Assembly> plugins, IEnumerable<string> lines, int timeoutMs = 60000)
+        /// <summary>Runs the work on the one UI thread that every session and dialog shares (Mono's WinForms allows one).</summary>
+        public static void OnUiThread(Action work, int timeoutMs = 60000)
         {
             lock (UiWork)
                 if (_uiThread == null)
                 {
-                    _uiThread = new Thread(() => { foreach (var work in UiWork.GetConsumingEnumerable()) work(); }) { IsBackground = true };
+                    _uiThread = new Thread(() => { foreach (var w in UiWork.GetConsumingEnumerable()) w(); }) { IsBackground = true };
                     _uiThread.SetApartmentState(ApartmentState.STA);
                     _uiThread.Start();
                 }
-            var sw = new StringWriter();
+            if (Thread.CurrentThread == _uiThread) { work(); return; }
             System.Exception error = null;
             var done = new ManualResetEventSlim();
             UiWork.Add(() =>
             {
-                try
+                try { work(); }
+                catch (System.Exception e) { error = e; }
+                finally { done.Set(); }
+            });
+            if (!done.Wait(timeoutMs)) throw new TimeoutException("the UI thread did not finish the work");
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>Runs the lines through a new session on the shared UI thread and returns the transcript.</summary>
+        public static string RunScript(IEnumerable<Assembly> plugins, IEnumerable<string> lines, int timeoutMs = 60000)
+        {
+            var sw = new StringWriter();
+            try
+            {
+                OnUiThread(() =>
                 {
                     var s = new CadSession(TextWriter.Synchronized(sw), true);
                     foreach (var p in plugins) s.Load(p);
                     foreach (var l in lines) s.Feed(l);
                     s.EndInput();
                     s.Run();
-                }
-                catch (System.Exception e) { error = e; }
-                finally { done.Set(); }
-            });
-            if (!done.Wait(timeoutMs)) throw new TimeoutException("session did not end; transcript:\n" + sw);
-            if (error != null) throw new InvalidOperationException("session failed; transcript:\n" + sw, error);
+                }, timeoutMs);
+            }
+            catch (TimeoutException) { throw new TimeoutException("session did not end; transcript:\n" + sw); }
+            catch (System.Exception e) when (!(e is TimeoutException)) { throw new InvalidOperationException("session failed; transcript:\n" + sw, e); }
             return sw.ToString();
         }
 

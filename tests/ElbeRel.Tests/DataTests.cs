@@ -114,36 +114,39 @@ namespace ElbeRel.Tests
         [Fact]
         public void FormOptionsAreSavedUnderTheirKeyAndRestoredIntoANewForm()
         {
-            string old = ElbeRel.Core.UserPreferences.OverridePath;
-            ElbeRel.Core.UserPreferences.OverridePath = Path.Combine(Path.GetTempPath(), "elberel-prefs-" + System.Guid.NewGuid().ToString("N") + ".config");
-            try
+            CadHost.CadSession.OnUiThread(() =>
             {
-                using (var f = new OptionsForm())
+                string old = ElbeRel.Core.UserPreferences.OverridePath;
+                ElbeRel.Core.UserPreferences.OverridePath = Path.Combine(Path.GetTempPath(), "elberel-prefs-" + System.Guid.NewGuid().ToString("N") + ".config");
+                try
                 {
-                    f.chk.Checked = false; f.rdoB.Checked = true; f.txt.Text = "Length as L"; f.cbo.Text = "0.00";
-                    FormOptionsPersistence.Save(f, "FORM_TEST");
+                    using (var f = new OptionsForm())
+                    {
+                        f.chk.Checked = false; f.rdoB.Checked = true; f.txt.Text = "Length as L"; f.cbo.Text = "0.00";
+                        FormOptionsPersistence.Save(f, "FORM_TEST");
+                    }
+                    using (var g = new OptionsForm())
+                    {
+                        FormOptionsPersistence.Load(g, "FORM_TEST");
+                        Assert.False(g.chk.Checked);
+                        Assert.True(g.rdoB.Checked);
+                        Assert.False(g.rdoA.Checked);
+                        Assert.Equal("Length as L", g.txt.Text);
+                        Assert.Equal("0.00", g.cbo.Text);
+                    }
+                    ElbeRel.Core.UserPreferences.Write("FORM_TEST", "{not json");
+                    using (var h = new OptionsForm())
+                    {
+                        FormOptionsPersistence.Load(h, "FORM_TEST");
+                        Assert.True(h.chk.Checked);
+                    }
                 }
-                using (var g = new OptionsForm())
+                finally
                 {
-                    FormOptionsPersistence.Load(g, "FORM_TEST");
-                    Assert.False(g.chk.Checked);
-                    Assert.True(g.rdoB.Checked);
-                    Assert.False(g.rdoA.Checked);
-                    Assert.Equal("Length as L", g.txt.Text);
-                    Assert.Equal("0.00", g.cbo.Text);
+                    File.Delete(ElbeRel.Core.UserPreferences.OverridePath);
+                    ElbeRel.Core.UserPreferences.OverridePath = old;
                 }
-                ElbeRel.Core.UserPreferences.Write("FORM_TEST", "{not json");
-                using (var h = new OptionsForm())
-                {
-                    FormOptionsPersistence.Load(h, "FORM_TEST");
-                    Assert.True(h.chk.Checked);
-                }
-            }
-            finally
-            {
-                File.Delete(ElbeRel.Core.UserPreferences.OverridePath);
-                ElbeRel.Core.UserPreferences.OverridePath = old;
-            }
+            });
         }
     }
 }

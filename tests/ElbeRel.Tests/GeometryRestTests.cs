@@ -44,23 +44,26 @@ namespace ElbeRel.Tests
         [Fact]
         public void GeometryViewer_FitsAndPaintsAComposedSign()
         {
-            Space sign = SignCompose.FromSignJson(SignJson, SignFont.LoadDefaultSerieD());
-            using (var viewer = new GeometryViewer { Width = 400, Height = 200 })
+            CadHost.CadSession.OnUiThread(() =>
             {
-                viewer.Add(sign);
-                viewer.FitAll();
-                GeometryRenderer.TryGetCombinedBBox(sign.EnumerateDrawables(), out double x0, out double x1, out double y0, out double y1);
-                Assert.True(Math.Abs(viewer.Camera.WorldCenterX - (x0 + x1) / 2) < 1e-9);
-                Assert.True(Math.Abs(viewer.Camera.WorldCenterY - (y0 + y1) / 2) < 1e-9);
-
-                using (var bmp = new Bitmap(400, 200))
+                Space sign = SignCompose.FromSignJson(SignJson, SignFont.LoadDefaultSerieD());
+                using (var viewer = new GeometryViewer { Width = 400, Height = 200 })
                 {
-                    viewer.DrawToBitmap(bmp, new Rectangle(0, 0, 400, 200));
-                    // Between the border and the text, half-way up: the green background fill.
-                    PointF p = viewer.Camera.WorldToScreen(x0 + 0.05, (y0 + y1) / 2);
-                    Assert.Equal(Color.FromArgb(0, 88, 63).ToArgb(), bmp.GetPixel((int)p.X, (int)p.Y).ToArgb());
+                    viewer.Add(sign);
+                    viewer.FitAll();
+                    GeometryRenderer.TryGetCombinedBBox(sign.EnumerateDrawables(), out double x0, out double x1, out double y0, out double y1);
+                    Assert.True(Math.Abs(viewer.Camera.WorldCenterX - (x0 + x1) / 2) < 1e-9);
+                    Assert.True(Math.Abs(viewer.Camera.WorldCenterY - (y0 + y1) / 2) < 1e-9);
+
+                    using (var bmp = new Bitmap(400, 200))
+                    {
+                        viewer.DrawToBitmap(bmp, new Rectangle(0, 0, 400, 200));
+                        // Between the border and the text, half-way up: the green background fill.
+                        PointF p = viewer.Camera.WorldToScreen(x0 + 0.05, (y0 + y1) / 2);
+                        Assert.Equal(Color.FromArgb(0, 88, 63).ToArgb(), bmp.GetPixel((int)p.X, (int)p.Y).ToArgb());
+                    }
                 }
-            }
+            });
         }
 
         [Fact]
