@@ -104,6 +104,9 @@ namespace Teigha.ApplicationServices
 
         public static void UpdateScreen() { }
 
+        /// <summary>The application's options; the stand-in keeps Files.SupportPath (a ';'-separated folder list).</summary>
+        public static object Preferences { get; } = new PreferencesStandIn();
+
         public static DialogResult ShowModalDialog(Form form) => form.ShowDialog();
         public static DialogResult ShowModalDialog(IWin32Window owner, Form form) => form.ShowDialog(owner);
         public static void ShowModelessDialog(Form form) => form.Show();

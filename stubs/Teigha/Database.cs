@@ -229,6 +229,34 @@ namespace Teigha.DatabaseServices
             foreach (var owner in _objects.Values.OfType<IOwner>()) owner.Forget(o.ObjectId);
         }
 
+        /// <summary>Stand-in: a .dwg file is opaque (no DWG reader); the drawing stays empty, only its preview is read.</summary>
+        public void ReadDwgFile(string fileName, System.IO.FileShare share, bool allowCPConversion, string password)
+        {
+            if (!System.IO.File.Exists(fileName)) throw new System.IO.FileNotFoundException("eFileNotFound", fileName);
+            Filename = fileName;
+        }
+
+        /// <summary>The preview image of the .dwg read (PNG or BMP entry of its preview section); null when it has none.</summary>
+        public System.Drawing.Bitmap ThumbnailBitmap => DwgPreview.Read(Filename);
+
+        /// <summary>Inserts the source drawing as the block definition <paramref name="blockName"/> (its model-space
+        /// entities move over; a drawing read from a .dwg has none in the stand-in).</summary>
+        public ObjectId Insert(string blockName, Database source, bool preserveSourceDatabase)
+        {
+            var bt = (BlockTable)BlockTableId.Object;
+            var btr = new BlockTableRecord { Name = blockName };
+            bt.Add(btr);
+            btr.DrawOrderTableId = Add(new DrawOrderTable { BlockId = btr.ObjectId });
+            foreach (var id in ((BlockTableRecord)source.CurrentSpaceId.Object).ToList())
+            {
+                var e = (Entity)id.Object;
+                source.Remove(e);
+                e.Database = null;
+                btr.AppendEntity(e);
+            }
+            return btr.ObjectId;
+        }
+
         public void Dispose() { }
     }
 

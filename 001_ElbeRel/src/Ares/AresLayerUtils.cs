@@ -7,7 +7,7 @@ namespace ElbeRel.Ares;
 /// <summary>
 /// Utilidades para layers de DWG.
 /// </summary>
-internal static class AresLayerUtils
+public static class AresLayers
 {
     private const string InvalidChars = "<>/\\\":;?*|,=`";
 
@@ -53,5 +53,18 @@ internal static class AresLayerUtils
         lt.Add(ltr);
         tr.AddNewlyCreatedDBObject(ltr, true);
         return name;
+    }
+
+    /// <summary>Ensures the sanitized layer (new: ACI colour and lineweight) and returns its name.</summary>
+    public static string Ensure(Database db, Transaction tr, string name, int aci,
+                                LineWeight lineWeight = LineWeight.ByLineWeightDefault)
+    {
+        string layer = Sanitize(name);
+        var lt = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+        bool isNew = !lt.Has(layer);
+        EnsureLayer(db, tr, layer, (short)aci);
+        if (isNew)
+            ((LayerTableRecord)tr.GetObject(lt[layer], OpenMode.ForWrite)).LineWeight = lineWeight;
+        return layer;
     }
 }

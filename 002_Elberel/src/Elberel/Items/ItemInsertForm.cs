@@ -65,7 +65,7 @@ namespace ElbeRel.Items
             // in reverse.
             comboMode.Items.AddRange(new object[] { "Estação (typed)", "Estação a partir de ponto", "Ponto digitado",
                 "Ponto real", "Ponto médio de linha", "Extremidade de curva" });
-            comboMode.SelectedIndex = (int)ItemPlacementMode.PontoReal;
+            comboMode.SelectedIndex = (int)ItemPlacementMode.RealPoint;
 
             // When the request is built, index 1 maps to ItemBordo.Esquerdo and any other index
             // maps to Direito.

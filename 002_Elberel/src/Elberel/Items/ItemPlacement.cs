@@ -34,7 +34,7 @@ namespace ElbeRel.Items
             //    station was found; otherwise the raw base point.
             Point insertionPoint;
             if (isPointMode && hasEixo && !double.IsNaN(station))
-                insertionPoint = eixo.GetPointAtMeasure(station, inclineGrade: true) ?? basePoint?.Clone() ?? new Point(0, 0);
+                insertionPoint = eixo.GetPointAtMeasure(station, true) ?? basePoint?.Clone() ?? new Point(0, 0);
             else
                 insertionPoint = basePoint?.Clone() ?? new Point(0, 0);
 
