@@ -113,12 +113,13 @@ namespace CadHost
             Ed.WriteMessage("Block reference " + id.Handle + " created.\n");
         }
 
-        /// <summary>Every entity of model space: handle, type, layer, colour, and its geometry, block and attributes.</summary>
+        /// <summary>Every entity of model space in drawing order (first drawn first): handle, type, layer, colour, and its
+        /// geometry, block and attributes.</summary>
         private static void List()
         {
             var ms = (BlockTableRecord)Db.CurrentSpaceId.Object;
             int n = 0;
-            foreach (var e in ms.Select(i => i.Object).OfType<Entity>())
+            foreach (var e in ((DrawOrderTable)ms.DrawOrderTableId.Object).GetFullDrawOrder(0).Select(i => i.Object).OfType<Entity>())
             {
                 n++;
                 var sb = new StringBuilder();

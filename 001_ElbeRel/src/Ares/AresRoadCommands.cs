@@ -6,6 +6,7 @@ using Teigha.DatabaseServices;
 using Teigha.EditorInput;
 using Teigha.Geometry;
 using Teigha.Runtime;
+using ElbeRel.Analytics;
 using ElbeRel.Batch;
 using ElbeRel.Core.Projects;
 using ElbeRel.CurveAssistant;
