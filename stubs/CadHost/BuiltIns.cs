@@ -1,4 +1,4 @@
-// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, LIST, LAYERS, SETVAR, GETVAR, QUIT).
+// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYERS, SETVAR, GETVAR, QUIT).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +21,8 @@ namespace CadHost
             commands["PLINE"] = Pline;
             commands["LINE"] = Line;
             commands["INSERT"] = Insert;
+            commands["ATTDEF"] = AttDef;
+            commands["BLOCK"] = Block;
             commands["LIST"] = List;
             commands["LAYERS"] = Layers;
             commands["SETVAR"] = SetVar;
@@ -111,6 +113,40 @@ namespace CadHost
                 br.AttributeCollection.AppendAttribute(att);
             }
             Ed.WriteMessage("Block reference " + id.Handle + " created.\n");
+        }
+
+        /// <summary>ATTDEF tag default point: an attribute definition in model space (for BLOCK).</summary>
+        private static void AttDef()
+        {
+            var tag = Ed.GetString("Enter attribute tag:");
+            if (tag.Status != PromptStatus.OK || tag.StringResult.Trim().Length == 0) return;
+            var def = Ed.GetString("Enter default value:");
+            if (def.Status != PromptStatus.OK) return;
+            var pt = Ed.GetPoint("Specify start point:");
+            if (pt.Status != PromptStatus.OK) return;
+            var a = new AttributeDefinition { Tag = tag.StringResult.Trim().ToUpperInvariant(), TextString = def.StringResult, Position = pt.Value };
+            Ed.WriteMessage("Attribute definition " + Append(a).Handle + " created.\n");
+        }
+
+        /// <summary>BLOCK name basepoint selection: a block definition made of the selected entities (moved out of model space).</summary>
+        private static void Block()
+        {
+            var name = Ed.GetString("Enter block name:");
+            if (name.Status != PromptStatus.OK || name.StringResult.Trim().Length == 0) return;
+            var bt = (BlockTable)Db.BlockTableId.Object;
+            if (bt.Has(name.StringResult.Trim())) { Ed.WriteMessage("Block \"" + name.StringResult.Trim() + "\" already exists.\n"); return; }
+            var pt = Ed.GetPoint("Specify insertion base point:");
+            if (pt.Status != PromptStatus.OK) return;
+            var sel = Ed.GetSelection();
+            if (sel.Status != PromptStatus.OK) return;
+            using (var tr = Db.TransactionManager.StartTransaction())
+            {
+                var btr = new BlockTableRecord { Name = name.StringResult.Trim(), Origin = pt.Value };
+                bt.Add(btr);
+                foreach (var id in sel.Value.GetObjectIds()) btr.MoveIn((Entity)id.Object);
+                tr.Commit();
+            }
+            Ed.WriteMessage("Block " + name.StringResult.Trim() + " defined with " + sel.Value.Count + " object(s).\n");
         }
 
         /// <summary>Every entity of model space in drawing order (first drawn first): handle, type, layer, colour, and its

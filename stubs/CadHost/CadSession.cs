@@ -300,7 +300,7 @@ namespace CadHost
 
         private void CloseAll() { foreach (var f in OpenForms()) f.Close(); }
 
-        /// <summary>Prints each dialog when it opens (title, texts, buttons) and when it closes.</summary>
+        /// <summary>Prints each dialog when it opens (title, texts, read-only text boxes, buttons) and when it closes.</summary>
         private void TrackForms()
         {
             var open = OpenForms();
@@ -327,6 +327,8 @@ namespace CadHost
                 sb.Append("\n  ").Append(text.Replace("\n", "\n  "));
             foreach (var l in all.OfType<Label>().Where(l => l.Text.Trim().Length > 0).Take(12))
                 sb.Append("\n  ").Append(l.Text.Replace("\n", "\n  "));
+            foreach (var t in all.OfType<TextBoxBase>().Where(t => t.ReadOnly && t.Multiline && t.Text.Trim().Length > 0))
+                sb.Append("\n  ").Append(t.Text.Trim().Replace("\r", "").Replace("\n", "\n  "));
             var buttons = all.OfType<ButtonBase>().Where(b => !(b is CheckBox) && !(b is RadioButton)).Select(b => "[" + b.Text.Replace("&", "") + "]").ToList();
             if (buttons.Count > 0) sb.Append("\n  buttons: ").Append(string.Join(" ", buttons));
             return sb.ToString();
@@ -341,7 +343,8 @@ namespace CadHost
             }
         }
 
-        /// <summary>"@set control value", "@click control-or-text", "@close" on the topmost open dialog.</summary>
+        /// <summary>"@set control value" (a control by name or by the form's field name; a grid takes rows "a;b|c;d"),
+        /// "@click control-or-text", "@close" on the topmost open dialog.</summary>
         private void DriveDialog(string line)
         {
             TrackForms();
@@ -373,6 +376,7 @@ namespace CadHost
         {
             var all = Descendants(form).ToList();
             return all.FirstOrDefault(c => string.Equals(c.Name, key, StringComparison.OrdinalIgnoreCase))
+                ?? form.GetType().GetField(key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.IgnoreCase)?.GetValue(form) as Control
                 ?? (byText ? all.Where(c => c is ButtonBase).FirstOrDefault(c => string.Equals(c.Text.Replace("&", ""), key, StringComparison.OrdinalIgnoreCase)) : null)
                 ?? (byText ? all.FirstOrDefault(c => string.Equals(c.Text.Replace("&", ""), key, StringComparison.OrdinalIgnoreCase)) : null);
         }
@@ -401,6 +405,15 @@ namespace CadHost
                 case RadioButton r: r.Checked = on; break;
                 case NumericUpDown n: n.Value = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
                 case TrackBar t: t.Value = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
+                case DataGridView g:            // rows separated by '|', cells by ';'
+                    g.Rows.Clear();
+                    foreach (var row in value.Split('|').Select(r => r.Trim()).Where(r => r.Length > 0))
+                    {
+                        var cells = row.Split(';').Select(x => x.Trim()).ToArray();
+                        while (g.Columns.Count < cells.Length) g.Columns.Add("col" + g.Columns.Count, ((char)('A' + g.Columns.Count)).ToString());
+                        g.Rows.Add(cells);
+                    }
+                    break;
                 case ListControl l:
                     System.Collections.IList items = l is ComboBox cb ? (System.Collections.IList)cb.Items : ((ListBox)l).Items;
                     int i = items.Cast<object>().ToList().FindIndex(o => string.Equals(l.GetItemText(o), value, StringComparison.OrdinalIgnoreCase));

@@ -187,6 +187,19 @@ namespace Teigha.DatabaseServices
             return id;
         }
 
+        /// <summary>Stand-in shortcut for the host's BLOCK command: moves an entity of another block into this one.</summary>
+        public void MoveIn(Entity e)
+        {
+            if (e.OwnerId.Object is BlockTableRecord from)
+            {
+                ((IOwner)from).Forget(e.ObjectId);
+                (from.DrawOrderTableId.Object as IOwner)?.Forget(e.ObjectId);
+            }
+            e.OwnerId = ObjectId;
+            _ids.Add(e.ObjectId);
+            (DrawOrderTableId.Object as DrawOrderTable)?.Append(e.ObjectId);
+        }
+
         void IOwner.Forget(ObjectId id) => _ids.Remove(id);
         public IEnumerator<ObjectId> GetEnumerator() => _ids.Where(i => !i.IsErased).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
