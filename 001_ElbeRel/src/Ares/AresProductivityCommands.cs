@@ -69,7 +69,7 @@ namespace ElbeRel.Ares
                     {
                         curComment = ln.TrimStart(';').Trim();
                     }
-                    else if (ln.StartsWith("(defun c:CAP", StringComparison.OrdinalIgnoreCase))
+                    else if (ln.StartsWith("(defun c:", StringComparison.OrdinalIgnoreCase))
                     {
                         int cmdStart = ln.IndexOf("ELBEREL_", StringComparison.OrdinalIgnoreCase);
                         if (cmdStart > 0)
