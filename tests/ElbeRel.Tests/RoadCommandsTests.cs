@@ -89,7 +89,7 @@ namespace ElbeRel.Tests
         [Fact(Skip = RoadCommandsPending)]
         public void Road_item_batch_places_blocks_by_station_offset_and_side()
         {
-            var t = Run("PLINE 0,0 100,0", "ATTDEF EST 0 0,0", "PLINE -1,-1 1,-1 1,1 -1,1 close", "BLOCK MARCO 0,0", "1D 1E",
+            var t = Run("PLINE 0,0 100,0", "ATTDEF EST 0 0,0", "PLINE -1,-1 1,-1 1,1 -1,1 close", "BLOCK", "MARCO", "0,0", "1D 1E",
                 "ELBEREL_ROAD_ITEM_BATCH_INSERT", "@set grid MARCO;20;5;D;20|MARCO;40;3;E;40|MARCO;150;0;D;150",
                 "@set cboBlock A", "@set cboStation B", "@set cboOffset C", "@set cboLado D", "@set cboUnit m",
                 "@set gridAtts EST;E", "@click Insert", "1C", "@close", "LIST");
