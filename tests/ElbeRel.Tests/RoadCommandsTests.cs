@@ -156,7 +156,7 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
-        public void Layer_names_are_sanitized_and_a_new_layer_gets_its_colour_and_lineweight()
+        public void Layer_names_are_sanitized_and_new_layers_get_their_colour_lineweight_and_faixa_linetype()
         {
             Assert.Equal("VISIBILITY_150.5", AresLayers.Sanitize(" VISIBILITY_150,5 "));
             Assert.Equal("AB", AresLayers.Sanitize("A<>/\\\":;?*|=`B"));
@@ -171,6 +171,11 @@ namespace ElbeRel.Tests
                 Assert.Equal(LineWeight.LineWeight060, layer.LineWeight);
                 Assert.Equal("LFO.3", AresLayers.Ensure(db, tr, "LFO.3", 1));
                 Assert.Equal(6, layer.Color.ColorIndex);
+
+                Assert.Equal("SINA_HOR_PR_20x5", AresFaixaLayer.Ensure(db, tr, "SINA_HOR_PR_20x5"));
+                var faixa = (LayerTableRecord)tr.GetObject(lt["SINA_HOR_PR_20x5"], OpenMode.ForRead);
+                Assert.Equal(250, faixa.Color.ColorIndex);
+                Assert.Equal("20x5", ((LinetypeTableRecord)tr.GetObject(faixa.LinetypeObjectId, OpenMode.ForRead)).Name);
             }
         }
     }
