@@ -182,6 +182,7 @@ namespace CadHost
                     case Hatch h: sb.Append("\n    pattern ").Append(h.PatternName).Append(", ").Append(h.NumberOfLoops).Append(" loop(s): ")
                                     .Append(string.Join(" ", h.Loops.SelectMany(x => x).Select(x => x.Handle.ToString()))); break;
                     case Solid3d s: sb.Append("\n    ").Append(s.Definition); break;
+                    case DBPoint pt: sb.Append("\n    at ").Append(P(pt.Position)); break;
                     case DBText t: sb.Append("\n    \"").Append(t.TextString).Append("\" at ").Append(P(t.Position)); break;
                     case BlockReference b:
                         sb.Append("\n    block ").Append(b.Name).Append(" at ").Append(P(b.Position))
