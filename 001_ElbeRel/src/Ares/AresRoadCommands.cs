@@ -10,6 +10,7 @@ using ElbeRel.Analytics;
 using ElbeRel.Batch;
 using ElbeRel.Core.Projects;
 using ElbeRel.CurveAssistant;
+using ElbeRel.Divider;
 using ElbeRel.LinearSet;
 using ElbeRel.Vertical;
 using ElbeRel.Utils;
