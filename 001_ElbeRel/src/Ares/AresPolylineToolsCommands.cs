@@ -1,13 +1,13 @@
 using System;
 using ElbeRel.Cad;
-using ElbeRel.Tools;      // PolylineToolsForm / PolylineToolRunner
+using ElbeRel.Tools;      // CurveUtilitiesForm / CurveUtilitiesRunner
 using Teigha.Runtime;
 using Application = Teigha.ApplicationServices.Application;
 
 namespace ElbeRel.Ares
 {
     /// <summary>
-    /// Polyline Tools: ELBEREL_POLYLINE_TOOLS opens the shared <c>PolylineToolsForm</c>;
+    /// Polyline Tools: ELBEREL_POLYLINE_TOOLS opens the shared <c>CurveUtilitiesForm</c>;
     /// ELBEREL_SPLIT / ELBEREL_SPLIT_2_PTS split a polyline at one or two picked points.
     /// </summary>
     public class AresPolylineToolsCommands
@@ -16,7 +16,7 @@ namespace ElbeRel.Ares
         public void OpenPolylineTools()
         {
             if (!AresLicense.Allow("ELBEREL_POLYLINE_TOOLS")) return;
-            using (var form = new PolylineToolsForm(new AresCadHost()))
+            using (var form = new CurveUtilitiesForm(new AresCadHost()))
                 Application.ShowModalDialog(form);
         }
 
@@ -25,14 +25,14 @@ namespace ElbeRel.Ares
         public void Split1()
         {
             if (!AresLicense.Allow("ELBEREL_SPLIT")) return;
-            PolylineToolRunner.Split(new AresCadHost(), 1);
+            CurveUtilitiesRunner.Split(new AresCadHost(), 1);
         }
 
         [CommandMethod("ELBEREL_SPLIT_2_PTS")]
         public void Split2()
         {
             if (!AresLicense.Allow("ELBEREL_SPLIT_2_PTS")) return;
-            PolylineToolRunner.Split(new AresCadHost(), 2);
+            CurveUtilitiesRunner.Split(new AresCadHost(), 2);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace ElbeRel.Hatching
                 _form.OriginX = (minX + maxX) / 2.0;
                 _form.OriginY = (minY + maxY) / 2.0;
                 _trimRef = null;
-                _previewBatch = null;
+                ResetPreview();         // the old boundary's preview goes with it
                 Update();
             }
             finally

@@ -240,6 +240,40 @@ namespace ElbeRel.Tools
         }
 
         // -------------------------------------------------------------------------------------
+        // Split
+        // -------------------------------------------------------------------------------------
+
+        /// <summary>
+        /// <c>Split</c> (ELBEREL_SPLIT / ELBEREL_SPLIT_2_PTS): cuts the picked polyline at
+        /// <paramref name="pointCount"/> picked points with the element's own split; a closed one
+        /// cut at two points gives its two open pieces. The pieces replace the original.
+        /// </summary>
+        public static void Split(ICadHost h, int pointCount)
+        {
+            CurveElement c = h.PickCurve("Select the polyline to split");
+            if (c is null) return;
+
+            var points = new List<Point>();
+            for (int i = 1; i <= pointCount; i++)
+            {
+                Point p = h.PickPoint(pointCount == 1 ? "Split point" : $"Split point {i} of {pointCount}");
+                if (p is null) return;
+                points.Add(p);
+            }
+
+            List<CurveElement> pieces = c.IsClosed() && points.Count == 2
+                ? c.SplitClosedAtPoints(points[0], points[1])
+                : c.SplitAtPoints(points.ToArray());
+            if (pieces.Count < 2)
+            {
+                h.Warning("The point(s) do not cut the polyline.");
+                return;
+            }
+            h.DrawAll(pieces);
+            h.EraseLastPicked();
+        }
+
+        // -------------------------------------------------------------------------------------
         // shared
         // -------------------------------------------------------------------------------------
 
