@@ -11,7 +11,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using ElbeRel.Core.Coordinates;
-using ElbeRel.Geo.Conversions;
 using Geometry.Export;
 using Geometry;
 using ElbeRel.Ui;

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Geometry;
-using Point = Geometry.Point;
+using Point = OpenCvSharp.Point;
+using Size = OpenCvSharp.Size;
 using OpenCvSharp;
 
 namespace ElbeRel.Vectorize;
