@@ -178,6 +178,7 @@ public static class ImageTracer
             double y = (imgHeight - p.Y) * scale; // flip vertical
             el.AppendVertXYB(x, y, 0.0);
         }
+        el.AppendVertXYB(el.FirstVertex.X, el.FirstVertex.Y, 0.0); // closed: last vertex = first
         return el;
     }
 
