@@ -62,7 +62,7 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
-        public void ImageTracer_TracesADrawnPngIntoClosedCurves()
+        public void DrawnPng_TracedIntoClosedCurvesAndItsCellBoxed()
         {
             string png = Path.Combine(Path.GetTempPath(), "libwin-" + System.Guid.NewGuid().ToString("N") + ".png");
             using (var bmp = new Bitmap(100, 80))
@@ -85,6 +85,9 @@ namespace ElbeRel.Tests
                 ring.Outer.GetBoundingBox(out double xmin, out double xmax, out double ymin, out double ymax, out _, out _);
                 Assert.Equal(10, xmin, 0); Assert.Equal(49, xmax, 0); Assert.Equal(70, ymax, 0);   // image Y flipped
                 Assert.True(ring.Holes[0].IsClosed());
+                // CapBoxesCv boxes the light cells enclosed by ink: the ring's hole, in 0..1 units.
+                var cell = ElbeRel.CapBoxes.CapBoxesCv.Measure(png, ElbeRel.CapBoxes.CapBoxesCv.BoxMode.RawBlobs).Boxes.Single();
+                Assert.Equal(0.2, cell.X, 2); Assert.Equal(0.1, cell.Width, 2);
             }
             finally { File.Delete(png); }
             Assert.Throws<FileNotFoundException>(() => ElbeRel.Vectorize.ImageTracer.Trace(png));
