@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Geometry;
-using Point = Geometry.Point;
+using Point = OpenCvSharp.Point;
+using Size = OpenCvSharp.Size;
 using OpenCvSharp;
 
 namespace ElbeRel.Vectorize;
@@ -177,6 +178,7 @@ public static class ImageTracer
             double y = (imgHeight - p.Y) * scale; // flip vertical
             el.AppendVertXYB(x, y, 0.0);
         }
+        el.AppendVertXYB(el.FirstVertex.X, el.FirstVertex.Y, 0.0); // closed: last vertex = first
         return el;
     }
 
