@@ -6,4 +6,6 @@ public enum TinDrawMode
 {
     Faces,
     Mesh,
+    Faces3D = Faces,
+    PolyFaceMesh = Mesh,
 }
