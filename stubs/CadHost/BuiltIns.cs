@@ -1,4 +1,4 @@
-// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, LIST, LAYERS, SETVAR, GETVAR, QUIT).
+// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYERS, SETVAR, GETVAR, QUIT).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +21,8 @@ namespace CadHost
             commands["PLINE"] = Pline;
             commands["LINE"] = Line;
             commands["INSERT"] = Insert;
+            commands["ATTDEF"] = AttDef;
+            commands["BLOCK"] = Block;
             commands["LIST"] = List;
             commands["LAYERS"] = Layers;
             commands["SETVAR"] = SetVar;
@@ -113,12 +115,47 @@ namespace CadHost
             Ed.WriteMessage("Block reference " + id.Handle + " created.\n");
         }
 
-        /// <summary>Every entity of model space: handle, type, layer, colour, and its geometry, block and attributes.</summary>
+        /// <summary>ATTDEF tag default point: an attribute definition in model space (for BLOCK).</summary>
+        private static void AttDef()
+        {
+            var tag = Ed.GetString("Enter attribute tag:");
+            if (tag.Status != PromptStatus.OK || tag.StringResult.Trim().Length == 0) return;
+            var def = Ed.GetString("Enter default value:");
+            if (def.Status != PromptStatus.OK) return;
+            var pt = Ed.GetPoint("Specify start point:");
+            if (pt.Status != PromptStatus.OK) return;
+            var a = new AttributeDefinition { Tag = tag.StringResult.Trim().ToUpperInvariant(), TextString = def.StringResult, Position = pt.Value };
+            Ed.WriteMessage("Attribute definition " + Append(a).Handle + " created.\n");
+        }
+
+        /// <summary>BLOCK name basepoint selection: a block definition made of the selected entities (moved out of model space).</summary>
+        private static void Block()
+        {
+            var name = Ed.GetString("Enter block name:");
+            if (name.Status != PromptStatus.OK || name.StringResult.Trim().Length == 0) return;
+            var bt = (BlockTable)Db.BlockTableId.Object;
+            if (bt.Has(name.StringResult.Trim())) { Ed.WriteMessage("Block \"" + name.StringResult.Trim() + "\" already exists.\n"); return; }
+            var pt = Ed.GetPoint("Specify insertion base point:");
+            if (pt.Status != PromptStatus.OK) return;
+            var sel = Ed.GetSelection();
+            if (sel.Status != PromptStatus.OK) return;
+            using (var tr = Db.TransactionManager.StartTransaction())
+            {
+                var btr = new BlockTableRecord { Name = name.StringResult.Trim(), Origin = pt.Value };
+                bt.Add(btr);
+                foreach (var id in sel.Value.GetObjectIds()) btr.MoveIn((Entity)id.Object);
+                tr.Commit();
+            }
+            Ed.WriteMessage("Block " + name.StringResult.Trim() + " defined with " + sel.Value.Count + " object(s).\n");
+        }
+
+        /// <summary>Every entity of model space in drawing order (first drawn first): handle, type, layer, colour, and its
+        /// geometry, block and attributes.</summary>
         private static void List()
         {
             var ms = (BlockTableRecord)Db.CurrentSpaceId.Object;
             int n = 0;
-            foreach (var e in ms.Select(i => i.Object).OfType<Entity>())
+            foreach (var e in ((DrawOrderTable)ms.DrawOrderTableId.Object).GetFullDrawOrder(0).Select(i => i.Object).OfType<Entity>())
             {
                 n++;
                 var sb = new StringBuilder();
@@ -145,6 +182,7 @@ namespace CadHost
                     case Hatch h: sb.Append("\n    pattern ").Append(h.PatternName).Append(", ").Append(h.NumberOfLoops).Append(" loop(s): ")
                                     .Append(string.Join(" ", h.Loops.SelectMany(x => x).Select(x => x.Handle.ToString()))); break;
                     case Solid3d s: sb.Append("\n    ").Append(s.Definition); break;
+                    case DBPoint pt: sb.Append("\n    at ").Append(P(pt.Position)); break;
                     case DBText t: sb.Append("\n    \"").Append(t.TextString).Append("\" at ").Append(P(t.Position)); break;
                     case BlockReference b:
                         sb.Append("\n    block ").Append(b.Name).Append(" at ").Append(P(b.Position))

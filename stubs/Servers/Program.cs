@@ -1,6 +1,7 @@
 // Stand-in for the outside web servers the plug-in calls (no machine here has internet): one HTTP program
 // bound to 127.0.0.1. Each server is one handler under its own path prefix; point the plug-in's settings at
-// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N]   (default 8790; runs until killed)
+// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N] [--files DIR]   (default 8790 and the files
+// folder beside the program; runs until killed)
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -18,14 +19,23 @@ namespace Stubs.Servers
                 ["/license/"] = LicenseServer.Handle,
             };
 
+        /// <summary>Path prefix -> handler returning (status, bytes): servers that send files.</summary>
+        private static readonly Dictionary<string, Func<HttpListenerRequest, string, (int, byte[])>> FileHandlers =
+            new Dictionary<string, Func<HttpListenerRequest, string, (int, byte[])>>
+            {
+                ["/files/"] = FileServer.Handle,
+            };
+
         public static int Main(string[] args)
         {
             int port = 8790;
             int i = Array.IndexOf(args, "--port");
             if (i >= 0 && i + 1 < args.Length) port = int.Parse(args[i + 1]);
+            i = Array.IndexOf(args, "--files");
+            if (i >= 0 && i + 1 < args.Length) FileServer.Root = System.IO.Path.GetFullPath(args[i + 1]);
             using (HttpListener listener = Start(port))
             {
-                Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ")");
+                Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ", /files/ from " + FileServer.Root + ")");
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;
@@ -49,11 +59,15 @@ namespace Stubs.Servers
                 try { ctx = listener.GetContext(); } catch { return; }
                 int status = 404;
                 string body = "";
+                byte[] bytes = null;
                 try
                 {
                     string path = ctx.Request.Url.AbsolutePath;
-                    foreach (var h in Handlers)
+                    foreach (var h in FileHandlers)
                         if (path.StartsWith(h.Key, StringComparison.OrdinalIgnoreCase))
+                            (status, bytes) = h.Value(ctx.Request, path.Substring(h.Key.Length));
+                    foreach (var h in Handlers)
+                        if (bytes == null && path.StartsWith(h.Key, StringComparison.OrdinalIgnoreCase))
                         {
                             (status, body) = h.Value(ctx.Request, path.Substring(h.Key.Length));
                             break;
@@ -62,9 +76,9 @@ namespace Stubs.Servers
                 catch (Exception ex) { status = 500; body = ex.Message; }
                 try
                 {
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    if (bytes == null) ctx.Response.ContentType = body.StartsWith("{") ? "application/json" : "text/plain";
+                    bytes = bytes ?? Encoding.UTF8.GetBytes(body);
                     ctx.Response.StatusCode = status;
-                    ctx.Response.ContentType = body.StartsWith("{") ? "application/json" : "text/plain";
                     ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     ctx.Response.Close();
                 }

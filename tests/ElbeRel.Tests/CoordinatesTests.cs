@@ -97,7 +97,7 @@ namespace ElbeRel.Tests
         }
     }
 
-#if ELBEREL_PROJECTS
+
     /// <summary>The converter window, ELBEREL_PROJECT_CONFIG and CCPROJECTITEMS through their forms (in the build once Curve, CapStyle and ElbeRelForm are).</summary>
     public class ProjectWindowsTests
     {
@@ -125,28 +125,31 @@ namespace ElbeRel.Tests
         [Fact]
         public void Converter_turns_typed_lat_lng_into_xy_and_back()
         {
-            using (var form = new ConverterForm())
+            CadHost.CadSession.OnUiThread(() =>
             {
-                form.Show();
-                Find<RadioButton>(form, "rbCountry").Checked = true;
-                Find<ComboBox>(form, "cmbGroup").SelectedItem = "brazil";
-                var list = Find<ListBox>(form, "lstSystems");
-                Find<Button>(form, "btnLatLng").PerformClick();
-                Assert.Equal("lat,lng parse failed", Find<Label>(form, "lblOut").Text);
-                Find<TextBox>(form, "txtLatLng").Text = "-23.55,-46.633333";
-                Find<Button>(form, "btnLatLng").PerformClick();
-                Assert.Equal("select a system from the list", Find<Label>(form, "lblOut").Text);
-                list.SelectedItem = list.Items.Cast<object>().First(i => i.ToString() == "SIRGAS 2000 / UTM 23S");
-                Find<Button>(form, "btnLatLng").PerformClick();
-                string[] xy = Find<TextBox>(form, "txtXy").Text.Split(',');
-                Assert.Equal(333283.915, Num(xy[0]), 0.01);
-                Assert.Equal(7394643.649, Num(xy[1]), 0.01);
-                Find<TextBox>(form, "txtLatLng").Text = "";
-                Find<Button>(form, "btnXy").PerformClick();
-                string[] ll = Find<TextBox>(form, "txtLatLng").Text.Split(',');
-                Assert.Equal(-23.55, Num(ll[0]), 1e-7);
-                Assert.Equal(-46.633333, Num(ll[1]), 1e-7);
-            }
+                using (var form = new ConverterForm())
+                {
+                    form.Show();
+                    Find<RadioButton>(form, "rbCountry").Checked = true;
+                    Find<ComboBox>(form, "cmbGroup").SelectedItem = "brazil";
+                    var list = Find<ListBox>(form, "lstSystems");
+                    Find<Button>(form, "btnLatLng").PerformClick();
+                    Assert.Equal("lat,lng parse failed", Find<Label>(form, "lblOut").Text);
+                    Find<TextBox>(form, "txtLatLng").Text = "-23.55,-46.633333";
+                    Find<Button>(form, "btnLatLng").PerformClick();
+                    Assert.Equal("select a system from the list", Find<Label>(form, "lblOut").Text);
+                    list.SelectedItem = list.Items.Cast<object>().First(i => i.ToString() == "SIRGAS 2000 / UTM 23S");
+                    Find<Button>(form, "btnLatLng").PerformClick();
+                    string[] xy = Find<TextBox>(form, "txtXy").Text.Split(',');
+                    Assert.Equal(333283.915, Num(xy[0]), 0.01);
+                    Assert.Equal(7394643.649, Num(xy[1]), 0.01);
+                    Find<TextBox>(form, "txtLatLng").Text = "";
+                    Find<Button>(form, "btnXy").PerformClick();
+                    string[] ll = Find<TextBox>(form, "txtLatLng").Text.Split(',');
+                    Assert.Equal(-23.55, Num(ll[0]), 1e-7);
+                    Assert.Equal(-46.633333, Num(ll[1]), 1e-7);
+                }
+            });
         }
 
         private static string NewProjectDir()
@@ -162,47 +165,52 @@ namespace ElbeRel.Tests
         [Fact]
         public void Project_config_sets_folder_and_coordinate_system_that_Project_reads_back()
         {
-            string dir = NewProjectDir();
-            var host = new Host();
-            using (var form = new ElbeRel.Core.Projects.ProjectManagerForm(new ElbeRel.Core.Projects.Project(host)))
+            CadHost.CadSession.OnUiThread(() =>
             {
-                form.Show();
-                Find<TextBox>(form, "txtFolder").Text = dir;
-                Find<TextBox>(form, "txtCoordSys").Text = "UTM-99S";
-                Find<Button>(form, "btnOk").PerformClick();
-                Assert.StartsWith("Unknown coordinate system", Find<Label>(form, "lblStatus").Text);
-                Assert.Empty(host.Dwg);
-                Find<TextBox>(form, "txtCoordSys").Text = "UTM-23S";
-                Find<Button>(form, "btnOk").PerformClick();
-                Assert.Equal(DialogResult.OK, form.DialogResult);
-            }
-            var p = new ElbeRel.Core.Projects.Project(host);
-            Assert.Equal("UTM-23S", p.GetCoordinateSystem(out string from, true));
-            Assert.Equal("user set", from);
-            Assert.Contains("UTM-23S", File.ReadAllText(Path.Combine(dir, "project.config")));
-            // the current alignment's own coordinate system comes first
-            p.SetEixoFileName("eixo.cap");
-            Assert.Equal("UTM-22S", p.GetCoordinateSystem(out from, true));
-            Assert.Equal("alignment", from);
+                string dir = NewProjectDir();
+                var host = new Host();
+                using (var form = new ElbeRel.Core.Projects.ProjectManagerForm(new ElbeRel.Core.Projects.Project(host)))
+                {
+                    form.Show();
+                    Find<TextBox>(form, "txtFolder").Text = dir;
+                    Find<TextBox>(form, "txtCoordSys").Text = "UTM-99S";
+                    Find<Button>(form, "btnOk").PerformClick();
+                    Assert.StartsWith("Unknown coordinate system", Find<Label>(form, "lblStatus").Text);
+                    Assert.Empty(host.Dwg);
+                    Find<TextBox>(form, "txtCoordSys").Text = "UTM-23S";
+                    Find<Button>(form, "btnOk").PerformClick();
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                }
+                var p = new ElbeRel.Core.Projects.Project(host);
+                Assert.Equal("UTM-23S", p.GetCoordinateSystem(out string from, true));
+                Assert.Equal("user set", from);
+                Assert.Contains("UTM-23S", File.ReadAllText(Path.Combine(dir, "project.config")));
+                // the current alignment's own coordinate system comes first
+                p.SetEixoFileName("eixo.cap");
+                Assert.Equal("UTM-22S", p.GetCoordinateSystem(out from, true));
+                Assert.Equal("alignment", from);
+            });
         }
 
         [Fact]
         public void Project_items_lists_settings_and_alignment_files_and_draws_the_alignment()
         {
-            var host = new Host();
-            var p = new ElbeRel.Core.Projects.Project(host);
-            p.SetProjectFolder(NewProjectDir());
-            p.SetEixoFileName("eixo.cap");
-            using (var form = new ElbeRel.Core.Projects.ProjectItemsForm(p))
+            CadHost.CadSession.OnUiThread(() =>
             {
-                form.Show();
-                var rows = Find<ListView>(form, "lvItems").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + "=" + i.SubItems[2].Text).ToList();
-                Assert.Contains("Coordinate system=UTM-22S  (alignment)", rows);
-                Assert.Contains(rows, r => r.StartsWith("eixo.cap="));
-                Find<Button>(form, "btnDraw").PerformClick();
-                Assert.Equal(1, host.Drawn);
-            }
+                var host = new Host();
+                var p = new ElbeRel.Core.Projects.Project(host);
+                p.SetProjectFolder(NewProjectDir());
+                p.SetEixoFileName("eixo.cap");
+                using (var form = new ElbeRel.Core.Projects.ProjectItemsForm(p))
+                {
+                    form.Show();
+                    var rows = Find<ListView>(form, "lvItems").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + "=" + i.SubItems[2].Text).ToList();
+                    Assert.Contains("Coordinate system=UTM-22S  (alignment)", rows);
+                    Assert.Contains(rows, r => r.StartsWith("eixo.cap="));
+                    Find<Button>(form, "btnDraw").PerformClick();
+                    Assert.Equal(1, host.Drawn);
+                }
+            });
         }
     }
-#endif
 }

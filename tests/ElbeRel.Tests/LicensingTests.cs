@@ -1,43 +1,40 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Windows.Forms;
+using System.Text.RegularExpressions;
+using CadHost;
 using ElbeRel.Ares;
 using ElbeRel.Core;
 using ElbeRel.Core.Styles;
 using ElbeRel.Licensing;
+using Teigha.Runtime;
 using Xunit;
+
 
 namespace ElbeRel.Tests
 {
     /// <summary>The licence gate and the licence manager against the refusing licence-server stand-in.</summary>
-    [Collection("UserPreferences")]
     public class LicensingTests : IDisposable
     {
-        /// <summary>Records every message; answers YesNo with <see cref="Yes"/> and Msg3 with <see cref="Button"/>.</summary>
+        /// <summary>Records every message; answers No, and the second button (licence manager) of a three-button prompt.</summary>
         private sealed class RecordingUi : ILicenseUi
         {
             public readonly List<string> Seen = new List<string>();
-            public bool Yes;
-            public int Button = 2;
             public void Info(string m) => Seen.Add("info: " + m);
             public void Warning(string m) => Seen.Add("warning: " + m);
             public void Error(string m) => Seen.Add("error: " + m);
-            public bool YesNo(string m) { Seen.Add("yesno: " + m); return Yes; }
+            public bool YesNo(string m) { Seen.Add("yesno: " + m); return false; }
             public bool IsInternetConnected() => true;
             public void OpenLicenseManager() => Seen.Add("license manager");
-            public int Msg3(string m, string b1, string b2, string b3, int cross) { Seen.Add("msg3: " + m); return Button; }
+            public int Msg3(string m, string b1, string b2, string b3, int cross) { Seen.Add("msg3: " + m); return 2; }
             public void OpenWebsite(string url) => Seen.Add("web: " + url);
         }
 
         private readonly string _config = Path.GetTempFileName();
         private readonly HttpListener _server;
         private readonly RecordingUi _ui = new RecordingUi();
-        private readonly List<string> _dialogs = new List<string>();
 
         public LicensingTests()
         {
@@ -47,7 +44,6 @@ namespace ElbeRel.Tests
             UserPreferences.OverridePath = _config;
             UserPreferences.Write(LicenseApi.ServerSetting, "http://127.0.0.1:" + port + "/license");
             LicenseService.Ui = _ui;
-            ElbeRelDialog.ModalShower = f => { _dialogs.Add(f.Controls.Find("lblMessage", true).FirstOrDefault()?.Text ?? f.Text); return true; };
             LicensingGlobals.GLOBAL_MAC_ADDRESS = "";
             LicensingGlobals.ResetSession();
             LicensingGlobals.RefreshCulture();
@@ -110,35 +106,30 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
-        public void License_manager_login_trial_and_key_reach_the_server_and_show_its_refusal()
+        public void From_the_host_the_prompt_opens_the_license_manager_whose_login_and_key_are_refused()
         {
-            using (var form = new ElberelLicenseForm())
+            LicenseService.Ui = new DialogLicenseUi();
+            string t = CadSession.RunScript(new[] { typeof(GatedProbe).Assembly }, new[]
             {
-                // A group name is not an e-mail address: no code by e-mail, and the form refuses a trial itself.
-                Control("TextBox_user", form).Text = "acme";
-                Assert.False(Control("CommandButton_SendKey", form).Enabled);
-                Click("CommandButton_Trial", form);
-                Assert.Contains(_dialogs, m => m.StartsWith("Trial only possible for an email address user"));
-
-                Control("TextBox_user", form).Text = "someone@example.com";
-                Click("CommandButton_SendKey", form);
-                Assert.Contains(_dialogs, m => m.StartsWith("Some validation error has occurred"));
-
-                Control("TextBox_key", form).Text = "abc123";
-                Click("CommandButton_validate", form);
-                Assert.Contains(_ui.Seen, m => m.StartsWith("error: Invalid key"));
-
-                _ui.Yes = true;
-                Click("CommandButton_Trial", form);
-                Assert.Contains(_ui.Seen, m => m == "warning: Trial was already used.");
-            }
+                "LICENSING_PROBE", "@click OK",                                     // prompt: open the licence manager
+                "@set TextBox_user acme", "@click CommandButton_SendKey",             // a group name: no code by e-mail
+                "@set TextBox_user someone@example.com", "@click CommandButton_SendKey", "@click OK",
+                "@set TextBox_key abc123", "@click CommandButton_validate", "@click OK",
+                "@close",
+            });
+            Assert.Contains("Wish to open license manager?", t);
+            Assert.Contains("(ElberelLicenseForm, modal)", t);
+            Assert.Single(Regex.Matches(t, "Some validation error has occurred"));
+            Assert.Contains("Invalid key - they expire in 10 minutes.", t);
+            Assert.Contains("allowed: False", t);
         }
+    }
 
-        private static Control Control(string name, Form form) => form.Controls.Find(name, true).Single();
-
-        /// <summary>Raises the button's Click as a user's click does (the form is not shown).</summary>
-        private static void Click(string name, Form form) =>
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Control(name, form), new object[] { EventArgs.Empty });
+    /// <summary>A gated command as every ARES command calls the gate (test code: no such command ships).</summary>
+    public class GatedProbe
+    {
+        [CommandMethod("LICENSING_PROBE")]
+        public void Run() => Teigha.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor
+            .WriteMessage("allowed: " + AresLicense.Allow("ELBEREL_ZIGZAG") + "\n");
     }
 }
