@@ -1,4 +1,4 @@
-// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYERS, SETVAR, GETVAR, QUIT).
+// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYER, LAYERS, SETVAR, GETVAR, QUIT).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,7 @@ namespace CadHost
             commands["ATTDEF"] = AttDef;
             commands["BLOCK"] = Block;
             commands["LIST"] = List;
+            commands["LAYER"] = Layer;
             commands["LAYERS"] = Layers;
             commands["SETVAR"] = SetVar;
             commands["GETVAR"] = GetVar;
@@ -197,6 +198,26 @@ namespace CadHost
                 Ed.WriteMessage(sb + "\n");
             }
             Ed.WriteMessage(n + " object(s).\n");
+        }
+
+        /// <summary>LAYER name: makes the layer current, creating it when missing (the CAD's "-LAYER Make").</summary>
+        private static void Layer()
+        {
+            var name = Ed.GetString("Enter name for new current layer:");
+            if (name.Status != PromptStatus.OK || name.StringResult.Trim().Length == 0) return;
+            var n = name.StringResult.Trim();
+            using (var tr = Db.TransactionManager.StartTransaction())
+            {
+                var lt = (LayerTable)tr.GetObject(Db.LayerTableId, OpenMode.ForWrite);
+                if (!lt.Has(n))
+                {
+                    var r = new LayerTableRecord { Name = n };
+                    lt.Add(r);
+                    tr.AddNewlyCreatedDBObject(r, true);
+                }
+                Db.Clayer = lt[n];
+                tr.Commit();
+            }
         }
 
         private static void Layers()

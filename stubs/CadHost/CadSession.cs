@@ -390,7 +390,18 @@ namespace CadHost
             return all.FirstOrDefault(c => string.Equals(c.Name, key, StringComparison.OrdinalIgnoreCase))
                 ?? form.GetType().GetField(key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.IgnoreCase)?.GetValue(form) as Control
                 ?? (byText ? all.Where(c => c is ButtonBase).FirstOrDefault(c => string.Equals(c.Text.Replace("&", ""), key, StringComparison.OrdinalIgnoreCase)) : null)
-                ?? (byText ? all.FirstOrDefault(c => string.Equals(c.Text.Replace("&", ""), key, StringComparison.OrdinalIgnoreCase)) : null);
+                ?? (byText ? all.FirstOrDefault(c => string.Equals(c.Text.Replace("&", ""), key, StringComparison.OrdinalIgnoreCase)) : null)
+                ?? Labelled(all, key);
+        }
+
+        /// <summary>An unnamed control by its label ("filename" = the box right of "File name:", as in a file dialog).</summary>
+        private static Control Labelled(List<Control> all, string key)
+        {
+            Func<string, string> norm = s => new string(s.Where(char.IsLetterOrDigit).ToArray()).ToLowerInvariant();
+            var label = all.OfType<Label>().FirstOrDefault(l => norm(l.Text) == norm(key));
+            return label == null ? null : all.Where(c => !(c is Label) && c.Parent == label.Parent && c.Left > label.Left
+                    && Math.Abs(c.Top + c.Height / 2 - label.Top - label.Height / 2) <= Math.Max(c.Height, label.Height) / 2)
+                .OrderBy(c => c.Left).FirstOrDefault();
         }
 
         private void Click(Form form, string key)

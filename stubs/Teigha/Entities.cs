@@ -182,6 +182,11 @@ namespace Teigha.DatabaseServices
         public void CreateBox(double x, double y, double z) => Definition = FormattableString.Invariant($"box {x}x{y}x{z}");
         public void CreateSweptSolid(Entity profile, Entity path, SweepOptions options) =>
             Definition = "swept " + profile?.DxfName + " along " + path?.DxfName;
+        public override void TransformBy(Matrix3d m)
+        {
+            Point3d c = Point3d.Origin.TransformBy(m);
+            Definition += FormattableString.Invariant($" moved to {c.X:0.###},{c.Y:0.###},{c.Z:0.###}");
+        }
     }
 
     /// <summary>A region, kept as the closed curve it was made from.</summary>
