@@ -6,6 +6,9 @@ namespace Autodesk.AutoCAD.EditorInput
     /// <summary>The command line of a document.</summary>
     public sealed class Editor
     {
-        public void WriteMessage(string message) { Console.Write(message); }
+        /// <summary>Where the command line is written (stand-in: the host sets its transcript).</summary>
+        public static System.IO.TextWriter Output { get; set; } = Console.Out;
+
+        public void WriteMessage(string message) { Output.Write(message); }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYERS, SETVAR, GETVAR, QUIT).
+// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYERS, SETVAR, GETVAR, QUIT;
+// on the AutoCAD stand-in only GETVAR and QUIT).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +29,20 @@ namespace CadHost
             commands["SETVAR"] = SetVar;
             commands["GETVAR"] = GetVar;
             commands["QUIT"] = session.Quit;
+        }
+
+        /// <summary>The AutoCAD host's own table, in place of the ARES one: QUIT, and GETVAR over the AutoCAD stand-in's
+        /// system variables (its drawing holds no entities).</summary>
+        public static void RegisterAcad(Dictionary<string, Action> commands, CadSession session)
+        {
+            commands.Clear();
+            commands["QUIT"] = session.Quit;
+            commands["GETVAR"] = () =>
+            {
+                string name = (session.Ask("Enter variable name:") ?? "").Trim();
+                try { session.Out.WriteLine(name.ToUpperInvariant() + " = " + Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(name)); }
+                catch (ArgumentException e) { session.Out.WriteLine(e.Message); }
+            };
         }
 
         private static Editor Ed => CadApp.DocumentManager.MdiActiveDocument.Editor;

@@ -1,4 +1,5 @@
-// Stand-in CAD host (not the real CAD): one session of the command line over the Teigha stand-in.
+// Stand-in CAD host (not the real CAD): one session of the command line over the Teigha stand-in (ARES), or over the
+// Autodesk stand-in (AutoCAD mode) when the first plug-in is an AutoCAD one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Windows.Forms;
 using Teigha.EditorInput;
 using Teigha.GraphicsInterface;
 using Teigha.Runtime;
+using Acad = Autodesk.AutoCAD.Runtime;
 using CadApp = Teigha.ApplicationServices.Application;
 using Document = Teigha.ApplicationServices.Document;
 
@@ -31,7 +33,9 @@ namespace CadHost
         private readonly List<Assembly> _plugins = new List<Assembly>();
         private readonly List<string> _dirs = new List<string>();
         private readonly List<Form> _seen = new List<Form>();
-        private readonly List<IExtensionApplication> _apps = new List<IExtensionApplication>();
+        private readonly List<object> _apps = new List<object>();
+        private readonly Queue<Action> _inits = new Queue<Action>();
+        private bool? _acad;                // fixed by the first plug-in that declares commands: AutoCAD or ARES, never both
         private bool _ended, _waiting, _quit, _promptShown;
         private int _busy;
         private ApplicationContext _context;
@@ -43,6 +47,7 @@ namespace CadHost
             CadApp.Reset();
             TransientManager.CurrentTransientManager.Transients.Clear();
             Editor.Output = output;
+            Autodesk.AutoCAD.EditorInput.Editor.Output = output;
             Editor.Input = Prompt;
             Document.Executor = s => _exec.Enqueue(s);
             AppDomain.CurrentDomain.AssemblyResolve += Resolve;
@@ -54,6 +59,7 @@ namespace CadHost
 
         internal TextWriter Out => _out;
         internal void Quit() => _quit = true;
+        internal string Ask(string prompt) => Prompt(prompt);
 
         public void Load(string path)
         {
@@ -61,32 +67,51 @@ namespace CadHost
             Load(Assembly.LoadFrom(path));
         }
 
-        /// <summary>Registers the assembly's commands and wires the ElbeRel dialog hook so scripts can answer dialogs.</summary>
+        /// <summary>Registers the assembly's commands and wires the ElbeRel dialog hook so scripts can answer dialogs; its
+        /// extension applications start in the message loop, before the first command. The first plug-in with commands
+        /// or an extension application of the ARES (Teigha) or AutoCAD (Autodesk) API fixes the host's kind; each kind has
+        /// its own command table, and only that kind's commands and extension applications are taken.</summary>
         public void Load(Assembly asm)
         {
             _plugins.Add(asm);
             foreach (var r in asm.GetReferencedAssemblies()) { try { Assembly.Load(r); } catch { } }
+            if (_acad == null)
+            {
+                bool ares = Declares(asm, typeof(CommandMethodAttribute), typeof(IExtensionApplication));
+                bool acad = Declares(asm, typeof(Acad.CommandMethodAttribute), typeof(Acad.IExtensionApplication));
+                if (ares || acad) _acad = !ares;
+                if (_acad == true) BuiltIns.RegisterAcad(_commands, this);
+            }
+            bool isAcad = _acad == true;
+            Type attribute = isAcad ? typeof(Acad.CommandMethodAttribute) : typeof(CommandMethodAttribute);
+            Type extension = isAcad ? typeof(Acad.IExtensionApplication) : typeof(IExtensionApplication);
             foreach (var t in Types(asm))
                 foreach (var m in t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
-                    foreach (CommandMethodAttribute a in m.GetCustomAttributes(typeof(CommandMethodAttribute), false))
+                    foreach (var a in m.GetCustomAttributes(attribute, false))
                     {
                         var method = m;
-                        _commands[a.GlobalName] = () => method.Invoke(method.IsStatic ? null : Activator.CreateInstance(method.DeclaringType), null);
+                        string name = isAcad ? ((Acad.CommandMethodAttribute)a).GlobalName : ((CommandMethodAttribute)a).GlobalName;
+                        _commands[name] = () => method.Invoke(method.IsStatic ? null : Activator.CreateInstance(method.DeclaringType), null);
                     }
             var dialog = AppDomain.CurrentDomain.GetAssemblies()
                 .Select(x => x.GetType("ElbeRel.Core.Styles.ElbeRelDialog", false)).FirstOrDefault(x => x != null);
             dialog?.GetField("ModalShower")?.SetValue(null, new Func<Form, bool>(f => { CadApp.ShowModalDialog(f); return true; }));
-            foreach (var t in Types(asm).Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
-            {
-                try
+            foreach (var t in Types(asm).Where(t => extension.IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+                _inits.Enqueue(() =>
                 {
-                    var app = (IExtensionApplication)Activator.CreateInstance(t);
-                    app.Initialize();
-                    _apps.Add(app);
-                }
-                catch (System.Exception e) { _out.WriteLine("; error in " + t.Name + ".Initialize: " + (e.InnerException ?? e).Message); }
-            }
+                    try
+                    {
+                        var app = Activator.CreateInstance(t);
+                        extension.GetMethod("Initialize").Invoke(app, null);
+                        _apps.Add(app);
+                    }
+                    catch (System.Exception e) { _out.WriteLine("; error in " + t.Name + ".Initialize: " + (e.InnerException ?? e).Message); }
+                });
         }
+
+        private static bool Declares(Assembly asm, Type attribute, Type extension) =>
+            Types(asm).Any(t => extension.IsAssignableFrom(t) && !t.IsInterface
+                                || t.GetMethods().Any(m => m.IsDefined(attribute, false)));
 
         private static IEnumerable<Type> Types(Assembly a)
         {
@@ -130,7 +155,7 @@ namespace CadHost
             var timer = NewTimer();
             System.Windows.Forms.Application.Run(_context);
             timer.Dispose();
-            foreach (var app in _apps) { try { app.Terminate(); } catch { } }
+            foreach (var app in _apps) { try { app.GetType().GetMethod("Terminate").Invoke(app, null); } catch { } }
             _out.WriteLine();
             _out.Flush();
         }
@@ -201,6 +226,7 @@ namespace CadHost
                 else TopForm()?.Close();
                 return;
             }
+            if (_busy == 0 && _inits.Count > 0) { Nested(_inits.Dequeue()); return; }
             if (_busy == 0 && _exec.Count > 0) { RunExecString(_exec.Dequeue()); return; }
             if (!TryTake(out var line, true))
             {

@@ -41,14 +41,9 @@ namespace ElbeRel.Tests
             File.WriteAllText(Served(rel), text);
         }
 
-        // Mono runs WinForms on one thread: the AutoCAD loader's steps run as a command of the host stand-in, on its UI thread.
-        private static Action _step;
-        public sealed class HostStep { [Teigha.Runtime.CommandMethod("TEST_STEP")] public void Run() => _step(); }
-        private static string OnHost(Action step, params string[] answers)
-        {
-            _step = step;
-            return CadHost.CadSession.RunScript(new[] { typeof(UpdateTests).Assembly }, new[] { "TEST_STEP" }.Concat(answers));
-        }
+        // cad-console elberel.ini.dll: the AutoCAD host stand-in loads the loader (its extension application runs Initialize) and runs the lines.
+        private static string OnAutoCad(params string[] lines) =>
+            CadHost.CadSession.RunScript(new[] { typeof(elberel.ini.acad.ExtensionApp).Assembly }, lines);
 
         [Fact]
         public void PackageDownload_SecondRunSkipsUnchanged_SyncMirrorsTheServer()
@@ -99,7 +94,7 @@ namespace ElbeRel.Tests
                     // no install path: the loader's own message, nothing else runs
                     key.DeleteValue("ELBEREL_PATH", false);
                     File.Delete(log);
-                    Assert.Contains("It wasn't possible to determine ElbeRel initial folder", OnHost(() => new elberel.ini.acad.ExtensionApp().Initialize(), "@click OK"));
+                    Assert.Contains("It wasn't possible to determine ElbeRel initial folder", OnAutoCad("@click OK"));
                     Assert.DoesNotContain("Initialize complete", File.ReadAllText(log));
 
                     key.SetValue("ELBEREL_PATH", install);
@@ -110,24 +105,25 @@ namespace ElbeRel.Tests
                     Serve("elberel/elberel.cuix", "menu");
                     Serve("elberel/Support/elberel.lsp", "(princ)");
 
-                    Assert.Contains("ElbeRel update: 3 updated", OnHost(() => new elberel.ini.acad.UpdateCommands().CheckUpdate(), "@click OK"));
+                    Assert.Contains("ElbeRel update: 3 updated", OnAutoCad("ELBEREL_UPDATE", "@click OK"));
                     Assert.Equal("new", File.ReadAllText(install + "elberel.dvb"));
                     Assert.Equal("(princ)", File.ReadAllText(Path.Combine(install, "Support", "elberel.lsp")));
                     Assert.Equal("ELBEREL", acad.MenuGroups.Item(0).Name);        // the new menu file was loaded
 
                     // nothing changed since: nothing written, no dialog
-                    Assert.DoesNotContain("[dialog]", OnHost(() => new elberel.ini.acad.UpdateCommands().CheckUpdate()));
+                    Assert.DoesNotContain("[dialog]", OnAutoCad("ELBEREL_UPDATE"));
                     Assert.Contains("0 updated, 3 up to date", File.ReadAllText(log));
 
                     // a file held by the session is staged, and the next load applies it
                     Serve("elberel/2027/elberel.core.dll", "v2");
                     File.WriteAllText(install + "2027/elberel.core.dll".Replace('/', Path.DirectorySeparatorChar), "v1");
                     using (new FileStream(Path.Combine(install, "2027", "elberel.core.dll"), FileMode.Open, FileAccess.Read, FileShare.None))
-                        Assert.Contains("1 staged", OnHost(() => new elberel.ini.acad.UpdateCommands().ForceUpdate(), "@click OK"));
+                        Assert.Contains("1 staged", OnAutoCad("ELBEREL_FORCE_UPDATE", "@click OK"));
                     Assert.Equal("v1", File.ReadAllText(Path.Combine(install, "2027", "elberel.core.dll")));
                     acad.MenuGroups.Item(0).Unload();
 
-                    OnHost(() => new elberel.ini.acad.ExtensionApp().Initialize());
+                    typeof(elberel.ini.acad.Initializer).GetField("_wasInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);   // a new AutoCAD start
+                    OnAutoCad();
                     Assert.Equal("v2", File.ReadAllText(Path.Combine(install, "2027", "elberel.core.dll")));
                     Assert.Contains(install, (string)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("TRUSTEDPATHS"));
                     Assert.Equal("ELBEREL", acad.MenuGroups.Item(0).Name);        // self-heal restored the menu
