@@ -91,5 +91,24 @@ namespace ElbeRel.Tests
             Assert.Contains("No coordinate system chosen", t);
             Assert.DoesNotContain("\"Street View\"", t);
         }
+    
+        [Fact]
+        public void ThePlugInWiresTheGatesPreInsertChecks_AndTheGateStillRefuses()
+        {
+            string config = Path.GetTempFileName();
+            File.WriteAllText(config, "{}");
+            Core.UserPreferences.OverridePath = config;
+            Licensing.LicensingGlobals.ResetSession();
+            try
+            {
+                var t = CadSession.RunScript(new[] { typeof(ElbeRelPlugin).Assembly },
+                                             new[] { "SETVAR INSUNITS 4", "CCPROJECTITEMS", "@click Cancel", "GETVAR PROXYNOTICE", "GETVAR INSUNITS" });
+                Assert.Contains("Wish to open license manager?", t);
+                Assert.DoesNotContain("ProjectItemsForm", t);
+                Assert.Contains("PROXYNOTICE = 0", t);
+                Assert.Contains("INSUNITS = 6", t);
+            }
+            finally { Core.UserPreferences.OverridePath = null; File.Delete(config); }
+        }
     }
 }

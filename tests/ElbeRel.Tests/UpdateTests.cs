@@ -94,7 +94,9 @@ namespace ElbeRel.Tests
                     // no install path: the loader's own message, nothing else runs
                     key.DeleteValue("ELBEREL_PATH", false);
                     File.Delete(log);
-                    Assert.Contains("It wasn't possible to determine ElbeRel initial folder", OnAutoCad("@click OK"));
+                    var t = OnAutoCad("@click OK", "PLINE 0,0 1,1");
+                    Assert.Contains("It wasn't possible to determine ElbeRel initial folder", t);
+                    Assert.Contains("Unknown command \"PLINE\".", t);                  // the AutoCAD host's own command table
                     Assert.DoesNotContain("Initialize complete", File.ReadAllText(log));
 
                     key.SetValue("ELBEREL_PATH", install);
