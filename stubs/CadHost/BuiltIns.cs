@@ -1,9 +1,5 @@
-<<<<<<< HEAD
-// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYER, LAYERS, SETVAR, GETVAR, QUIT).
-=======
-// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYERS, SETVAR, GETVAR, QUIT;
+// Stand-in CAD host (not the real CAD): the CAD's own commands (PLINE, LINE, INSERT, ATTDEF, BLOCK, LIST, LAYER, LAYERS, SETVAR, GETVAR, QUIT;
 // on the AutoCAD stand-in only GETVAR and QUIT).
->>>>>>> streetview
 using System;
 using System.Collections.Generic;
 using System.Globalization;
