@@ -30,7 +30,7 @@ namespace ElbeRel.Ares
                 foreach (var layer in style.Layers ?? new List<LayerEntry>())
                 {
                     if (string.IsNullOrWhiteSpace(layer.Name)) continue;
-                    string name = AresLayerUtils.EnsureLayer(db, tr, AresLayerUtils.Sanitize((style.LayerPrefix ?? "") + layer.Name));
+                    string name = AresLayers.EnsureLayer(db, tr, AresLayers.Sanitize((style.LayerPrefix ?? "") + layer.Name));
                     var ltr = (LayerTableRecord)tr.GetObject(layers[name], OpenMode.ForWrite);
                     var color = ToColor(layer.Color);
                     if (color != null) ltr.Color = color;
