@@ -38,7 +38,7 @@ namespace Stubs.Servers
         private static byte[] Text(string s) => Encoding.UTF8.GetBytes(s);
 
         /// <summary>The full path of a relative name inside root; null when it would leave root.</summary>
-        private static string Inside(string root, string relative)
+        internal static string Inside(string root, string relative)
         {
             if (relative.Length == 0) return null;
             string full = Path.GetFullPath(Path.Combine(root, relative.Replace('\\', '/').TrimStart('/')));

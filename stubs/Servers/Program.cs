@@ -1,7 +1,7 @@
 // Stand-in for the outside web servers the plug-in calls (no machine here has internet): one HTTP program
 // bound to 127.0.0.1. Each server is one handler under its own path prefix; point the plug-in's settings at
-// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N] [--files DIR]   (default 8790 and the files
-// folder beside the program; runs until killed)
+// http://127.0.0.1:PORT/<prefix>. Usage: mono stub-servers.exe [--port N] [--files DIR] [--dc DIR] [--styles DIR]
+// (default 8790, the files and dc folders beside the program, styleapi-data in the working folder; runs until killed)
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -17,6 +17,7 @@ namespace Stubs.Servers
             new Dictionary<string, Func<HttpListenerRequest, string, (int, string)>>
             {
                 ["/license/"] = LicenseServer.Handle,
+                ["/catalog/"] = DcCatalogServer.Handle,
             };
 
         /// <summary>Path prefix -> handler returning (status, bytes): servers that send files.</summary>
@@ -24,6 +25,7 @@ namespace Stubs.Servers
             new Dictionary<string, Func<HttpListenerRequest, string, (int, byte[])>>
             {
                 ["/files/"] = FileServer.Handle,
+                ["/styleapi/"] = StyleApiServer.Handle,
             };
 
         public static int Main(string[] args)
@@ -33,9 +35,13 @@ namespace Stubs.Servers
             if (i >= 0 && i + 1 < args.Length) port = int.Parse(args[i + 1]);
             i = Array.IndexOf(args, "--files");
             if (i >= 0 && i + 1 < args.Length) FileServer.Root = System.IO.Path.GetFullPath(args[i + 1]);
+            i = Array.IndexOf(args, "--dc");
+            if (i >= 0 && i + 1 < args.Length) DcCatalogServer.Root = System.IO.Path.GetFullPath(args[i + 1]);
+            i = Array.IndexOf(args, "--styles");
+            if (i >= 0 && i + 1 < args.Length) StyleApiServer.Root = System.IO.Path.GetFullPath(args[i + 1]);
             using (HttpListener listener = Start(port))
             {
-                Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ", /files/ from " + FileServer.Root + ")");
+                Console.WriteLine("stub servers on http://127.0.0.1:" + port + "/ (" + string.Join(", ", Handlers.Keys) + ", /files/ from " + FileServer.Root + ", /styleapi/ in " + StyleApiServer.Root + ")");
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;

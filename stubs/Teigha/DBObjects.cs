@@ -100,6 +100,7 @@ namespace Teigha.DatabaseServices
         public void SetDatabaseDefaults() { }
 
         public virtual void TransformBy(Geometry.Matrix3d m) { }
+        public Extents3d GeometricExtents => Extents3d.Of(this);
     }
 
     public sealed class DBObjectCollection : IEnumerable<DBObject>, IDisposable

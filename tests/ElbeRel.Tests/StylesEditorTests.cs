@@ -41,11 +41,11 @@ namespace ElbeRel.Tests
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
             string data = Path.Combine(Path.GetTempPath(), "styleapi-" + System.Guid.NewGuid());
-            new System.Threading.Thread(() => StyleApi.Program.Main(new[] { port.ToString(), data })) { IsBackground = true }.Start();
+            Stubs.Servers.StyleApiServer.Root = data;
+            Stubs.Servers.Program.Start(port);
             UserPreferences.OverridePath = Path.Combine(Path.GetTempPath(), "styles-" + System.Guid.NewGuid() + ".config");
-            UserPreferences.Write("ElbeRel.StyleApiUrl", "http://127.0.0.1:" + port);
+            UserPreferences.Write("ElbeRel.StyleApiUrl", "http://127.0.0.1:" + port + "/styleapi");
             UserPreferences.Write("ElbeRel.User", "ana");
-            System.Threading.Thread.Sleep(300);
         }
 
         [Fact]
