@@ -15,9 +15,6 @@ namespace ElbeRel.Tests
     [Collection("UserPreferences")]
     public class RefPlacerRoadSetTests : IDisposable
     {
-        /// <summary>Both commands live in AresRoadCommands.cs, out of the build until issues 10-13 land.</summary>
-        private const string RoadCommandsPending = "AresRoadCommands.cs is out of the build until issues 10-13 land";
-
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-refsets-" + Guid.NewGuid().ToString("N"));
         private HttpListener _server;
 
@@ -39,7 +36,7 @@ namespace ElbeRel.Tests
         private static string Run(params string[] lines) =>
             CadHost.CadSession.RunScript(new[] { typeof(AresLicense).Assembly }, lines);
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void RefPlacer_centres_the_movee_on_the_reference_then_moves_it_back()
         {
             var t = Run("PLINE 0,0 10,0 10,4 0,4 close", "PLINE 20,20 22,20 22,22 20,22 close",
@@ -52,7 +49,7 @@ namespace ElbeRel.Tests
             Assert.Contains("vertex 0: 20,20\n", t.Substring(third));                        // reset: where it was
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void RoadSet_lists_the_served_definitions_and_draws_the_set_along_the_eixo_and_inverted()
         {
             Directory.CreateDirectory(Path.Combine(_dir, "dc", "FAIXAS"));
