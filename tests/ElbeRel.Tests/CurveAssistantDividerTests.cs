@@ -22,7 +22,6 @@ namespace ElbeRel.Tests
     public class CurveAssistantDividerTests : IDisposable
     {
         /// <summary>Same reason as RoadCommandsTests: both commands live in AresRoadCommands.cs.</summary>
-        private const string RoadCommandsPending = "AresRoadCommands.cs is out of the build until issues 10-13 land";
 
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-cadiv-" + Guid.NewGuid().ToString("N"));
 
@@ -44,7 +43,7 @@ namespace ElbeRel.Tests
         private static string Run(params string[] lines) =>
             CadHost.CadSession.RunScript(new[] { typeof(AresLicense).Assembly }, lines);
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void CurveAssistant_window_changes_a_vertex_radius_and_makes_a_corner_tangent()
         {
             var t = Run("PLINE 0,0 100,0 100,100 200,100", "PLINE 0,0 90,0,0.5 100,20 100,100", "ELBEREL_CURVE_ASSISTANT",
@@ -55,7 +54,7 @@ namespace ElbeRel.Tests
             Assert.Contains("handle 1D  layer 0  colour BYLAYER  open\n    vertex 0: 0,0\n    vertex 1: 86.024575,0  bulge 0.414214\n    vertex 2: 100,13.975425\n    vertex 3: 100,100", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Divider_window_places_the_preset_blocks_along_the_path()
         {
             var t = Run("PLINE 0,0 100,0 100,30", "PLINE -1,-1 1,-1 1,1 -1,1 close", "BLOCK DISTANCE_MARKER 0,0 1D", "ELBEREL_DIVIDER",

@@ -14,7 +14,6 @@ namespace ElbeRel.Tests
     {
         /// <summary>AresRoadCommands.cs joins the build only with the windows and controllers of issues 10-13; until then
         /// its job tests are skipped (they pass with those pieces in). Set to null once the file compiles.</summary>
-        private const string RoadCommandsPending = "AresRoadCommands.cs is out of the build until issues 10-13 land";
 
         private const string Eixo = "PLINE 0,0 200,0,0.414214 250,50 250,250,0.176327 226.6044,314.2788 130.1865,429.1851";
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-road-" + Guid.NewGuid().ToString("N"));
@@ -35,7 +34,7 @@ namespace ElbeRel.Tests
         private static string Run(params string[] lines) =>
             CadHost.CadSession.RunScript(new[] { typeof(AresLicense).Assembly }, lines);
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Consolidado_draws_the_overlap_on_LFO3_and_the_single_side_on_LFO4()
         {
             var t = Run("PLINE 0,0 200,0", "PLINE 20,3 120,3", "PLINE 80,-3 180,-3", "ELBEREL_CONSOLIDADO_PROIBE",
@@ -47,7 +46,7 @@ namespace ElbeRel.Tests
             Assert.Contains("LFO-3  colour 6  linetype Continuous  lineweight LineWeight060", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Curvas_draws_each_signable_curve_on_its_class_layer()
         {
             var t = Run(Eixo, "ELBEREL_CURVAS_PROIBICOES", "@click OK", "1C", "LIST");
@@ -55,7 +54,7 @@ namespace ElbeRel.Tests
             Assert.Contains("layer ELBEREL_CURVA_SINALIZAVEL  colour 2  open  width 10\n    vertex 0: 250,250  bulge 0.176327", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Gabarito_draws_the_no_passing_zones_per_direction()
         {
             var t = Run(Eixo, "ELBEREL_GABARITO_HORIZONTAL", "1C", "100", "5", "0", "Offset", "3.5", "Both", "LAYERS");
@@ -64,7 +63,7 @@ namespace ElbeRel.Tests
             Assert.Contains("ALIGNMENT_DECR_VISIBILITY_100  colour 5", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Contraste_draws_black_ribbons_and_a_hatch_behind_the_markings()
         {
             var t = Run("PLINE 0,0 30,0", "PLINE 0,5 3,5 3,8 0,8 close", "ELBEREL_PRETO_CONTRASTE", "0.1", "No", "0", "all", "LIST");
@@ -75,7 +74,7 @@ namespace ElbeRel.Tests
             Assert.True(ribbon > 0 && hatch > ribbon && marking > hatch, t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Block_batch_inserts_rows_with_attributes_and_lists_the_bad_rows()
         {
             var t = Run("ATTDEF NOME SIGN 0,0", "PLINE -1,-1 1,-1 1,1 -1,1 close", "BLOCK PLACA 0,0 all", "ELBEREL_BLOCK_BATCH_INSERT",
@@ -86,7 +85,7 @@ namespace ElbeRel.Tests
             Assert.Contains("row 3: block \"NOPE\" not found (drawing/project/Support)", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Road_item_batch_places_blocks_by_station_offset_and_side()
         {
             var t = Run("PLINE 0,0 100,0", "ATTDEF EST 0 0,0", "PLINE -1,-1 1,-1 1,1 -1,1 close", "BLOCK", "MARCO", "0,0", "1D 1E",
@@ -98,7 +97,7 @@ namespace ElbeRel.Tests
             Assert.Contains("row 3: station 150 is outside the alignment (0 … 100)", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Insert_road_item_takes_the_block_from_the_library_and_places_it_along_the_eixo()
         {
             Directory.CreateDirectory(Path.Combine(_dir, "lib", "sinais"));

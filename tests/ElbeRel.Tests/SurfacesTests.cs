@@ -18,7 +18,6 @@ namespace ElbeRel.Tests
     {
         /// <summary>Both jobs live in AresRoadCommands.cs, which joins the build only with the windows of the other
         /// issues; until then the job tests are skipped (they pass with those pieces in). Drop once the file compiles.</summary>
-        private const string RoadCommandsPending = "AresRoadCommands.cs is out of the build until the other issues' windows land";
 
         private readonly string _hill = Path.Combine(Path.GetTempPath(), "elberel-hill-" + Guid.NewGuid().ToString("N") + ".xml");
 
@@ -53,7 +52,7 @@ namespace ElbeRel.Tests
         private static string Run(params string[] lines) =>
             CadHost.CadSession.RunScript(new[] { typeof(AresLicense).Assembly }, lines);
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Vertical_profile_over_a_LandXML_hill_draws_the_restrictions_on_both_directions()
         {
             var t = Run("PLINE 10,0 290,0", "ELBEREL_VERTICAL_PROFILE 150 1.2 5 0 Terrain last",
@@ -63,7 +62,7 @@ namespace ElbeRel.Tests
             Assert.Contains("layer PROFILE_VISI_RESTR_DECR-150", t);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Assistant_3D_sets_the_block_pair_on_the_surface_and_sweeps_the_guard_rail()
         {
             var t = Run("PLINE 0,0 1,0 1,1 close", "BLOCK SETA 0,0 last", "PLINE 0,0 2,0 2,2 close", "BLOCK SETA-3D 0,0 last",

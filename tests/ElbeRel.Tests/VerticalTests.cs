@@ -12,7 +12,6 @@ namespace ElbeRel.Tests
     public class VerticalTests : IDisposable
     {
         /// <summary>AresRoadCommands.cs joins the build only with the pieces of issues 10-13 (same reason as RoadCommandsTests).</summary>
-        private const string RoadCommandsPending = "AresRoadCommands.cs is out of the build until issues 10-13 land";
 
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-vertical-" + Guid.NewGuid().ToString("N"));
 
@@ -34,7 +33,7 @@ namespace ElbeRel.Tests
             Directory.Delete(_dir, true);
         }
 
-        [Fact(Skip = RoadCommandsPending)]
+        [Fact]
         public void Road_sign_insert_places_the_sign_beside_the_eixo_rotated_to_it_with_station_and_id()
         {
             var t = CadHost.CadSession.RunScript(new[] { typeof(AresLicense).Assembly }, new[] {
