@@ -38,13 +38,13 @@ namespace ElbeRel.Ares
 
             var ctrl = new AresGeoBrasilController(doc);
             form.DrawUfClicked += (_, __) => ctrl.Draw(form,
-                "https://services1.arcgis.com/RTK5Unh1Z71JKIiR/ArcGIS/rest/services/estados_do_brasil/FeatureServer/0",
+                ElbeRel.Core.UserPreferences.Read("Gis.EstadosUrl", "https://services1.arcgis.com/RTK5Unh1Z71JKIiR/ArcGIS/rest/services/estados_do_brasil/FeatureServer/0"),
                 "sigla",
                 "sigla=" + EsriFeatureQuery.SqlQuote(form.Uf),
                 "GIS_BRASIL_UF_", form.ZoomUf);
 
             form.DrawAllUfsClicked += (_, __) => ctrl.Draw(form,
-                "https://services1.arcgis.com/RTK5Unh1Z71JKIiR/ArcGIS/rest/services/estados_do_brasil/FeatureServer/0",
+                ElbeRel.Core.UserPreferences.Read("Gis.EstadosUrl", "https://services1.arcgis.com/RTK5Unh1Z71JKIiR/ArcGIS/rest/services/estados_do_brasil/FeatureServer/0"),
                 "sigla",
                 "1=1",
                 "GIS_BRASIL_UF_", form.ZoomUf);
@@ -54,7 +54,7 @@ namespace ElbeRel.Ares
                 string municipio = form.Municipio.ToUpperInvariant();
                 if (municipio == "") { form.SetStatus("Type the município name."); return; }
                 ctrl.Draw(form,
-                    "https://mapasinterativos.ibge.gov.br/arcgis/rest/services/atlas_mun/MapServer/0",
+                    ElbeRel.Core.UserPreferences.Read("Gis.MunicipiosUrl", "https://mapasinterativos.ibge.gov.br/arcgis/rest/services/atlas_mun/MapServer/0"),
                     "NM_MUNICIP",
                     "NM_MUNICIP=" + EsriFeatureQuery.SqlQuote(municipio),
                     "GIS_BRASIL_MUNI_", form.ZoomMunicipio);
