@@ -17,6 +17,9 @@ namespace Stubs.Servers
             new Dictionary<string, Func<HttpListenerRequest, string, (int, string)>>
             {
                 ["/license/"] = LicenseServer.Handle,
+                ["/overpass/"] = GisServers.Overpass,
+                ["/arcgis/"] = GisServers.ArcGis,
+                ["/bngb/"] = GisServers.Bngb,
             };
 
         /// <summary>Path prefix -> handler returning (status, bytes): servers that send files.</summary>
