@@ -426,6 +426,10 @@ namespace CadHost
                         g.Rows.Add(cells);
                     }
                     break;
+                case ListView v:                // selects the item whose first column reads value
+                    foreach (ListViewItem it in v.Items) it.Selected = string.Equals(it.Text, value, StringComparison.OrdinalIgnoreCase);
+                    if (v.SelectedItems.Count == 0) _out.WriteLine("No item \"" + value + "\" in " + key + ".");
+                    break;
                 case ListControl l:
                     System.Collections.IList items = l is ComboBox cb ? (System.Collections.IList)cb.Items : ((ListBox)l).Items;
                     int i = items.Cast<object>().ToList().FindIndex(o => string.Equals(l.GetItemText(o), value, StringComparison.OrdinalIgnoreCase));
