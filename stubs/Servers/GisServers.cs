@@ -1,6 +1,6 @@
 // Stand-in for the map web services the GIS commands call, evaluated on small stored data under <files>/gis/:
 //   /overpass/interpreter      Overpass API: way / way["highway"] / way["building"] with a (s,w,n,e) or
-//                              (around:r,lat,lon,...) filter, evaluated against osm.json; answers the ways and their nodes
+//                              (around:r,lat,lon,...: within r metres of that polyline) filter, evaluated against osm.json; answers the ways and their nodes
 //   /arcgis/<layer>/query      ArcGIS REST feature query on <layer>.json (esri JSON): where "1=1" or "FIELD='value'",
 //                              envelope intersection, resultOffset/resultRecordCount, outFields, returnGeometry
 //   /bngb/<term>/nomesgeograficos   IBGE BNGB name search over bngb.json (accent- and case-insensitive substring)
@@ -50,12 +50,17 @@ namespace Stubs.Servers
             bool around = f.StartsWith("around:");
             double[] v = f.Substring(around ? 7 : 0).Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
             if (!around) return (lat, lon) => lat >= v[0] && lat <= v[2] && lon >= v[1] && lon <= v[3];
-            return (lat, lon) =>
+            return (lat, lon) =>       // distance to the polyline through the points, in metres (local flat approximation)
             {
+                double k = 111320 * Math.Cos(lat * Math.PI / 180);
                 for (int i = 1; i + 1 < v.Length; i += 2)
                 {
-                    double dy = (lat - v[i]) * 110574, dx = (lon - v[i + 1]) * 111320 * Math.Cos(v[i] * Math.PI / 180);
-                    if (dx * dx + dy * dy <= v[0] * v[0]) return true;
+                    int j = i + 2 < v.Length ? i + 2 : i;
+                    double ax = (v[i + 1] - lon) * k, ay = (v[i] - lat) * 110574, bx = (v[j + 1] - lon) * k, by = (v[j] - lat) * 110574;
+                    double dx = bx - ax, dy = by - ay, len = dx * dx + dy * dy;
+                    double t = len == 0 ? 0 : Math.Max(0, Math.Min(1, -(ax * dx + ay * dy) / len));
+                    double px = ax + t * dx, py = ay + t * dy;
+                    if (px * px + py * py <= v[0] * v[0]) return true;
                 }
                 return false;
             };

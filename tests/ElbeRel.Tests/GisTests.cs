@@ -60,10 +60,11 @@ namespace ElbeRel.Tests
         {
             var t = Run("ELBEREL_OSM", "@set txtCs UTM-23", "@set chkBuilding 1", "@click OK",
                 Utm(-23.551, -46.641), Utm(-23.545, -46.633), "LAYERS");
-            Assert.Contains("Drew 3 OSM way(s) across 3 feature(s).", t);
+            Assert.Contains("Drew 2 OSM way(s) across 2 feature(s).", t);
             Assert.Contains("GIS_HIGHWAY_RESIDENTIAL", t);
             Assert.Contains("GIS_BUILDING", t);
             Assert.DoesNotContain("GIS_HIGHWAY_PRIMARY", t);
+            Assert.DoesNotContain("GIS_WATERWAY", t);
         }
 
         [Fact]
@@ -84,7 +85,7 @@ namespace ElbeRel.Tests
                 "@set txtBusca atlantida", "@click btnBusca", "@close", "LIST");
             Assert.Contains("layer GIS_BRASIL_UF_SP", t);
             Assert.Contains("layer GIS_BRASIL_MUNI_SANTA BÁRBARA D'OESTE", t);
-            Assert.Contains("layer GIS_BNGB", t);
+            Assert.Contains("\"Pico do Jaraguá\" at 319571.57", t);
             Assert.Contains("Nenhum resultado para \"atlantida\".", t);
         }
 
