@@ -90,6 +90,17 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
+        public void BrasilLimites_draws_the_hydrography_and_the_streets_inside_a_picked_box()
+        {
+            var t = Run("ELBEREL_BRASIL_LIMITES", "@set cmbFuso UTM-23", "@click btnHidro", Utm(-23.56, -46.65), Utm(-23.53, -46.62),
+                "@click btnLogra", Utm(-23.56, -46.65), Utm(-23.53, -46.62), "@close", "LIST");
+            Assert.Contains("1 elemento(s) de hidrografia.", t);
+            Assert.Contains("1 logradouro(s) de 3550308.", t);
+            Assert.Contains("layer GIS_HIDRO_RIOS-RIOS_PRINCIPAIS", t);
+            Assert.Contains("layer GIS_LOGRADOUROS", t);
+        }
+
+        [Fact]
         public void Esri_paging_reads_every_page_and_the_where_clause_selects_by_field()
         {
             string url = UserPreferences.Read("Gis.EstadosUrl");
