@@ -26,6 +26,7 @@ namespace ElbeRel.Tests
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             _server = Stubs.Servers.Program.Start(port);
+            Stubs.Servers.FileServer.Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files");
             _base = "http://127.0.0.1:" + port + "/";
             File.WriteAllText(_config, "{}");
             UserPreferences.OverridePath = _config;
