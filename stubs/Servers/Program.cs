@@ -18,6 +18,9 @@ namespace Stubs.Servers
             {
                 ["/license/"] = LicenseServer.Handle,
                 ["/catalog/"] = DcCatalogServer.Handle,
+                ["/overpass/"] = GisServers.Overpass,
+                ["/arcgis/"] = GisServers.ArcGis,
+                ["/bngb/"] = GisServers.Bngb,
             };
 
         /// <summary>Path prefix -> handler returning (status, bytes): servers that send files.</summary>
