@@ -122,5 +122,18 @@ namespace ElbeRel.Tests
             }
             Assert.False(File.Exists(Path.Combine(dir, "rel_preview.xlsm")));
         }
+
+        [Fact]
+        public void StyleMigrate_BringsTheDrawingsLayersToTheSavedStyle()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "migrate-" + System.Guid.NewGuid().ToString("N") + ".capstyle");
+            using (var s = typeof(CapStyle).Assembly.GetManifestResourceStream("ElbeRel.sample.capstyle"))
+            using (var f = File.Create(path)) s.CopyTo(f);
+            string t = CadHost.CadSession.RunScript(new[] { typeof(ElbeRel.Ares.AresStyleCommands).Assembly },
+                new[] { "LAYER ELBEREL_SINA_HORIZ", "-ELBEREL_STYLE_MIGRATE " + path, "LAYERS" });
+            File.Delete(path);
+            Assert.Contains("ELBEREL_SINA_HORIZ  colour 2", t);
+            Assert.Contains("ELBEREL_SINA_VERT_IMP  colour 5", t);
+        }
     }
 }

@@ -9,8 +9,9 @@ namespace ElbeRel.Ares
 {
     /// <summary>
     /// The commands the style editor queues (CapStyleApplier): -ELBEREL_SETSTYLE puts the style's layers into the
-    /// drawing and records the style in its "elberel" dictionary; CAPCAD_PSETS_INSTALL records the style's PSet
-    /// definitions in the drawing's ACAD_ITEMPSET dictionary.
+    /// drawing and records the style in its "elberel" dictionary; -ELBEREL_STYLE_MIGRATE ("Atualizar DWG") brings the
+    /// drawing's layers to the saved style the same way; CAPCAD_PSETS_INSTALL records the style's PSet definitions in
+    /// the drawing's ACAD_ITEMPSET dictionary.
     /// </summary>
     public class AresStyleCommands
     {
@@ -47,6 +48,9 @@ namespace ElbeRel.Ares
             }
             doc.Editor.WriteMessage($"\nStyle '{style.Name}' applied: {count} layer(s).\n");
         }
+
+        [CommandMethod("-ELBEREL_STYLE_MIGRATE", CommandFlags.Modal | CommandFlags.Session)]
+        public void MigrateStyle() => SetStyle();
 
         [CommandMethod("CAPCAD_PSETS_INSTALL", CommandFlags.Modal | CommandFlags.Session)]
         public void InstallPsets()
