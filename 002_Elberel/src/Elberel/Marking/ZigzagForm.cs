@@ -85,24 +85,12 @@ namespace ElbeRel.Marking
             Increment = decimals == 0 ? 1m : 0.05m, Size = new Size(110, 20),
         };
 
-        private static CheckBox Chk(string name, string text) => new CheckBox { Name = name, Text = text, Size = new Size(300, 20) };
+        private static CheckBox Chk(string name, string text) => FormRows.Chk(name, text);
 
         private static RadioButton Radio(string name, string text, bool on) => new RadioButton { Name = name, Text = text, Checked = on, Size = new Size(300, 20) };
 
-        private void Row(string label, Control c)
-        {
-            Controls.Add(new Label { Text = label, Location = new Point(10, _y + 3), Size = new Size(190, 18) });
-            c.Location = new Point(200, _y);
-            if (c is TextBox) c.Size = new Size(110, 20);
-            Controls.Add(c);
-            _y += 26;
-        }
+        private void Row(string label, Control c) => FormRows.Row(this, ref _y, label, c);
 
-        private void Add(Control c)
-        {
-            c.Location = new Point(10, _y);
-            Controls.Add(c);
-            _y += 24;
-        }
+        private void Add(Control c) => FormRows.Add(this, ref _y, c);
     }
 }
