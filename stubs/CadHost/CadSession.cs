@@ -33,6 +33,7 @@ namespace CadHost
         private readonly List<Assembly> _plugins = new List<Assembly>();
         private readonly List<string> _dirs = new List<string>();
         private readonly List<Form> _seen = new List<Form>();
+        private readonly HashSet<Form> _shown = new HashSet<Form>();
         private readonly List<object> _apps = new List<object>();
         private readonly Queue<Action> _inits = new Queue<Action>();
         private bool? _acad;                // fixed by the first plug-in that declares commands: AutoCAD or ARES, never both
@@ -345,11 +346,14 @@ namespace CadHost
             foreach (var f in _seen.Where(f => !open.Contains(f)).ToList())
             {
                 _seen.Remove(f);
+                _shown.Remove(f);
                 _out.WriteLine("[dialog closed] \"" + f.Text + "\"");
             }
             foreach (var f in open.Where(f => !_seen.Contains(f)))
             {
                 _seen.Add(f);
+                if (f.Modal) f.Shown += (s, e) => _shown.Add(f);
+                else _shown.Add(f);
                 _out.WriteLine(Describe(f));
             }
             _out.Flush();
@@ -388,6 +392,12 @@ namespace CadHost
             TrackForms();
             var form = TopForm();
             if (form == null) { _out.WriteLine("No dialog is open."); return; }
+            // A modal dialog still on its way to the screen (its loop not yet running) loses clicks: let it be
+            // shown first, for at most two seconds (input waits meanwhile).
+            bool waiting = _waiting;
+            _waiting = true;
+            try { for (int i = 0; i < 400 && !_shown.Contains(form); i++) { System.Windows.Forms.Application.DoEvents(); Thread.Sleep(5); } }
+            finally { _waiting = waiting; }
             var parts = line.Substring(1).Trim().Split(new[] { ' ' }, 2);
             string verb = parts[0].ToLowerInvariant(), rest = parts.Length > 1 ? parts[1].Trim() : "";
             try
