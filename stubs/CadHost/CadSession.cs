@@ -33,12 +33,12 @@ namespace CadHost
         private readonly List<Assembly> _plugins = new List<Assembly>();
         private readonly List<string> _dirs = new List<string>();
         private readonly List<Form> _seen = new List<Form>();
-        private readonly HashSet<Form> _shown = new HashSet<Form>();
         private readonly List<object> _apps = new List<object>();
         private readonly Queue<Action> _inits = new Queue<Action>();
         private bool? _acad;                // fixed by the first plug-in that declares commands: AutoCAD or ARES, never both
         private bool _ended, _waiting, _quit, _promptShown;
         private int _busy;
+        private DateTime _dialogWait = DateTime.MaxValue;
         private ApplicationContext _context;
 
         public CadSession(TextWriter output, bool echoInput)
@@ -241,6 +241,7 @@ namespace CadHost
             }
             if (line.TrimStart().StartsWith("@"))
             {
+                if (!DialogReady(_busy > 0)) return;
                 TryTake(out line);
                 if (_echo) _out.WriteLine(line);
                 Nested(() => DriveDialog(line.Trim()));
@@ -309,8 +310,9 @@ namespace CadHost
             {
                 while (true)
                 {
-                    if (TryTake(out var line))
+                    if (TryTake(out var line, true) && (!line.TrimStart().StartsWith("@") || DialogReady(false)))
                     {
+                        TryTake(out line);
                         if (line.TrimStart().StartsWith("@"))
                         {
                             if (_echo) _out.WriteLine(line);
@@ -346,17 +348,28 @@ namespace CadHost
             foreach (var f in _seen.Where(f => !open.Contains(f)).ToList())
             {
                 _seen.Remove(f);
-                _shown.Remove(f);
                 _out.WriteLine("[dialog closed] \"" + f.Text + "\"");
             }
             foreach (var f in open.Where(f => !_seen.Contains(f)))
             {
                 _seen.Add(f);
-                if (f.Modal) f.Shown += (s, e) => _shown.Add(f);
-                else _shown.Add(f);
                 _out.WriteLine(Describe(f));
             }
             _out.Flush();
+        }
+
+        /// <summary>An "@" line waits, at most two seconds, while its modal dialog is not yet shown (its loop not yet
+        /// running, a click would be lost) or while a running command's next dialog is still opening.</summary>
+        private bool DialogReady(bool commandRunning)
+        {
+            var form = TopForm();
+            // Mono raises Shown from the modal dialog's own loop.
+            bool ready = form == null ? !commandRunning
+                : !form.Modal || !(typeof(Form).GetField("shown_raised", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) is false);
+            if (!ready && _dialogWait == DateTime.MaxValue) _dialogWait = DateTime.Now.AddSeconds(2);
+            if (!ready && DateTime.Now < _dialogWait) return false;
+            _dialogWait = DateTime.MaxValue;
+            return true;
         }
 
         private static string Describe(Form f)
@@ -386,18 +399,13 @@ namespace CadHost
         }
 
         /// <summary>"@set control value" (a control by name or by the form's field name; a grid takes rows "a;b|c;d"),
-        /// "@click control-or-text", "@close" on the topmost open dialog.</summary>
+        /// "@click control-or-text" (a tab's text selects its page), "@close", "@show" (prints it as it stands now) on the
+        /// topmost open dialog.</summary>
         private void DriveDialog(string line)
         {
             TrackForms();
             var form = TopForm();
             if (form == null) { _out.WriteLine("No dialog is open."); return; }
-            // A modal dialog still on its way to the screen (its loop not yet running) loses clicks: let it be
-            // shown first, for at most two seconds (input waits meanwhile).
-            bool waiting = _waiting;
-            _waiting = true;
-            try { for (int i = 0; i < 400 && !_shown.Contains(form); i++) { System.Windows.Forms.Application.DoEvents(); Thread.Sleep(5); } }
-            finally { _waiting = waiting; }
             var parts = line.Substring(1).Trim().Split(new[] { ' ' }, 2);
             string verb = parts[0].ToLowerInvariant(), rest = parts.Length > 1 ? parts[1].Trim() : "";
             try
@@ -405,11 +413,12 @@ namespace CadHost
                 switch (verb)
                 {
                     case "close": form.Close(); break;
+                    case "show": _out.WriteLine(Describe(form)); break;
                     case "click": Click(form, rest); break;
                     case "set":
                         var kv = rest.Split(new[] { ' ' }, 2);
                         Set(form, kv[0], kv.Length > 1 ? kv[1] : ""); break;
-                    default: _out.WriteLine("Unknown dialog action @" + verb + " (use @set, @click, @close)."); break;
+                    default: _out.WriteLine("Unknown dialog action @" + verb + " (use @set, @click, @close, @show)."); break;
                 }
             }
             catch (System.Exception e)
@@ -422,6 +431,9 @@ namespace CadHost
 
         private static Control Find(Form form, string key, bool byText)
         {
+            // "parent[index]": a control with neither name nor text, by its parent and its place there.
+            var m = System.Text.RegularExpressions.Regex.Match(key, @"^(.+)\[(\d+)\]$");
+            if (m.Success) return Find(form, m.Groups[1].Value, byText)?.Controls.Cast<Control>().ElementAtOrDefault(int.Parse(m.Groups[2].Value));
             var all = Descendants(form).ToList();
             return all.FirstOrDefault(c => string.Equals(c.Name, key, StringComparison.OrdinalIgnoreCase))
                 ?? form.GetType().GetField(key, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.IgnoreCase)?.GetValue(form) as Control
@@ -447,8 +459,7 @@ namespace CadHost
             {
                 case null: _out.WriteLine("No control \"" + key + "\" in \"" + form.Text + "\"."); break;
                 case Button b: b.PerformClick(); break;
-                case RadioButton r: r.Checked = true; break;
-                case CheckBox k: k.Checked = !k.Checked; break;
+                case TabPage p: ((TabControl)p.Parent).SelectedTab = p; break;
                 default: typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty }); break;
             }
         }
@@ -498,6 +509,12 @@ namespace CadHost
                     .Where(a => a != null && _dirs.Contains(Path.GetDirectoryName(a.Location))))
                 .Distinct().ToList();
             int passed = 0, failed = 0;
+            // The self-tests pin the code's own default settings: run them on an empty settings file, whatever the user's.
+            var settings = AppDomain.CurrentDomain.GetAssemblies().Select(x => x.GetType("ElbeRel.Core.UserPreferences", false))
+                .FirstOrDefault(x => x != null)?.GetField("OverridePath");
+            object userConfig = settings?.GetValue(null);
+            string selfTestConfig = Path.Combine(Path.GetTempPath(), "elberel-selftest-" + Guid.NewGuid().ToString("N") + ".config");
+            settings?.SetValue(null, selfTestConfig);
             foreach (var t in asms.SelectMany(Types).OrderBy(t => t.FullName))
             {
                 var run = t.GetMethod("Run", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(bool).MakeByRefType() }, null);
@@ -514,6 +531,8 @@ namespace CadHost
                 _out.WriteLine((ok ? "PASS " : "FAIL ") + t.FullName);
                 if (ok) passed++; else failed++;
             }
+            settings?.SetValue(null, userConfig);
+            File.Delete(selfTestConfig);
             _out.WriteLine(passed + " passed, " + failed + " failed");
             _out.Flush();
             return failed;

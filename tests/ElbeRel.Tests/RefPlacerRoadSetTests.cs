@@ -41,12 +41,15 @@ namespace ElbeRel.Tests
         {
             var t = Run("PLINE 0,0 10,0 10,4 0,4 close", "PLINE 20,20 22,20 22,22 20,22 close",
                 "ELBEREL_REREFENCE_PLACER", "@click btnSelectRef", "1C", "@click btnSelectMove", "1D", "LIST",
-                "@click Only X", "LIST", "@click Reset", "LIST");
+                "@click Only X", "LIST", "@click All", "@click pnlRefGrid[8]", "@click Gap", "@show", "LIST", "@click Reset", "LIST");
             int first = t.IndexOf("Command: LIST", StringComparison.Ordinal), second = t.IndexOf("Command: LIST", first + 1, StringComparison.Ordinal);
-            int third = t.IndexOf("Command: LIST", second + 1, StringComparison.Ordinal);
+            int third = t.IndexOf("Command: LIST", second + 1, StringComparison.Ordinal), fourth = t.IndexOf("Command: LIST", third + 1, StringComparison.Ordinal);
             Assert.Contains("vertex 0: 4,1\n", t.Substring(first, second - first));          // both axes: centre on centre
             Assert.Contains("vertex 0: 4,20\n", t.Substring(second, third - second));        // only X: back, then along X
-            Assert.Contains("vertex 0: 20,20\n", t.Substring(third));                        // reset: where it was
+            // top-right anchor of the reference (an unnamed grid button), the opposite on the movee, then a gap of 1
+            Assert.Contains("Moved by 1, 1\n", t.Substring(second, third - second));
+            Assert.Contains("vertex 0: 11,5\n", t.Substring(third, fourth - third));
+            Assert.Contains("vertex 0: 20,20\n", t.Substring(fourth));                       // reset: where it was
         }
 
         [Fact]
