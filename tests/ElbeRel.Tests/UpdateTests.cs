@@ -148,8 +148,9 @@ namespace ElbeRel.Tests
                 try
                 {
                     key.SetValue("ELBEREL_PATH_ARES", install);
-                    var t = CadHost.CadSession.RunScript(new[] { typeof(ElbeRel.Ares.AresUpdateCommand).Assembly, typeof(elberel.ini.ares.Initializer).Assembly },
-                                                         new[] { "ELBEREL_FORCE_UPDATE", "@click OK" });
+                    var both = new[] { typeof(ElbeRel.Ares.AresUpdateCommand).Assembly, typeof(elberel.ini.ares.Initializer).Assembly };   // the README's ARES start
+                    Assert.Contains("ElbeRel update: 1 updated, 0 up to date", CadHost.CadSession.RunScript(both, new[] { "ELBEREL_UPDATE", "@click OK" }));
+                    var t = CadHost.CadSession.RunScript(both, new[] { "ELBEREL_FORCE_UPDATE", "@click OK" });
                     Assert.Contains("ElbeRel update: 1 updated, 0 up to date", t);
                     Assert.Contains("(command \"_menuload\" \"" + install.Replace('\\', '/') + "elberel-br.xml\")", t);
                     Assert.Equal("<menu/>", File.ReadAllText(install + "elberel-br.xml"));
