@@ -11,6 +11,7 @@ namespace ElbeRel.Tests
 {
     /// <summary>Server files and updates: package download (ELBEREL_PROFILES), the AutoCAD loader and its update command,
     /// each against the file-server stand-in started here on a free 127.0.0.1 port.</summary>
+    [Collection("UserPreferences")]
     public class UpdateTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-update-" + Guid.NewGuid().ToString("N"));
@@ -65,6 +66,25 @@ namespace ElbeRel.Tests
             var synced = CapServerFiles.DownloadPackage("signs-brasil", dest, true, true, _url, 10000);
             Assert.Equal((0, 2, 0), (synced.Downloaded, synced.Skipped, synced.Failed));
             Assert.False(File.Exists(Path.Combine(dest, "stray.txt")));
+        }
+
+        [Fact]
+        public void Profiles_SignsDownloadedAsTheProjectFolderAreInsertedByCode()
+        {
+            Stubs.Servers.FileServer.Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files");   // the stored sign package
+            ElbeRel.Core.UserPreferences.OverridePath = Path.Combine(_dir, "elberel.config");
+            ElbeRel.Core.UserPreferences.Write("FileServerUrl", _url);
+            ElbeRel.Ares.AresLicense.EnforceLicensing = false;
+            try
+            {
+                var t = CadHost.CadSession.RunScript(new[] { typeof(ElbeRel.Ares.AresLicense).Assembly }, new[] {
+                    "ELBEREL_PROJECT_CONFIG", "@set txtFolder " + _dir, "@click OK",
+                    "ELBEREL_PROFILES", "@set cboProfile Brasil", "@set txtLibrary " + Path.Combine(_dir, "library"),
+                    "@set chkSetFolder true", "@click btnDownload", "@close",
+                    "ELBEREL_ROAD_SIGN_INSERT", "@set txtSign R-1", "@click btnInsert", "10,10", "LIST" });
+                Assert.Contains("block R-1 at 10,10", t);
+            }
+            finally { ElbeRel.Ares.AresLicense.EnforceLicensing = true; ElbeRel.Core.UserPreferences.OverridePath = null; }
         }
 
         [Fact]

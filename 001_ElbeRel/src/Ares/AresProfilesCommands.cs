@@ -176,7 +176,7 @@ namespace ElbeRel.Ares
 
             if (form.SetProjectFolder && project != null && project.IsActive())
             {
-                string noTrailing = dest.EndsWith("\\") ? dest : dest + "\\";
+                string noTrailing = dest.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? dest : dest + System.IO.Path.DirectorySeparatorChar;
                 if (item == "signs")
                     project.SetPlacasConvencionais(noTrailing);
                 else if (item == "dwg")
