@@ -36,7 +36,7 @@ namespace ElbeRel.Tests
             typeof(MainFormSingle).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f, v);
 
         // The style API stand-in on a free port, with the settings pointing at it.
-        private static void UseStyleApi()
+        internal static void UseStyleApi()
         {
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();

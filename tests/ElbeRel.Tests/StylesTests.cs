@@ -7,6 +7,7 @@ using Xunit;
 
 namespace ElbeRel.Tests
 {
+    [Collection("UserPreferences")]
     public class StylesTests
     {
         internal static CapStyle NewStyleWithLayersAndPset(CapStyleService svc)
@@ -124,15 +125,22 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
-        public void StyleMigrate_BringsTheDrawingsLayersToTheSavedStyle()
+        public void StyleMigrate_BringsTheDrawingsLayersToTheSavedStyle_FileOrCloud()
         {
             string path = Path.Combine(Path.GetTempPath(), "migrate-" + System.Guid.NewGuid().ToString("N") + ".capstyle");
             using (var s = typeof(CapStyle).Assembly.GetManifestResourceStream("ElbeRel.sample.capstyle"))
             using (var f = File.Create(path)) s.CopyTo(f);
             string t = CadHost.CadSession.RunScript(new[] { typeof(ElbeRel.Ares.AresStyleCommands).Assembly },
                 new[] { "LAYER ELBEREL_SINA_HORIZ", "-ELBEREL_STYLE_MIGRATE " + path, "LAYERS" });
-            File.Delete(path);
             Assert.Contains("ELBEREL_SINA_HORIZ  colour 2", t);
+            Assert.Contains("ELBEREL_SINA_VERT_IMP  colour 5", t);
+
+            // the editor's "Aplicar online em DWG" queues -ELBEREL_SETSTYLE with the cloud style's name
+            StylesEditorTests.UseStyleApi();
+            Assert.True(new OnlineStyleService().SaveToCloud("dois", File.ReadAllText(path)).Success);
+            File.Delete(path);
+            t = CadHost.CadSession.RunScript(new[] { typeof(ElbeRel.Ares.AresStyleCommands).Assembly }, new[] { "ELBEREL_CAPSTYLE_EDITOR",
+                "@click Refresh", "@set lvOnline dois", "@click Aplicar online em DWG", "LAYERS", "@close" });
             Assert.Contains("ELBEREL_SINA_VERT_IMP  colour 5", t);
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using ElbeRel.Core.Styles;
 using Teigha.DatabaseServices;
 using Teigha.EditorInput;
@@ -91,7 +92,9 @@ namespace ElbeRel.Ares
             var pr = doc.Editor.GetString(new PromptStringOptions("\nCapStyle file: ") { AllowSpaces = true });
             if (pr.Status != PromptStatus.OK) return null;
             path = pr.StringResult.Trim().Trim('"');
-            var result = new CapStyleService().Load(path);
+            // A file, or else the name of a cloud style (as Project.LoadStyle loads it).
+            var local = new CapStyleService();
+            var result = File.Exists(path) ? local.Load(path) : new OnlineStyleService().LoadByName(path, local, "");
             if (!result.Success) doc.Editor.WriteMessage("\n" + string.Join("\n", result.Errors) + "\n");
             return result.Success ? result.Value : null;
         }
