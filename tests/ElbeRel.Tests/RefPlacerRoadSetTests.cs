@@ -58,7 +58,8 @@ namespace ElbeRel.Tests
             UseCatalog();
             var t = Run("PLINE 0,0 100,0", "ELBEREL_ROAD_SET", "@click Local", "@click TorsaRa", "@set cmbFolders FAIXAS",
                 "@set lstContent EIXO_DUPLO.dc", "@set gridVars w;0.2", "@click btnApply", "1C", "LIST",
-                "@click btnInvert", "LIST", "@click Editor", "@click Add statement", "@click btnDraw", "@click btnUpdate", "LIST", "@close");
+                "@click btnInvert", "LIST", "@click Editor", "@click Add statement", "@click btnDraw", "@click btnUpdate", "LIST",
+                "@click rdoPolyline", "@click btnApply", "0,50", "100,50", "", "LIST", "@close");   // Enter ends the drawn polyline
             int first = t.IndexOf("Command: LIST", StringComparison.Ordinal), second = t.IndexOf("Command: LIST", first + 1, StringComparison.Ordinal);
             int third = t.IndexOf("Command: LIST", second + 1, StringComparison.Ordinal);
             Assert.Contains("layer SINA_HOR_AM  colour BYLAYER  open  width 0.2\n    vertex 0: 0,0.1\n", t.Substring(first, second - first));
@@ -68,6 +69,7 @@ namespace ElbeRel.Tests
             // the DC editor adds a statement; its text reloads the grid (w back to 0.12)
             Assert.Contains("layer LAYER  colour BYLAYER  open  width 0.1\n    vertex 0: 100,0\n", t.Substring(third));
             Assert.Contains("width 0.12\n    vertex 0: 100,-0.06\n", t.Substring(third));
+            Assert.Contains("width 0.1\n    vertex 0: 0,50\n    vertex 1: 100,50\n", t.Substring(t.LastIndexOf("Command: LIST", StringComparison.Ordinal)));
         }
 
         /// <summary>The DC catalogue stand-in on a free port, serving the test's dc folder; the setting pointing at it.</summary>
