@@ -222,7 +222,7 @@ namespace ElbeRel.Tools
                                     bool trimOutside, bool includeUntouched,
                                     bool closeEdgeIfOpen)
         {
-            CurveElement edge = h.PickCurve("Select the EDGE (closed boundary)");
+            CurveElement edge = h.PickCurve("Select the EDGE (closed boundary)", false);
             if (edge is null) return;
             if (edge.IsLine())
             {
