@@ -96,9 +96,8 @@ namespace ElbeRel.Tests
             Assert.Equal(new[] { 30.0, 10.0 }, p.V[0]);
             Assert.Equal(new[] { 0.0, 0.0 }, p.V[2]);
 
-            // the window comes back after the message, at times after the next line: a second @close for that case
             t = Run("PLINE 0,0 20,0 20,10 0,10 close", "PLINE -5,5 25,5", "ELBEREL_POLYLINE_TOOLS", "@click rbAreaTrimOutside", "@click Run",
-                "1C", "1D", "@click OK", "@close", "@close", "LIST");
+                "1C", "1D", "@click OK", "@close", "LIST");
             Assert.Equal(2, Listed(t).Count);
             Assert.Contains(Listed(t), l => l.V.Length == 4);                                     // the edge stays
         }
