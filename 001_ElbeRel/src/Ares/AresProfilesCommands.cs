@@ -57,8 +57,9 @@ namespace ElbeRel.Ares
         {
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(@"Software\ElbeRel");
-                string raw = key == null ? null : key.GetValue("ELBEREL_PATH_ARES") as string;
+                string raw;
+                using (var key = Registry.CurrentUser.OpenSubKey(@"Software\ElbeRel"))
+                    raw = key == null ? null : key.GetValue("ELBEREL_PATH_ARES") as string;
                 if (string.IsNullOrEmpty(raw))
                     raw = Registry.CurrentUser.GetValue("ELBEREL_PATH_ARES") as string;
                 raw = (raw == null ? "" : raw).Trim().Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
