@@ -29,14 +29,16 @@ namespace CapTrack {
  */
         public static VehicleSourceCatalog LoadDefaultDnit() {
             Assembly asm = typeof(VehicleSource).Assembly;
+            string found = null;
             try {
                 string dir = Path.GetDirectoryName(asm.Location);
                 if (!string.IsNullOrEmpty(dir)) {
                     string file = Path.Combine(dir, "CapTrack", "vehicles.dnit.json");
-                    if (File.Exists(file)) return LoadSourceFile(file);
+                    if (File.Exists(file)) found = file;
                 }
             } catch {
             }
+            if (found != null) return LoadSourceFile(found);
             return LoadEmbeddedDnit();
         }
 
