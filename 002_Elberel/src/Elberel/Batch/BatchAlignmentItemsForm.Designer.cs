@@ -161,6 +161,8 @@ namespace ElbeRel.Batch
             // rdoXY
             //
             this.rdoXY.AutoSize = true;
+            this.rdoXY.AutoCheck = false;
+            this.rdoXY.Click += (s, e) => { this.rdoXY.Checked = true; this.rdoLatLon.Checked = false; };
             this.rdoXY.Checked = true;
             this.rdoXY.Location = new Point(10, 52);
             this.rdoXY.Text = "X / Y";
@@ -168,6 +170,8 @@ namespace ElbeRel.Batch
             // rdoLatLon
             //
             this.rdoLatLon.AutoSize = true;
+            this.rdoLatLon.AutoCheck = false;
+            this.rdoLatLon.Click += (s, e) => { this.rdoLatLon.Checked = true; this.rdoXY.Checked = false; };
             this.rdoLatLon.Location = new Point(70, 52);
             this.rdoLatLon.Text = "Lat / Lon";
             //
