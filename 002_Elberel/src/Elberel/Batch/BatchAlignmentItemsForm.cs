@@ -116,7 +116,12 @@ namespace ElbeRel.Batch
             };
 
             // InitialStation is passed by out, so it must be a field of the spec, not a property.
-            BatchGridHelper.TryNum(txtInitialStation.Text, out spec.InitialStation);
+            if (!BatchGridHelper.TryNum(txtInitialStation.Text, out spec.InitialStation)
+                && (txtInitialStation.Text ?? "").Trim().Length > 0)
+            {
+                lblStatus.Text = "Enter a number for the initial station.";
+                return;
+            }
 
             if (rdoBlockFixed.Checked)
             {
