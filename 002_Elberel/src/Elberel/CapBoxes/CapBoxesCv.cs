@@ -146,16 +146,38 @@ namespace ElbeRel.CapBoxes
             for (int i = 0; i < d.Boxes.Count; i++)
             {
                 var b = d.Boxes[i];
-                sb.Append("    { \"id\": \"").Append(b.Id).Append("\", ")
+                sb.Append("    { \"id\": \"").Append(JsonEscape(b.Id)).Append("\", ")
                   .Append("\"x\": ").Append(b.X.ToString(inv)).Append(", ")
                   .Append("\"y\": ").Append(b.Y.ToString(inv)).Append(", ")
                   .Append("\"width\": ").Append(b.Width.ToString(inv)).Append(", ")
                   .Append("\"height\": ").Append(b.Height.ToString(inv));
-                if (b.Role != null) sb.Append(", \"role\": \"").Append(b.Role).Append("\"");
-                if (b.Text != null) sb.Append(", \"text\": \"").Append(b.Text).Append("\"");
+                if (b.Role != null) sb.Append(", \"role\": \"").Append(JsonEscape(b.Role)).Append("\"");
+                if (b.Text != null) sb.Append(", \"text\": \"").Append(JsonEscape(b.Text)).Append("\"");
                 sb.Append(" }").Append(i < d.Boxes.Count - 1 ? "," : "").Append('\n');
             }
             sb.Append("  ]\n}");
+            return sb.ToString();
+        }
+
+        private static string JsonEscape(string s)
+        {
+            if (s == null) return s;
+            var sb = new StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
             return sb.ToString();
         }
 
