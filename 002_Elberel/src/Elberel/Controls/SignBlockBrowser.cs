@@ -214,7 +214,8 @@ namespace ElbeRel.Controls
                     // The Bitmap copy is made while the stream is still open, so the returned
                     // image does not need the stream afterwards.
                     using (var ms = new MemoryStream(bytes))
-                        return new Bitmap(Image.FromStream(ms));
+                    using (var src = Image.FromStream(ms))
+                        return new Bitmap(src);
                 }
                 catch { /* unreadable image: try the next extension */ }
             }
