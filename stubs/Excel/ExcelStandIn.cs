@@ -24,6 +24,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlFileFormat
     {
         xlOpenXMLWorkbook = 51,
+        xlOpenXMLWorkbookMacroEnabled = 52,
         xlExcel8 = 56,
     }
 

@@ -261,9 +261,12 @@ namespace ElbeRel.Core.Export
                 // This overwrites any earlier preview without a prompt, since alerts are off.
                 string previewPath = BuildPreviewPath(templatePath);
                 string ext = Path.GetExtension(templatePath).ToLower();
-                // 51 is the Excel Open XML workbook format and 56 is the Excel 97–2003 format. Any
-                // extension other than ".xlsx", including ".xlsm", is saved as 56.
-                int fmt = ext == ".xlsx" ? 51 : 56;
+                // 51 is the Excel Open XML workbook format and 56 is the Excel 97–2003 format.
+                // ".xlsm" is saved as a macro-enabled Open XML workbook; any other extension is
+                // saved as 56.
+                int fmt = ext == ".xlsx" ? 51
+                        : ext == ".xlsm" ? (int)XlFileFormat.xlOpenXMLWorkbookMacroEnabled
+                        : 56;
 
                 workbook.SaveAs(previewPath,
                     fmt,
@@ -287,8 +290,16 @@ namespace ElbeRel.Core.Export
             }
             catch (Exception ex)
             {
-                // Any other COM or I/O error ends up here, and the finally block still closes the
-                // workbook if it is open.
+                // Any other COM or I/O error ends up here; the workbook is closed if it is open
+                // and the hidden Excel instance is quit.
+                if (workbook != null)
+                {
+                    workbook.Close(false);
+                    Release(workbook);
+                    workbook = null;
+                }
+                if (excelApp != null)
+                    excelApp.Quit();
                 return ServiceResult.Fail("Preview error: " + ex.Message);
             }
             finally
@@ -357,11 +368,20 @@ namespace ElbeRel.Core.Export
             }
             catch (Exception ex)
             {
+                if (workbook != null)
+                {
+                    workbook.Close(false);
+                    Release(workbook);
+                    workbook = null;
+                }
+                if (excelApp != null)
+                    excelApp.Quit();
                 return ServiceResult.Fail("Preview error: " + ex.Message);
             }
             finally
             {
-                // Only the COM reference is released. Excel stays open for the user.
+                // Only the COM reference is released. After a successful preview Excel stays open
+                // for the user.
                 if (excelApp != null)
                     Release(excelApp);
             }
