@@ -343,7 +343,7 @@ namespace ElbeRel.Core.Projects
             }
 
             // 4) regional default for the United Kingdom
-            if (Culture == ProjectCulture.UnitedKingdom)
+            if (Culture == ProjectCulture.UnitedKingdom && cs == "")
             {
                 approach = "culture default";
                 return "BNG";
