@@ -257,7 +257,7 @@ namespace ElbeRel.Core.Styles
         private static bool IsDefaultCompatible(string type, string defaultValue)
         {
             if (string.IsNullOrEmpty(defaultValue)) return true;
-            switch (type)
+            switch (type?.ToLowerInvariant())
             {
                 case "real": return double.TryParse(defaultValue, out _);
                 case "integer": return int.TryParse(defaultValue, out _);
