@@ -238,9 +238,9 @@ namespace ElbeRel.Core.Styles
                 else info.Tacha = TextSemTacha;
             }
             // formato "faixa contínua com dispositivo": C + dev + cad
-            else if (quarto.Length >= 2 && quarto[0] == 'C' && IsDispositivo(quarto.Substring(0,2)))
+            else if (quarto.Length >= 3 && quarto[0] == 'C' && IsDispositivo(quarto.Substring(1,2)))
             {
-                info.CadenciaTacha = ((int)LeadingDouble(quarto.Substring(2))).ToString(CultureInfo.InvariantCulture);
+                info.CadenciaTacha = ((int)LeadingDouble(quarto.Substring(3))).ToString(CultureInfo.InvariantCulture);
                 info.Tacha = DispositivoToText(quarto.Substring(1,2));
             }
             // formato "só tacha": dev + cad
@@ -257,14 +257,15 @@ namespace ElbeRel.Core.Styles
             // material: quarto ou quinto token contém '+'
             if (last >= 5)
             {
-                // With six or more tokens the fifth is checked, with exactly five the fourth, and
+                // With six or more tokens the fifth is checked, with exactly five the fifth then the fourth, and
                 // only a token holding '+' is taken; in "SINA_HOR_BR_20x05TA_+_FX001" this gives
                 // Material "+".
                 if (parts[4].IndexOf('+') >= 0) info.Material = parts[4];
             }
             else if (last >= 4)
             {
-                if (parts[3].IndexOf('+') >= 0) info.Material = parts[3];
+                if (parts[4].IndexOf('+') >= 0) info.Material = parts[4];
+                else if (parts[3].IndexOf('+') >= 0) info.Material = parts[3];
             }
 
             return info;
