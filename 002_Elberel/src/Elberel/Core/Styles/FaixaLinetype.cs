@@ -99,6 +99,7 @@ namespace ElbeRel.Core.Styles
                     np.DeviceCode = s.Substring(0, 2).ToUpperInvariant();
                     // "to50" gives "TO", 50 and "TO50"; with no number Mark is 0, so "ta" gives
                     // "TA0". Mark keeps its sign while Name uses the absolute value.
+                    if (!IsPlainNumber(s.Substring(2))) return false;
                     np.Mark = LeadingDouble(s.Substring(2));
                     np.Name = np.DeviceCode + Num(Math.Abs(np.Mark));
                 }
@@ -173,6 +174,14 @@ namespace ElbeRel.Core.Styles
             }
             double v;
             return double.TryParse(s.Substring(0, i), NumberStyles.Any, CultureInfo.InvariantCulture, out v) ? v : 0;
+        }
+
+        // vazio ou apenas um numero (sinal, digitos, um separador decimal)
+        private static bool IsPlainNumber(string s)
+        {
+            s = (s ?? "").Trim().Replace(",", ".");
+            double v;
+            return s.Length == 0 || double.TryParse(s, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out v);
         }
 
         private static string Num(double v)
