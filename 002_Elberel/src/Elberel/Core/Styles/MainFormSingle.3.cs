@@ -64,7 +64,7 @@ namespace ElbeRel.Core.Styles
 
         private static string? vA_ShowInputDialog(string prompt, string title, string defaultValue)
         {
-            var form = new Form
+            using var form = new Form
             {
                 Text = title,
                 Size = new Size(300, 130),
@@ -529,14 +529,15 @@ namespace ElbeRel.Core.Styles
                 using (var brush = new SolidBrush(color))
                     g.FillRectangle(brush, 1, 1, 16, 16);
                 g.DrawRectangle(Pens.Gray, 1, 1, 15, 15);
-                g.DrawString(label, new Font("Segoe UI", 8), Brushes.Black, 22, 2);
+                using (var font = new Font("Segoe UI", 8))
+                    g.DrawString(label, font, Brushes.Black, 22, 2);
             }
             return bmp;
         }
 
         private static string? l_ShowInputDialog(string prompt, string title, string defaultValue)
         {
-            var form = new Form { Text = title, Size = new Size(300, 130), StartPosition = FormStartPosition.CenterParent, FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false };
+            using var form = new Form { Text = title, Size = new Size(300, 130), StartPosition = FormStartPosition.CenterParent, FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false };
             var lbl = new Label { Text = prompt, Location = new Point(10, 10), AutoSize = true };
             var txt = new TextBox { Text = defaultValue, Location = new Point(10, 35), Width = 260 };
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(110, 65), Width = 75 };

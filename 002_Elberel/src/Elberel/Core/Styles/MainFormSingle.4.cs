@@ -183,14 +183,15 @@ public partial class MainFormSingle : Form
             using (var brush = new SolidBrush(color))
                 g.FillRectangle(brush, 1, 1, 16, 16);
             g.DrawRectangle(Pens.Gray, 1, 1, 15, 15);
-            g.DrawString(label, new Font("Segoe UI", 8), Brushes.Black, 22, 2);
+            using (var font = new Font("Segoe UI", 8))
+                g.DrawString(label, font, Brushes.Black, 22, 2);
         }
         return bmp;
     }
 
     static string lD_ShowInputDialog(string prompt, string title, string defaultValue)
     {
-        var f = new Form
+        using var f = new Form
         {
             Text = title, Size = new Size(300, 130),
             StartPosition = FormStartPosition.CenterParent,
@@ -467,13 +468,14 @@ public partial class MainFormSingle : Form
 
         var attrs = dgvTitleOverrides.Rows.Cast<DataGridViewRow>()
             .Where(r => !r.IsNewRow && !string.IsNullOrEmpty(SafeCell(r, "AttrKey")?.ToString()))
+            .GroupBy(r => SafeCell(r, "AttrKey").ToString())
             .ToDictionary(
-                r => SafeCell(r, "AttrKey").ToString(),
-                r => new TitleBlockAttribute { Value = SafeCell(r, "AttrValue")?.ToString() ?? "" });
+                grp => grp.Key,
+                grp => new TitleBlockAttribute { Value = SafeCell(grp.Last(), "AttrValue")?.ToString() ?? "" });
         entry.TitleBlockAttributes = attrs.Any() ? attrs : null;
 
         // Key rename
-        if (newKey != key && !string.IsNullOrEmpty(newKey))
+        if (newKey != key && !string.IsNullOrEmpty(newKey) && !_formatos.ContainsKey(newKey))
         {
             _formatos.Remove(key);
             _formatos[newKey] = entry;
