@@ -50,6 +50,7 @@ namespace ElbeRel.Core.Styles
                 .ToList();
             _availableFull = available;
             r_txtFilter.Clear();
+            r_lvAvailable.Items.Clear();
             foreach (var col in available)
             {
                 var item = new ListViewItem(col.Name);
@@ -342,7 +343,7 @@ namespace ElbeRel.Core.Styles
         {
             if (_styleApplier == null) return;
             if (string.IsNullOrEmpty(_currentFilePath)) SaveAs(); else Save();
-            if (_isDirty) return;   // save was canceled
+            if (_isDirty || string.IsNullOrEmpty(_currentFilePath)) return;   // save was canceled
             _styleApplier.MigrateStyle(source);
         }
 
@@ -394,7 +395,6 @@ namespace ElbeRel.Core.Styles
 
         private void OpenFile()
         {
-            _loadedFromOnlineName = null;   // going local now; online context ends
             if (_isDirty && !ConfirmDiscard(ElbeRel.Resources.Strings.openAnotherFile))
                 return;
 
@@ -440,6 +440,7 @@ namespace ElbeRel.Core.Styles
             _loadedToDwg     = false;
             _style           = result.Value;
             _currentFilePath = filePath;
+            _loadedFromOnlineName = null;   // going local now; online context ends
             _isDirty         = false;
             PopulateTabs();
             SetControlsEnabled(true);
@@ -681,8 +682,8 @@ namespace ElbeRel.Core.Styles
                     if (string.IsNullOrEmpty(_currentFilePath)) SaveAs();
                     else Save();
 
-                    // If save was canceled, _isDirty will still be true
-                    if (_isDirty) return;
+                    // Save/SaveAs applies the style itself (or offers to) once saved.
+                    return;
                 }
 
                 string drawingName = _styleApplier.CurrentDrawingName ?? "current drawing";
@@ -736,6 +737,8 @@ namespace ElbeRel.Core.Styles
             _psetData.Clear();
             _psetNames.Clear();
             _psetDescriptions.Clear();
+            foreach (ListViewItem it in lvPsetType.Items)
+                if (!ReferenceEquals(it.Font, lvPsetType.Font)) it.Font.Dispose();
             lvPsetType.Items.Clear();
 
             // Seed with the built-in sets — always show them in the left list.
@@ -805,7 +808,9 @@ namespace ElbeRel.Core.Styles
                 FontStyle fs = FontStyle.Regular;
                 if (hasProps) fs |= FontStyle.Bold;
                 if (custom)   fs |= FontStyle.Italic;
+                Font old = it.Font;
                 it.Font = new Font(lvPsetType.Font, fs);
+                if (!ReferenceEquals(old, lvPsetType.Font)) old.Dispose();
             }
         }
 
@@ -822,12 +827,14 @@ namespace ElbeRel.Core.Styles
 
         // ---- Paint: highlight rows that are set ---------------------
 
+        private static readonly Font _setRowFont = new Font("Segoe UI", 9f, FontStyle.Bold);
+
         private void dgv_RowPrePaint(object sender, DataGridViewRowPrePaintEventArgs e)
         {
             if (dgvProperties.Rows[e.RowIndex].Tag is PropertyRow pr && pr.IsSet)
             {
                 dgvProperties.Rows[e.RowIndex].DefaultCellStyle.BackColor = Color.FromArgb(230, 240, 255); // very light blue
-                dgvProperties.Rows[e.RowIndex].DefaultCellStyle.Font      = new Font("Segoe UI", 9f, FontStyle.Bold);
+                dgvProperties.Rows[e.RowIndex].DefaultCellStyle.Font      = _setRowFont;
                 dgvProperties.Rows[e.RowIndex].DefaultCellStyle.ForeColor = Color.SteelBlue;
             }
         }
