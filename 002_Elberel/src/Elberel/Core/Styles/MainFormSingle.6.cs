@@ -367,14 +367,16 @@ namespace ElbeRel.Core.Styles
             if (dgvProperties.SelectedRows.Count == 0) return;
             int idx = dgvProperties.SelectedRows[0].Index;
             if (idx == 0) return;
+            int listIdx = PsetListIndexOf(idx);
+            if (listIdx <= 0) return;
 
             PsetSaveCurrentDgv();
             var list = _psetData[_currentPsetKey];
-            var item = list[idx];
-            list.RemoveAt(idx);
-            list.Insert(idx - 1, item);
+            var item = list[listIdx];
+            list.RemoveAt(listIdx);
+            list.Insert(listIdx - 1, item);
             PsetLoadType(_currentPsetKey);
-            dgvProperties.Rows[idx - 1].Selected = true;
+            dgvProperties.Rows[listIdx - 1].Selected = true;
             PsetRaiseChanged();
         }
 
@@ -383,15 +385,29 @@ namespace ElbeRel.Core.Styles
             if (dgvProperties.SelectedRows.Count == 0) return;
             int idx = dgvProperties.SelectedRows[0].Index;
             if (idx >= dgvProperties.Rows.Count - 2) return;
+            int listIdx = PsetListIndexOf(idx);
+            if (listIdx < 0) return;
 
             PsetSaveCurrentDgv();
             var list = _psetData[_currentPsetKey];
-            var item = list[idx];
-            list.RemoveAt(idx);
-            list.Insert(idx + 1, item);
+            if (listIdx >= list.Count - 1) return;
+            var item = list[listIdx];
+            list.RemoveAt(listIdx);
+            list.Insert(listIdx + 1, item);
             PsetLoadType(_currentPsetKey);
-            dgvProperties.Rows[idx + 1].Selected = true;
+            dgvProperties.Rows[listIdx + 1].Selected = true;
             PsetRaiseChanged();
+        }
+
+        // Maps a grid row index to its index in the saved list (rows with an empty Var are not saved).
+        private int PsetListIndexOf(int gridIdx)
+        {
+            var row = dgvProperties.Rows[gridIdx];
+            if (row.IsNewRow || string.IsNullOrEmpty(SafeCell(row, "colVar")?.ToString())) return -1;
+            int n = 0;
+            for (int r = 0; r < gridIdx; r++)
+                if (!dgvProperties.Rows[r].IsNewRow && !string.IsNullOrEmpty(SafeCell(dgvProperties.Rows[r], "colVar")?.ToString())) n++;
+            return n;
         }
 
         private void PsetRaiseChanged() { if (_psetPopulating) return; OnTabDataChanged(); }
