@@ -322,7 +322,7 @@ namespace ElbeRel.Data
             {
                 var sb = new StringBuilder();
                 foreach (var k in keyColumns)
-                    sb.Append(r.TryGetValue(k, out var v) ? GetData(v).Trim() : "");
+                    sb.Append(r.TryGetValue(k, out var v) ? GetData(v).Trim() : "").Append('\u001F');
                 var s = sb.ToString();
                 return caseSensitive ? s : s.ToLowerInvariant();
             }
