@@ -288,8 +288,9 @@ namespace ElbeRel.Geo
 		{
 			if (!string.IsNullOrEmpty(txtContent.Text))
 			{
-				// Clipboard failures are discarded, so the dialog stays open with no message.
-				try { Clipboard.SetText(txtContent.Text); } catch (Exception) { }
+				// Clipboard failures are reported in a message box, and the dialog stays open.
+				try { Clipboard.SetText(txtContent.Text); }
+				catch (Exception ex) { MessageBox.Show(this, "Copy failed: " + ex.Message, "Copy", MessageBoxButtons.OK, MessageBoxIcon.Warning); }
 			}
 		}
 
