@@ -163,7 +163,8 @@ namespace ElbeRel
             using var g = Graphics.FromImage(bmp);
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.Clear(Color.Transparent);
-            g.FillEllipse(new SolidBrush(c), 2, 2, 10, 10);
+            using var brush = new SolidBrush(c);
+            g.FillEllipse(brush, 2, 2, 10, 10);
             return bmp;
         }
 
