@@ -59,7 +59,7 @@ public static class DcCatalog
             names.Add("..");
             foreach (var dir in Directory.GetDirectories(pastaDc)) names.Add(Path.GetFileName(dir));
         }
-        catch (IOException)
+        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
             // An unreadable directory is just an empty/partial list, never an error worth
             // reporting for a single catalog panel.
@@ -77,7 +77,7 @@ public static class DcCatalog
             if (string.IsNullOrEmpty(dir) || !Directory.Exists(dir)) return names;
             foreach (var file in Directory.GetFiles(dir, "*.txt")) names.Add(Path.GetFileNameWithoutExtension(file));
         }
-        catch (IOException)
+        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
             // As above: a single unreadable directory never fails the whole listing.
         }
@@ -93,7 +93,7 @@ public static class DcCatalog
             var p = Path.Combine(dir ?? "", name + ".txt");
             return File.Exists(p) ? File.ReadAllText(p) : "";
         }
-        catch (IOException)
+        catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
         {
             return "";
         }
