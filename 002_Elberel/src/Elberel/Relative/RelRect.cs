@@ -182,7 +182,11 @@ public struct RelRect
                 result.Positions[e.Id] = new RelRect(0, 0, e.Width, e.Height);
             }
 
-            foreach (var e in doc.Elements)
+            var order = new List<Element>();
+            var seen = new HashSet<string>();
+            foreach (var e in doc.Elements) AddInOrder(doc, e, seen, order);
+
+            foreach (var e in order)
             {
                 if (e.Relations == null || e.Relations.Count == 0) continue;
 
@@ -222,6 +226,23 @@ public struct RelRect
                 doc.Module.Height = result.Module.H;
             }
             return result;
+        }
+
+        static void AddInOrder(CapRelativeDocument doc, Element e, HashSet<string> seen, List<Element> order)
+        {
+            if (!seen.Add(e.Id)) return;
+            if (e.Relations != null)
+            {
+                foreach (var rel in e.Relations)
+                {
+                    foreach (string dep in rel.Dependencies())
+                    {
+                        var d = doc.FindById(dep);
+                        if (d != null) AddInOrder(doc, d, seen, order);
+                    }
+                }
+            }
+            order.Add(e);
         }
 
         static bool TryResolveReference(Relation rel, Dictionary<string, RelRect> positions, out RelRect rect)
@@ -291,6 +312,12 @@ public struct RelRect
 
         static bool DependsOn(CapRelativeDocument doc, string fromId, string targetId)
         {
+            return DependsOn(doc, fromId, targetId, new HashSet<string>());
+        }
+
+        static bool DependsOn(CapRelativeDocument doc, string fromId, string targetId, HashSet<string> visited)
+        {
+            if (!visited.Add(fromId)) return false;
             var n = doc.FindById(fromId);
             if (n == null) return false;
             foreach (var rel in n.Relations)
@@ -298,7 +325,7 @@ public struct RelRect
                 foreach (string dep in rel.Dependencies())
                 {
                     if (dep == targetId) return true;
-                    if (DependsOn(doc, dep, targetId)) return true;
+                    if (DependsOn(doc, dep, targetId, visited)) return true;
                 }
             }
             return false;
