@@ -88,7 +88,7 @@ public static class RelativeEditing
                 {
                     foreach (string dep in rel.Dependencies())
                     {
-                        if (idToIndex.TryGetValue(dep, out int d))
+                        if (idToIndex.TryGetValue(dep, out int d) && !dependents[k].Contains(d))
                         {
                             dependents[k].Add(d);
                             indeg[k]++;
