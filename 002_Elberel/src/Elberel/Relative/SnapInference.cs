@@ -112,9 +112,10 @@ public sealed class SnapTarget
             bool vertical = Math.Abs(dvy) >= Math.Abs(dvx);
 
             var line = new List<int>();
-            double bestEdge = RefEdge(best, vertical, dvy >= 0);
+            bool positiveSide = vertical ? dvy >= 0 : dvx >= 0;
+            double bestEdge = RefEdge(best, vertical, positiveSide);
             for (int i = 0; i < targets.Count; i++)
-                if (Math.Abs(RefEdge(targets[i].Rect, vertical, dvy >= 0) - bestEdge) <= threshold)
+                if (Math.Abs(RefEdge(targets[i].Rect, vertical, positiveSide) - bestEdge) <= threshold)
                     line.Add(i);
 
             line.Sort((a, b) => CrossMin(targets[a].Rect, vertical).CompareTo(CrossMin(targets[b].Rect, vertical)));
