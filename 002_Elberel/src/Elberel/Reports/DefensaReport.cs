@@ -114,7 +114,7 @@ namespace ElbeRel.Reports
             bool hasTag = up.Contains("BARREIRA");
             bool hasDefensa = up.Contains("DEFENSA") || up.Contains("DEF_");
             if (!hasTag && !hasDefensa) return false;
-            return HasActionSuffix(up);
+            return HasActionSuffix(up.Replace("_MANUAL", ""));
         }
 
         internal static string ItemFromLayer(string layer)
