@@ -251,7 +251,7 @@ namespace ElbeRel.Utils
             // The key press is consumed, so Enter is not handled as ordinary input by the
             // single-line box.
             e.SuppressKeyPress = true;
-            chkGap.Checked = true; // ENTER enables the gap
+            if (chkGap.Enabled) chkGap.Checked = true; // ENTER enables the gap when allowed
             param_Changed(sender, e);
         }
 
