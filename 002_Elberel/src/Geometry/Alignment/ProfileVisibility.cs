@@ -51,10 +51,10 @@ public static class ProfileVisibility
     {
         CurveElement circle = CurveElement.CreateCircle(P.x, P.y, sightDistance);
         Point target = null;
-        double best = decreasing ? double.PositiveInfinity : double.NegativeInfinity;
+        double best = decreasing ? double.NegativeInfinity : double.PositiveInfinity;
         foreach (Point q in profile.DoInt(circle, false, 1e-09))
         {
-            if (decreasing ? (q.x < P.x - prec && q.x < best) : (q.x > P.x + prec && q.x > best))
+            if (decreasing ? (q.x < P.x - prec && q.x > best) : (q.x > P.x + prec && q.x < best))
             {
                 best = q.x;
                 target = q;
