@@ -98,7 +98,8 @@ public static class StationIntervalMath
         double cursor = lo;
         foreach (StationInterval iv in u)
         {
-            if (iv.Start - cursor > prec) result.Add(new StationInterval(cursor, iv.Start));
+            double gapEnd = Math.Min(iv.Start, hi);
+            if (gapEnd - cursor > prec) result.Add(new StationInterval(cursor, gapEnd));
             if (iv.End > cursor) cursor = iv.End;
         }
         if (hi - cursor > prec) result.Add(new StationInterval(cursor, hi));
