@@ -113,6 +113,6 @@ namespace Geometry
             return index < parts.Length ? parts[index].Trim() : "";
         }
 
-        static double ToDouble(object v) { try { return Convert.ToDouble(v, Inv); } catch { return 0; } }
+        static double ToDouble(object v) { try { return Convert.ToDouble(v, Inv); } catch { return double.NaN; } }
     }
 }
