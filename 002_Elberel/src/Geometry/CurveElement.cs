@@ -245,7 +245,7 @@ public class CurveElement : ICurve, IGeometry
             reversed = true;
             Swap(ref aStart, ref aEnd);
         }
-        if (!byNearestVertexes) Swap(ref aStart, ref aEnd);
+        if (!byNearestVertexes) { Swap(ref aStart, ref aEnd); reversed = !reversed; }
 
         double[] just = new double[divs * 2 + 2];
         // first vertex interpolates the STARTS
@@ -1651,7 +1651,7 @@ public class CurveElement : ICurve, IGeometry
     /// <summary>
     /// Signed area of the element as a planar polygon: shoelace sum over the
     /// chords plus, for every arc segment, the circular segment area
-    /// 0.5·R²·(θ − sin θ) (subtracted for positive bulges, added for negative).
+    /// 0.5·R²·(θ − sin θ) (added for positive bulges, subtracted for negative).
     /// For an OPEN element the closing term (last→first) is added.
     /// </summary>
     public double SignedArea()
@@ -1678,7 +1678,7 @@ public class CurveElement : ICurve, IGeometry
                     double theta = 4.0 * Math.Atan(Math.Abs(a.B));
                     double R = chord / (2.0 * Math.Sin(theta / 2.0));
                     double circSegmentArea = 0.5 * R * R * (theta - Math.Sin(theta));
-                    arcSum -= Math.Sign(a.B) * circSegmentArea;
+                    arcSum += Math.Sign(a.B) * circSegmentArea;
                 }
             }
         }
@@ -2140,7 +2140,7 @@ public class CurveElement : ICurve, IGeometry
             : 0.0;
         double lo = opt.MinorInterval - phase;
         if (Math.Abs(lo - opt.MinorInterval) < FloatPrecision) lo = 0.0;
-        double stepRaw = lo / factor;
+        double stepRaw = (lo == 0.0 ? 0.0 : lo - opt.MinorInterval) / factor;
         double maxJump = opt.MinorInterval / factor;
 
         var divs = Divider(maxJump, new DividerOptions
@@ -3574,7 +3574,7 @@ public class CurveElement : ICurve, IGeometry
     /// <summary>LengthFactor, or 1 when it is not set.</summary>
     public double EffectiveLengthFactor => LengthFactor == 0.0 ? 1.0 : LengthFactor;
 
-    public double LengthNormalized() => EffectiveLengthFactor * (Length() + LengthInitial);
+    public double LengthNormalized() => EffectiveLengthFactor * Length() + LengthInitial;
 
     /// <summary>
     /// Converts a raw length to a station. With station equations they are applied;
@@ -3603,6 +3603,8 @@ public class CurveElement : ICurve, IGeometry
     public double LengthNormalisedToReal(double station, bool inverted = false)
     {
         double raw = (station - LengthInitial) / EffectiveLengthFactor;
+        if (HasStationEquations()) raw = StationToRaw(station);
+        else if (inverted) raw = Length() - raw;
         if (raw > Length() + 1e-6) return -1.0;
         return raw;
     }

@@ -473,11 +473,11 @@ namespace Geometry
               bool rev = c.NormaliseToCCW();
               rr("normalise: CCW → no-op (reversed=false)", !rev); }
 
-            // CCW square (0,0)->(1,0)->(1,1)->(0,1)->(0,0) with bulge=-1 on V0->V1
+            // CCW square (0,0)->(1,0)->(1,1)->(0,1)->(0,0) with bulge=1 on V0->V1
             // (semicircle, chord=1, r=0.5, lens area=π/8). The arc bulges
             // outward, away from the interior. Total = 1 + π/8 ≈ 1.39269910.
             { CurveElement c = new CurveElement();
-              c.AppendVertXYB(0, 0, -1.0);
+              c.AppendVertXYB(0, 0, 1.0);
               c.AppendVertXYB(1, 0, 0);
               c.AppendVertXYB(1, 1, 0);
               c.AppendVertXYB(0, 1, 0);
@@ -487,10 +487,10 @@ namespace Geometry
                  rt(c.SignedArea(), expected),
                  $"got {c.SignedArea():R}, expected {expected:R}"); }
 
-            // Positive bulge of the same magnitude bulges inward and takes the
+            // Negative bulge of the same magnitude bulges inward and takes the
             // lens out of the square: 1 − π/8 ≈ 0.60730092.
             { CurveElement c = new CurveElement();
-              c.AppendVertXYB(0, 0, 1.0);
+              c.AppendVertXYB(0, 0, -1.0);
               c.AppendVertXYB(1, 0, 0);
               c.AppendVertXYB(1, 1, 0);
               c.AppendVertXYB(0, 1, 0);

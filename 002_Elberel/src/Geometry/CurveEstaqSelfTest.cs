@@ -11,7 +11,7 @@ using System.Collections.Generic;
 //
 //   • L = 1000, minor = 100, major = 1000       → 10 marks, 1 major
 //                                                  at station 1000
-//   • Initial = 46483.8985 (BR010 V0)            → first mark at 46600
+//   • Initial = 46483.8985 (BR010 V0)            → first mark at 46500
 //                                                  (the first
 //                                                  multiple-of-minor
 //                                                  inside the range)
@@ -76,9 +76,9 @@ namespace Geometry
             // ========================================================
             // Invariant 2 — BR010 Initial = 46483.8985
             // ========================================================
-            // The first multiple of 100 >= 46483.8985 is 46600 so the
-            // first Estaq mark lands at 46600. Walking to +1000 gives
-            // marks at 46600..47400 — 9 marks. The only major is 47000.
+            // The first multiple of 100 >= 46483.8985 is 46500 so the
+            // first Estaq mark lands at 46500. Walking to +1000 gives
+            // marks at 46500..47400 — 10 marks. The only major is 47000.
             {
                 var ce = new CurveElement();
                 ce.AppendVertXYB(0, 0, 0);
@@ -89,21 +89,21 @@ namespace Geometry
                 var opts = new StationOptions { MinorInterval = 100, MajorInterval = 1000 };
                 var marks = ce.Estaq(opts);
 
-                Record("BR010: 9 marks (46600..47400)",
-                    marks.Count == 9,
+                Record("BR010: 10 marks (46500..47400)",
+                    marks.Count == 10,
                     $"got {marks.Count}");
-                if (marks.Count >= 9)
+                if (marks.Count >= 10)
                 {
-                    Record("BR010: first mark at station 46600",
-                        Approx(marks[0].Station, 46600.0));
+                    Record("BR010: first mark at station 46500",
+                        Approx(marks[0].Station, 46500.0));
                     Record("BR010: first mark NOT major",
                         !marks[0].IsMajor);
                     // Find the 47000 mark & ensure it's the major one.
                     Record("BR010: mark at 47000 IS major",
-                        marks[4].IsMajor && Approx(marks[4].Station, 47000.0));
+                        marks[5].IsMajor && Approx(marks[5].Station, 47000.0));
                     Record("BR010: major label = '47+000'",
-                        marks[4].MajorLabel == "47+000",
-                        $"got '{marks[4].MajorLabel}'");
+                        marks[5].MajorLabel == "47+000",
+                        $"got '{marks[5].MajorLabel}'");
                 }
             }
 
