@@ -45,7 +45,7 @@ namespace Geometry
             var samples = working.Divider(req.SegmentOrDivisions, opts);
             result.Ok = samples.Count > 0;
             result.Message = result.Ok ? "OK" : "Not possible to determine, review values.";
-            if (req.SegmentOrDivisions != 0) result.Readout = path.Length() / req.SegmentOrDivisions;
+            if (req.SegmentOrDivisions != 0) result.Readout = working.Length() / req.SegmentOrDivisions;
 
             if (req.Object == DividerObject.Sectionate)
             {
