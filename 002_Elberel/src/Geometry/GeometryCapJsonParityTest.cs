@@ -137,6 +137,7 @@ namespace Geometry
                     var mc2 = new MultiCurve();
                     bool reParsed = mc2.FromCapJson(emitted);
                     T("multicurve.fixture: idempotent re-parse", reParsed
+                        && mc.Curves.Count == 2
                         && mc.Curves.Count == mc2.Curves.Count
                         && CurvesSemanticEqual(mc.Curves[0], mc2.Curves[0])
                         && CurvesSemanticEqual(mc.Curves[1], mc2.Curves[1]));
