@@ -32,7 +32,7 @@ namespace Geometry.Hatching
 
             CurveElement boundaryCCW = CloneGeometry(boundary);
             boundaryCCW.NormaliseToCCW();
-            if (!boundaryCCW.IsClockwise()) boundaryCCW.Reverse();
+            if (boundaryCCW.IsClockwise()) boundaryCCW.Reverse();
 
             boundaryCCW.GetBoundingBox(out _, out _, out _, out _,
                                        out double w, out double h);
@@ -130,10 +130,13 @@ namespace Geometry.Hatching
             if (stepY <= 0) stepY = stepX;
             if (stepX <= 0 || stepY <= 0) return result;
 
-            boundary.GetBoundingBox(out _, out _, out _, out _,
+            boundary.GetBoundingBox(out double x0, out double x1, out double y0, out double y1,
                                     out double w, out double h);
-            int nx = (int)Math.Round(w / stepX) + 1;
-            int ny = (int)Math.Round(h / stepY) + 1;
+            // Grid stays centred on the origin but reaches the boundary's farthest corner, at any angle.
+            double reach = Math.Sqrt(Math.Pow(Math.Max(Math.Abs(x0 - req.OriginX), Math.Abs(x1 - req.OriginX)), 2)
+                                   + Math.Pow(Math.Max(Math.Abs(y0 - req.OriginY), Math.Abs(y1 - req.OriginY)), 2));
+            int nx = Math.Max((int)Math.Round(w / stepX) + 1, (int)Math.Ceiling(reach / stepX));
+            int ny = Math.Max((int)Math.Round(h / stepY) + 1, (int)Math.Ceiling(reach / stepY));
             double cx = req.OriginX;
             double cy = req.OriginY;
 
