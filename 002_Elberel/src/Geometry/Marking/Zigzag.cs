@@ -68,7 +68,7 @@ namespace Geometry.Marking
                 x += seg;
                 seg = (seg == seg1) ? seg2 : seg1;
             }
-            if (Math.Abs(Mod(end, seg1 + seg2) - seg1) < 1e-3
+            if (Math.Abs(Mod(end - startFrom, seg1 + seg2) - seg1) < 1e-3
                 && (stations.Count == 0 || Math.Abs(stations[stations.Count - 1] - end) > 1e-6))
                 stations.Add(end);
             return stations;
