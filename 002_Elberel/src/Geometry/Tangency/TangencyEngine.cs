@@ -237,7 +237,7 @@ namespace Geometry.Tangency
                     int last = work.VertsUbound - 1;
                     if (last >= 1 && work.Vertices[last].B == 0.0)
                     {
-                        var candidate = FilletAtVertex(work, radius, last, false, out bool ok);
+                        var candidate = FilletAtVertex(work, radius, last, chamfer, out bool ok);
                         if (candidate != null && candidate.VertsUbound == work.VertsUbound + 1)
                         {
                             work = candidate;
