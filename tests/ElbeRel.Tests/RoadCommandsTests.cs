@@ -98,6 +98,15 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
+        public void Road_item_batch_keeps_coordinates_mode_when_X_Y_is_picked()
+        {
+            var t = Run("PLINE -1,-1 1,-1 1,1 -1,1 close", "BLOCK", "MARCO", "0,0", "1C",
+                "ELBEREL_ROAD_ITEM_BATCH_INSERT", "@set grid MARCO;10;20", "@set cboBlock A", "@click Coordinates:",
+                "@click X / Y", "@set cboX B", "@set cboY C", "@click Insert", "@close", "LIST");
+            Assert.Contains("block MARCO at 10,20 rotation 0 scale 1", t);
+        }
+
+        [Fact]
         public void Insert_road_item_takes_the_block_from_the_library_and_places_it_along_the_eixo()
         {
             Directory.CreateDirectory(Path.Combine(_dir, "lib", "sinais"));
