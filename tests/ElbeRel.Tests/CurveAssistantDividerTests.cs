@@ -168,6 +168,16 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
+        public void Divider_readout_is_the_segment_of_the_lengthened_path()
+        {
+            var path = Geometry.CurveElement.CreateLine(0, 0, 100, 0);
+            var plan = Geometry.DividerAssistant.Plan(path, new Geometry.DividerAssistantRequest
+                { SpacingMode = Geometry.DividerSpacingMode.Divide, SegmentOrDivisions = 4, LengthenFactor = 1.2 });
+            Assert.Equal(30, plan.Placements[0].Measure, 6);
+            Assert.Equal(30, plan.Readout, 6);
+        }
+
+        [Fact]
         public void Divider_controller_redraws_on_each_change_and_keeps_the_last_on_close()
         {
             OnDrawing(new[] { "1C" }, doc =>

@@ -33,6 +33,27 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
+        public void PointAtStation_AppliesTheStationEquationsLikeStationAtPoint()
+        {
+            var eixo = Line(0, 0, 100, 0);
+            eixo.AddStationEquation(50, 100);
+            double station = eixo.StationAtPoint(70, 0);
+            Assert.Equal(170, station, 6);
+            Assert.Equal(70, eixo.PointAtStation(station).x, 6);
+        }
+
+        [Fact]
+        public void AverageCurve_NotByNearestVertexes_InteriorFollowsTheSwappedEnds()
+        {
+            var a = new CurveElement();
+            a.FromXYList(0, 0, 50, 0, 100, 0);
+            var b = Line(100, 10, 0, 10);
+            var mid = a.AverageCurve(b, 4, 0.25, byNearestVertexes: false);
+            var xs = mid.Vertices.Select(v => v.X).ToArray();
+            Assert.Equal(new[] { 25.0, 37.5, 50.0, 62.5, 75.0 }, xs);
+        }
+
+        [Fact]
         public void CsvLookup_ReportsFailureWhenNothingMatches()
         {
             CsvLookup.ProcvFromCsv(5, "hello", out bool notCsv);
