@@ -6,7 +6,10 @@ using CapTrack;
 using Geometry;
 using Geometry.Capsign;
 using Geometry.Export;
+using Geometry.Hatching;
+using Geometry.Marking;
 using Geometry.Rendering;
+using Geometry.Tangency;
 using Xunit;
 
 namespace ElbeRel.Tests
@@ -91,6 +94,35 @@ namespace ElbeRel.Tests
             PathSample mid = path.SampleAt(2.5);
             Assert.Equal(1.5, mid.Position.x, 9);
             Assert.Equal(0.8, mid.Tangent.y, 9);
+        }
+
+        [Fact]
+        public void HatchBoxes_ReachTheBoundaryFromAnOriginOutsideIt()
+        {
+            var sq = new CurveElement();
+            foreach (var p in new[] { (0, 0), (10, 0), (10, 10), (0, 10), (0, 0) }) sq.AppendVertXYB(p.Item1, p.Item2, 0);
+            HatchAreaRequest Req(double o) => new HatchAreaRequest { Spacing = 2, SpacingY = 2, SpacingIsFreeGap = false, OriginX = o, OriginY = o, Rectangles = true, RectanglesTrim = true };
+            int centred = HatchMaker.MakeBoxes(sq, Req(5)).Count;
+            Assert.True(centred > 0);
+            Assert.Equal(centred, HatchMaker.MakeBoxes(sq, Req(31)).Count);   // same lattice, 26 away
+        }
+
+        [Fact]
+        public void TangencyAddAll_ChamfersTheClosingVertexOfAClosedPolylineToo()
+        {
+            var sq = new CurveElement();
+            foreach (var p in new[] { (0, 0), (10, 0), (10, 10), (0, 10), (0, 0) }) sq.AppendVertXYB(p.Item1, p.Item2, 0);
+            CurveElement cut = TangencyEngine.AddArcsAll(sq, 2, true, out List<bool> ok);
+            Assert.Equal(4, ok.Count(b => b));
+            Assert.False(cut.HasBulge());
+        }
+
+        [Fact]
+        public void ZigzagStations_SnapTheEndByThePatternFromTheStart()
+        {
+            // 2 m line, 0.15 m gap from 0.3: the end 2.0 falls inside the first line, 4.4495 half a mm short of the second line's end.
+            Assert.Equal(new[] { 0.3 }, ZigzagMaker.AlternatingStations(2.0, 0.15, 2.0, 0.3, 0));
+            Assert.Equal(4.4495, ZigzagMaker.AlternatingStations(2.0, 0.15, 4.4495, 0.3, 0).Last(), 9);
         }
     }
 }
