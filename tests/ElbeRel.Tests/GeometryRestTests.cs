@@ -124,5 +124,31 @@ namespace ElbeRel.Tests
             Assert.Equal(new[] { 0.3 }, ZigzagMaker.AlternatingStations(2.0, 0.15, 2.0, 0.3, 0));
             Assert.Equal(4.4495, ZigzagMaker.AlternatingStations(2.0, 0.15, 4.4495, 0.3, 0).Last(), 9);
         }
+
+        [Fact]
+        public void StationIntervalMath_ComplementStaysInsideTheWindow()
+        {
+            var gaps = Geometry.Alignment.StationIntervalMath.Complement(new[] { new Geometry.Alignment.StationInterval(1200, 1300) }, 0, 1000);
+            Assert.Equal("[0;1000]", string.Join(",", gaps));
+        }
+
+        [Fact]
+        public void ProfileVisibility_SightsTheNearestPointAtTheSightDistance()
+        {
+            // A deep cut ahead: the 200 m circle first meets the profile down in the cut, hidden behind its edge at 100.
+            var profile = new CurveElement();
+            foreach (var (x, y) in new[] { (0.0, 0.0), (100.0, 0.0), (150.0, -190.0), (180.0, 0.0), (400.0, 0.0) })
+                profile.AppendVertXYB(x, y, 0);
+            var zones = Geometry.Alignment.ProfileVisibility.Analyze(profile, 1.2, 200, false, 10, 0, 1e-6);
+            Assert.Contains(zones, iv => iv.Start <= 50 && iv.End >= 50);
+        }
+
+        [Fact]
+        public void CsvLookup_NonNumericProbeFindsNoRow()
+        {
+            string hit = CsvLookup.ProcvFromCsv("abc", "0,Plano\n100,Ondulado\n", out bool ok);
+            Assert.Equal("", hit);
+            Assert.False(ok);
+        }
     }
 }
