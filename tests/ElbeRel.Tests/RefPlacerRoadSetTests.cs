@@ -134,5 +134,68 @@ namespace ElbeRel.Tests
                 Assert.Equal(a, CapAlignmentX.Parse(CapAlignmentX.ToJson(a)));
             Assert.Equal(CapAlignment.MiddleCenter, CapAlignmentX.Parse("nowhere"));
         }
+
+        [Fact]
+        public void RefPlacer_enter_in_the_gap_box_leaves_the_gap_off_in_an_axis_mode()
+        {
+            CadHost.CadSession.OnUiThread(() =>
+            {
+                using (var f = new ElbeRel.Utils.RefPlacerForm())
+                {
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    ((System.Windows.Forms.RadioButton)f.GetType().GetField("rdoOnlyX", flags).GetValue(f)).Checked = true;
+                    var gap = (System.Windows.Forms.TextBox)f.GetType().GetField("txtGap", flags).GetValue(f);
+                    typeof(System.Windows.Forms.Control).GetMethod("OnKeyDown", flags)
+                        .Invoke(gap, new object[] { new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Enter) });
+                    Assert.False(f.GapEnabled);
+                }
+            });
+        }
+
+        private static Element Box(string id, params Relation[] rels) =>
+            new Element { Id = id, Width = 4, Height = 4, Relations = new List<Relation>(rels) };
+
+        [Fact]
+        public void Module_places_an_element_listed_before_its_reference_against_the_placed_reference()
+        {
+            var doc = new CapRelativeDocument();
+            doc.Elements.Add(Box("A"));
+            doc.Elements.Add(Box("C", new Relation { ReferenceId = "B", PtRef = CapAlignment.TopCenter, PtAnchor = CapAlignment.BottomCenter }));
+            doc.Elements.Add(Box("B", new Relation { ReferenceId = "A", PtRef = CapAlignment.MiddleRight, PtAnchor = CapAlignment.MiddleLeft }));
+            var c = ModuleSolver.Solve(doc).Positions["C"];
+            Assert.Equal(4, c.X, 9);
+            Assert.Equal(4, c.Y, 9);
+        }
+
+        [Fact]
+        public void Module_cycle_check_ends_on_a_loaded_document_that_already_loops()
+        {
+            var doc = new CapRelativeDocument();
+            doc.Elements.Add(Box("A", new Relation { ReferenceId = "B" }));
+            doc.Elements.Add(Box("B", new Relation { ReferenceId = "A" }));
+            doc.Elements.Add(Box("C"));
+            bool closes = true;
+            var t = new System.Threading.Thread(() => closes = ModuleSolver.WouldCreateCycle(doc, "C", new[] { "A" }), 256 * 1024);
+            t.Start();
+            Assert.True(t.Join(10000) && !closes);      // ends, and C may take A: A does not depend on C
+        }
+
+        [Fact]
+        public void Module_order_puts_the_reference_first_when_two_relations_name_it()
+        {
+            var doc = new CapRelativeDocument();
+            doc.Elements.Add(Box("B", new Relation { ReferenceId = "A", OnlyHorizontal = true }, new Relation { ReferenceId = "A", OnlyVertical = true }));
+            doc.Elements.Add(Box("A"));
+            RelativeEditing.NormalizeOrder(doc);
+            Assert.Equal("A", doc.Elements[0].Id);
+        }
+
+        [Fact]
+        public void Snap_beside_two_stacked_targets_with_aligned_right_edges_takes_both()
+        {
+            var targets = new List<SnapTarget> { new SnapTarget("A", new RelRect(0, 10, 10, 10)), new SnapTarget("B", new RelRect(-6, 0, 16, 10)) };
+            var cand = SnapInference.Infer(new RelRect(12, 6, 4, 8), targets, 5);
+            Assert.Equal(new[] { "B", "A" }, cand.ReferenceIds);
+        }
     }
 }
