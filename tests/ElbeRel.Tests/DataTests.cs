@@ -95,6 +95,26 @@ namespace ElbeRel.Tests
             finally { File.Delete(path); }
         }
 
+        [Fact]
+        public void DefensaReportLeavesOutAManualLayerWithoutAnAction()
+        {
+            var sp = new Space();
+            sp.Add(Rail("DEFENSA_MANUAL", 0, 0, 10, 0));
+            sp.Add(Rail("DEFENSA_REM_MANUAL", 0, 0, 20, 0));
+            var detail = DefensaReport.Run(sp);
+            Assert.Equal(1, detail.RowsCount());
+            Assert.Equal("REMOVER", detail.GetCellData(1, "def.acao"));
+        }
+
+        [Fact]
+        public void MergeSumKeepsGroupsApartWhoseKeysJoinToTheSameText()
+        {
+            var ds = new DataSource();
+            ds.AddRow(("item", "A"), ("acao", "BC"), ("m", new DataCell(1.0, "0.0", null)));
+            ds.AddRow(("item", "AB"), ("acao", "C"), ("m", new DataCell(2.0, "0.0", null)));
+            Assert.Equal("item,acao,m,qtd\r\nA,BC,1.0,1\r\nAB,C,2.0,1\r\n",
+                ds.ExtractMergeSum(new[] { "item", "acao" }, new[] { "m" }).ToTextCsv());
+        }
     }
 
     /// <summary>Dialog choices kept in the user preferences (FormOptionsPersistence, used by EntityReportForm).</summary>
