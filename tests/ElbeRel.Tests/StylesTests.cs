@@ -68,6 +68,31 @@ namespace ElbeRel.Tests
         }
 
         [Fact]
+        public void Validation_ChecksDefaultsWhateverTheTypesCase()
+        {
+            var svc = new CapStyleService();
+            var style = NewStyleWithLayersAndPset(svc);
+            style.PropertySets[0].Properties.Add(new PropertySetItem { Var = "x", Name = "X", Type = "Real", Default = "abc" });
+
+            var result = svc.Save(style, Path.Combine(Path.GetTempPath(), "never.capstyle"));
+
+            Assert.Contains("default 'abc' is not compatible with type 'Real'", string.Join("\n", result.Errors));
+        }
+
+        [Fact]
+        public void FaixaNames_ReadDeviceTokensAndMaterialAndRefuseOtherLinetypes()
+        {
+            var c = FaixaLayer.Parse("SINA_HOR_BR_CTA20_LFO3");
+            Assert.Equal("tacha/20", c.Tacha + "/" + c.CadenciaTacha);
+            var co = FaixaLayer.Parse("SINA_HOR_BR_CO10_LFO3");
+            Assert.Equal("cone/10", co.Tacha + "/" + co.CadenciaTacha);
+            Assert.Equal("SINA_HOR_PR_30x20_TER+30", FaixaLayer.Rebuild("SINA_HOR_BR_30x20_TER+30", "PR"));
+
+            Assert.False(FaixaLinetype.TryParse("CONTINUOUS", out _));
+            Assert.True(FaixaLinetype.TryParse("TA0", out var ta) && ta.Name == "TA0");
+        }
+
+        [Fact]
         public void StyleText_LoadsBooleansAndNumbersAsText()
         {
             var loaded = new CapStyleService().LoadFromJson(
