@@ -15,8 +15,9 @@ namespace ElbeRel.Tests
         private class FakeApplier : IStyleApplier
         {
             public string Applied;
+            public int AppliedCount;
             public List<DrawingLayerInfo> Layers = new List<DrawingLayerInfo>();
-            public void ApplyStyleToDrawing(string filePath) => Applied = filePath;
+            public void ApplyStyleToDrawing(string filePath) { Applied = filePath; AppliedCount++; }
             public IReadOnlyList<DrawingLayerInfo> ReadDrawingLayers() => Layers;
             public void MigrateStyle(string styleInputName) { }
             public string CurrentDrawingName => "test.dwg";
@@ -86,6 +87,77 @@ namespace ElbeRel.Tests
                     string status = form.Controls.Find("lblStatus", true)[0].Text;
                     Assert.StartsWith("QA de camadas", status);
                     Assert.Contains("aviso(s)", status);
+                }
+            });
+        }
+
+        [Fact]
+        public void Editor_ApplyingAnUnsavedStyleSavesAndAppliesItOnce()
+        {
+            CadHost.CadSession.OnUiThread(() =>
+            {
+                ElbeRelDialog.ModalShower = d => { d.Shown += (s, e) => ((Button)d.AcceptButton).PerformClick(); d.ShowDialog(); return true; };
+                UseStyleApi();
+                var applier = new FakeApplier();
+                string path = Path.Combine(Path.GetTempPath(), "apply-" + System.Guid.NewGuid() + ".capstyle");
+                using (var form = new MainFormSingle(applier))
+                {
+                    form.Show();
+                    Call(form, "btnNew_Click", null, System.EventArgs.Empty);
+                    ((TextBox)form.Controls.Find("txtKmFormat", true)[0]).Text = "0+00";
+                    SetField(form, "_currentFilePath", path);
+
+                    Call(form, "btnApplyToDwg_Click", null, System.EventArgs.Empty);
+
+                    Assert.True(File.Exists(path));
+                    Assert.Equal(1, applier.AppliedCount);
+                }
+            });
+        }
+
+        [Fact]
+        public void Editor_TabsKeepTheirEntriesWhole()
+        {
+            CadHost.CadSession.OnUiThread(() =>
+            {
+                UseStyleApi();
+                using (var form = new MainFormSingle(new FakeApplier()))
+                {
+                    form.Show();
+                    Call(form, "btnNew_Click", null, System.EventArgs.Empty);
+                    var style = (CapStyle)Field(form, "_style");
+
+                    // Formatos: a repeated title-block key and a rename onto another format's key
+                    Call(form, "f_btnAdd_Click", null, System.EventArgs.Empty);
+                    Call(form, "f_btnAdd_Click", null, System.EventArgs.Empty);
+                    var overrides = (DataGridView)form.Controls.Find("dgvTitleOverrides", true)[0];
+                    overrides.Rows.Add("TITULO", "a");
+                    overrides.Rows.Add("TITULO", "b");
+                    ((TextBox)form.Controls.Find("txtKey", true)[0]).Text = "NewFormat1";
+                    form.CollectFormatos(style);
+                    Assert.Equal(new[] { "NewFormat1", "NewFormat2" }, style.Formato.Keys.OrderBy(k => k));
+                    Assert.Equal("b", style.Formato["NewFormat2"].TitleBlockAttributes["TITULO"].Value);
+
+                    // Reports: reloading a report while a filter is typed lists each column once
+                    var filter = (TextBox)form.Controls.Find("r_txtFilter", true)[0];
+                    var available = (ListView)form.Controls.Find("r_lvAvailable", true)[0];
+                    filter.Text = "placa";
+                    Call(form, "LoadReport", "Vertical");
+                    var names = available.Items.Cast<ListViewItem>().Select(i => i.Text).ToList();
+                    Assert.NotEmpty(names);
+                    Assert.Equal(names.Distinct().Count(), names.Count);
+
+                    // Property sets: moving a row up below a row with no Var moves that row
+                    var data = (Dictionary<string, List<MainFormSingle.PsetPropertyItem>>)Field(form, "_psetData");
+                    data["x"] = new[] { "a", "b", "c" }.Select(v => new MainFormSingle.PsetPropertyItem { Var = v, Name = v.ToUpper(), Type = "text", Default = "" }).ToList();
+                    SetField(form, "_currentPsetKey", "x");
+                    Call(form, "PsetLoadType", "x");
+                    var grid = (DataGridView)form.Controls.Find("dgvProperties", true)[0];
+                    grid.Rows[0].Cells["colVar"].Value = "";
+                    grid.ClearSelection();
+                    grid.Rows[2].Selected = true;
+                    Call(form, "btnPsetUp_Click", null, System.EventArgs.Empty);
+                    Assert.Equal(new[] { "c", "b" }, data["x"].Select(i => i.Var));
                 }
             });
         }
