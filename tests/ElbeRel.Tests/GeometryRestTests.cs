@@ -6,7 +6,10 @@ using CapTrack;
 using Geometry;
 using Geometry.Capsign;
 using Geometry.Export;
+using Geometry.Hatching;
+using Geometry.Marking;
 using Geometry.Rendering;
+using Geometry.Tangency;
 using Xunit;
 
 namespace ElbeRel.Tests
@@ -91,6 +94,61 @@ namespace ElbeRel.Tests
             PathSample mid = path.SampleAt(2.5);
             Assert.Equal(1.5, mid.Position.x, 9);
             Assert.Equal(0.8, mid.Tangent.y, 9);
+        }
+
+        [Fact]
+        public void HatchBoxes_ReachTheBoundaryFromAnOriginOutsideIt()
+        {
+            var sq = new CurveElement();
+            foreach (var p in new[] { (0, 0), (10, 0), (10, 10), (0, 10), (0, 0) }) sq.AppendVertXYB(p.Item1, p.Item2, 0);
+            HatchAreaRequest Req(double o) => new HatchAreaRequest { Spacing = 2, SpacingY = 2, SpacingIsFreeGap = false, OriginX = o, OriginY = o, Rectangles = true, RectanglesTrim = true };
+            int centred = HatchMaker.MakeBoxes(sq, Req(5)).Count;
+            Assert.True(centred > 0);
+            Assert.Equal(centred, HatchMaker.MakeBoxes(sq, Req(31)).Count);   // same lattice, 26 away
+        }
+
+        [Fact]
+        public void TangencyAddAll_ChamfersTheClosingVertexOfAClosedPolylineToo()
+        {
+            var sq = new CurveElement();
+            foreach (var p in new[] { (0, 0), (10, 0), (10, 10), (0, 10), (0, 0) }) sq.AppendVertXYB(p.Item1, p.Item2, 0);
+            CurveElement cut = TangencyEngine.AddArcsAll(sq, 2, true, out List<bool> ok);
+            Assert.Equal(4, ok.Count(b => b));
+            Assert.False(cut.HasBulge());
+        }
+
+        [Fact]
+        public void ZigzagStations_SnapTheEndByThePatternFromTheStart()
+        {
+            // 2 m line, 0.15 m gap from 0.3: the end 2.0 falls inside the first line, 4.4495 half a mm short of the second line's end.
+            Assert.Equal(new[] { 0.3 }, ZigzagMaker.AlternatingStations(2.0, 0.15, 2.0, 0.3, 0));
+            Assert.Equal(4.4495, ZigzagMaker.AlternatingStations(2.0, 0.15, 4.4495, 0.3, 0).Last(), 9);
+        }
+
+        [Fact]
+        public void StationIntervalMath_ComplementStaysInsideTheWindow()
+        {
+            var gaps = Geometry.Alignment.StationIntervalMath.Complement(new[] { new Geometry.Alignment.StationInterval(1200, 1300) }, 0, 1000);
+            Assert.Equal("[0;1000]", string.Join(",", gaps));
+        }
+
+        [Fact]
+        public void ProfileVisibility_SightsTheNearestPointAtTheSightDistance()
+        {
+            // A deep cut ahead: the 200 m circle first meets the profile down in the cut, hidden behind its edge at 100.
+            var profile = new CurveElement();
+            foreach (var (x, y) in new[] { (0.0, 0.0), (100.0, 0.0), (150.0, -190.0), (180.0, 0.0), (400.0, 0.0) })
+                profile.AppendVertXYB(x, y, 0);
+            var zones = Geometry.Alignment.ProfileVisibility.Analyze(profile, 1.2, 200, false, 10, 0, 1e-6);
+            Assert.Contains(zones, iv => iv.Start <= 50 && iv.End >= 50);
+        }
+
+        [Fact]
+        public void CsvLookup_NonNumericProbeFindsNoRow()
+        {
+            string hit = CsvLookup.ProcvFromCsv("abc", "0,Plano\n100,Ondulado\n", out bool ok);
+            Assert.Equal("", hit);
+            Assert.False(ok);
         }
     }
 }
