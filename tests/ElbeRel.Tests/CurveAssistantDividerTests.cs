@@ -21,8 +21,6 @@ namespace ElbeRel.Tests
     [Collection("UserPreferences")]
     public class CurveAssistantDividerTests : IDisposable
     {
-        /// <summary>Same reason as RoadCommandsTests: both commands live in AresRoadCommands.cs.</summary>
-
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-cadiv-" + Guid.NewGuid().ToString("N"));
 
         public CurveAssistantDividerTests()

@@ -12,9 +12,6 @@ namespace ElbeRel.Tests
     [Collection("UserPreferences")]
     public class RoadCommandsTests : IDisposable
     {
-        /// <summary>AresRoadCommands.cs joins the build only with the windows and controllers of issues 10-13; until then
-        /// its job tests are skipped (they pass with those pieces in). Set to null once the file compiles.</summary>
-
         private const string Eixo = "PLINE 0,0 200,0,0.414214 250,50 250,250,0.176327 226.6044,314.2788 130.1865,429.1851";
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-road-" + Guid.NewGuid().ToString("N"));
 

@@ -16,9 +16,6 @@ namespace ElbeRel.Tests
     [Collection("UserPreferences")]
     public class SurfacesTests : IDisposable
     {
-        /// <summary>Both jobs live in AresRoadCommands.cs, which joins the build only with the windows of the other
-        /// issues; until then the job tests are skipped (they pass with those pieces in). Drop once the file compiles.</summary>
-
         private readonly string _hill = Path.Combine(Path.GetTempPath(), "elberel-hill-" + Guid.NewGuid().ToString("N") + ".xml");
 
         public SurfacesTests()

@@ -11,8 +11,6 @@ namespace ElbeRel.Tests
     /// <summary>ELBEREL_ROAD_SIGN_INSERT through the host stand-in, and the ARES sign host under the core inserter.</summary>
     public class VerticalTests : IDisposable
     {
-        /// <summary>AresRoadCommands.cs joins the build only with the pieces of issues 10-13 (same reason as RoadCommandsTests).</summary>
-
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "elberel-vertical-" + Guid.NewGuid().ToString("N"));
 
         public VerticalTests()

@@ -4,7 +4,7 @@ using ElbeRel.Reports;
 namespace Geometry;
 
 /// <summary>
-/// Phase 200 self-test of the SELECTIONSET/COUNT field-expression SYNTAX
+/// Self-test of the SELECTIONSET/COUNT field-expression SYNTAX
 /// (<see cref="EntityReportSpec.ParseColumnList"/>). No UI prerequisite — pure
 /// parser. Covers: quoted and bare comma-separated items; quoted segments
 /// containing commas or spaces; case-insensitive " as " aliasing with trimming;

@@ -7,7 +7,7 @@ using ElbeRel.Core.Styles;
 namespace Geometry;
 
 /// <summary>
-/// Phase 193 self-test: IFC writer correctness, the PT-BR → IFC4 property
+/// Self-test: IFC writer correctness, the PT-BR → IFC4 property
 /// mapping, and the guaranteed-valid IfcGloballyUniqueId encoding. No UI
 /// prerequisite.
 /// </summary>

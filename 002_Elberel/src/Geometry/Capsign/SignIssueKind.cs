@@ -1,6 +1,6 @@
 namespace Geometry.Capsign;
 
-// Categoria de um `SignIssue`. Para o slice 1 só `Misspelling`/`UnknownWord`
+// Categoria de um `SignIssue`. Só `Misspelling`/`UnknownWord`
 // constituem *erro* (bloqueiam a compilação — decisão de projeto); o resto é
 // advisory. Os núcleos posteriores (acentuação, toponymos, métrica) reusam o enum.
 public enum SignIssueKind

@@ -8,17 +8,15 @@ namespace ElbeRel.Core.Styles
 {
     // ─── Interface do verbo de aplicação de estilo ────────────────────────────
     // Segue o padrão IXxxApply do projeto: o widget implementa, o Core consome.
-    // FROZEN: congelada por phase-09 (Fase II). Mudança exige phase-nn.
     public interface IStyleApplier
     {
         // Caminho único aceito pela v1: o .capstyle EXPORTADO (FormStyleExport).
-        // Layouts .scr/config do CapSign legado NÃO são formato de chegada
-        // (decisão de arquitetura 2026-05-23, ver DESIGN.md e § "Exceções").
+        // Layouts .scr/config do CapSign legado NÃO são formato de chegada.
         void ApplyStyleToDrawing(string filePath);
 
         // Camadas do desenho aberto, como o legado `DWGLayers`
-        // (source/gui/FormStyleManager.cs). A interface é VISÃO (FROZEN, phase-09
-        // Fase II): aqui não trafega IDrawingLayer concreto nem dado do desenho.
+        // (source/gui/FormStyleManager.cs). A interface é VISÃO:
+        // aqui não trafega IDrawingLayer concreto nem dado do desenho.
         IReadOnlyList<DrawingLayerInfo> ReadDrawingLayers();
 
         // Migração .scr/config legado para StyleScript — exceção única autorizada.
@@ -29,9 +27,9 @@ namespace ElbeRel.Core.Styles
         string CurrentDrawingName { get; }
 
         // Selecionar/capturar um ponto na tela (o `ScreenPointCapture` do legado).
-        // null quando cancelado. Verbo da fronteira (FROZEN, phase-09 Fase II): o
+        // null quando cancelado. Verbo da fronteira: o
         // Core consome o RESULTADO, nunca o ICadGrip/CadUi que capturou. Usado pelo
-        // Origin hook do `.capstyle` (origin-prompt, Fase IV).
+        // Origin hook do `.capstyle`.
         (double X, double Y)? PickPoint(string prompt);
 
         // Indice de cor ACI do AutoCAD, no `ActiveDocument.Color` que o app exibe.
@@ -71,7 +69,6 @@ namespace ElbeRel.Core.Styles
     // Ritual idêntico em todos os tabs (Princípio XII → decompõe em Princípios):
     //   Populate → editar ao vivo → Collect → Validate → monta o StyleScript.
     // O Core NÃO referencia nenhum tipo concreto de tab.
-    // FROZEN: congelada por phase-09 (Fase II). Mudança exige phase-nn.
     public interface IStyleTab
     {
         void Populate(CapStyle style);
