@@ -2223,8 +2223,7 @@ public class CurveElement : ICurve, IGeometry
 
     private static double FloorMod(double a, double n)
     {
-        double q = a - Math.Floor(a / n) * n;
-        return q;
+        return a - Math.Floor(a / n) * n;
     }
 
     // =======================================================================
@@ -2657,8 +2656,7 @@ public class CurveElement : ICurve, IGeometry
         if (!CsvLookup.IsCsvText(prop, true)) return "";
 
         found = true;
-        string ret = CsvLookup.ProcvFromCsv(km, prop, out lookupOk, true);
-        return ret;
+        return CsvLookup.ProcvFromCsv(km, prop, out lookupOk, true);
     }
 
     /// <summary>

@@ -498,8 +498,7 @@ namespace ElbeRel.Data
                     return Quote(GetDataFormatted(row.TryGetValue(h, out var v) ? v : ""), columnSep);
                 }))).Append(lineSep);
             }
-            var s = sb.ToString();
-            return s;
+            return sb.ToString();
         }
 
         public string ToTextCsv(bool includeHeader = true) => ToText(",", "\r\n", includeHeader);

@@ -136,8 +136,7 @@ namespace ElbeRel.Core.Ifc
         {
             // The format always keeps at least one decimal so STEP reads the value as a real: 5
             // becomes "5.0" and 0.25 stays "0.25", with up to 16 decimals and a dot separator.
-            string s = v.ToString("0.0###############", CultureInfo.InvariantCulture);
-            return s;
+            return v.ToString("0.0###############", CultureInfo.InvariantCulture);
         }
         private static string OptStr(string s)
         {
