@@ -78,7 +78,7 @@ namespace ElbeRel.Ares {
             form.RemoveArcClicked += delegate(object s, EventArgs e) { controller.RemoveArcAt(form); };
             form.ChamferClicked += delegate(object s, EventArgs e) { controller.ChamferAt(form); };
             form.UtilityApplyClicked += delegate(object s, EventArgs e) { controller.ApplyUtility(form); };
-            ((Form)form).FormClosed += delegate(object s, FormClosedEventArgs e)
+            form.FormClosed += delegate(object s, FormClosedEventArgs e)
             {
                 controller.ClearMarker();
             };
@@ -105,7 +105,7 @@ namespace ElbeRel.Ares {
             DividerForm form = new DividerForm();
             form.SelectPathClicked += delegate(object s, EventArgs e) { controller.PickPath(form); };
             form.ParamsChanged += delegate(object s, EventArgs e) { controller.UpdateDiv(form); };
-            ((Form)form).FormClosed += delegate(object s, FormClosedEventArgs e)
+            form.FormClosed += delegate(object s, FormClosedEventArgs e)
             {
                 controller.OnClose();
             };
@@ -595,7 +595,7 @@ namespace ElbeRel.Ares {
                 {
                     double cWidth = 0;
                     bool closed = false;
-                    DBObject obj = (DBObject)tr.GetObject(id, OpenMode.ForRead);
+                    DBObject obj = tr.GetObject(id, OpenMode.ForRead);
                     string markingLayer = (obj as Entity)?.Layer ?? "";
                     if (obj is Teigha.DatabaseServices.Polyline pl)
                     {

@@ -104,7 +104,7 @@ namespace Geometry
         /// Retorna a quantidade de <see cref="CurveElement"/>s contidos em <see cref="CurveElements"/>.
         /// </summary>
         public int Count {
-            get { return (int)CurveElements.Count; }
+            get { return CurveElements.Count; }
         }
 
         /// <summary>

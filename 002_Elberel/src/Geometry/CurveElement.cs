@@ -304,7 +304,7 @@ public class CurveElement : ICurve, IGeometry
 
         for (int i = 1; i <= divisions - 1; i++)
         {
-            double f = (double)i / ((double)divisions);
+            double f = (double)i / divisions;
             CurveElement eixo = AverageCurve(other, numberSegments, f, byNearestVertexes);
             if (eixo != null) result.AddCurveElement(eixo);
         }

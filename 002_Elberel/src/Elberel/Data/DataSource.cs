@@ -572,7 +572,7 @@ namespace ElbeRel.Data
                 block.Value2 = objData;
 
                 if (includeHeader && boldHeader)
-                    ((Microsoft.Office.Interop.Excel.Range)sheet.Range[sheet.Cells[1, 1], sheet.Cells[1, colCount]]).Font.Bold = true;
+                    sheet.Range[sheet.Cells[1, 1], sheet.Cells[1, colCount]].Font.Bold = true;
 
                 if (includeHeader && (HeaderBackColorOf != null || HeaderForeColorOf != null))
                 {
