@@ -339,7 +339,7 @@ namespace ElbeRel.Surfaces
             {
                 double z = ElevationAt(x, y, out bool found);
                 if (!found) continue;
-                if (res.Profile.Vertices.Count > 0 && Math.Abs(res.Profile.LastVertex.X - m) < 1e-9) continue;
+                if (res.Profile.Vertices.Count > 0 && Math.Abs(res.Profile.LastVertex.X - m) < Eps) continue;
                 res.Profile.AppendVertXYB(m, z * verticalExaggeration);
                 res.PlanPoints.Point.Add(new Point(x, y, z));
             }

@@ -138,7 +138,7 @@ namespace Geometry.Tangency
 
         /// <summary>Verifica se o arco no vértice <paramref name="i"/> é tangente às
         /// retas vizinhas, dentro de <paramref name="precision"/> (rad).</summary>
-        public static bool IsTangentAtVertex(CurveElement ce, int i, double precision = 0.001)
+        public static bool IsTangentAtVertex(CurveElement ce, int i, double precision = AngularPrecision)
         {
             if (ce == null) return false;
             if (i < 1 || i + 2 > ce.VertsUbound) return false;

@@ -51,7 +51,7 @@ namespace Geometry.ThreeD
         public double Width = 0.05;
         public double Depth = 0.025;
         /// <summary>Altura (alturaSuporte + suporteEnterrado = 1,85 m).</summary>
-        public double Height = 0.7 + 1.15;
+        public double Height = Defensa3DRequest.AlturaSuporte + Defensa3DRequest.SuporteEnterrado;
     }
 
     /// <summary>Um catadióptrico na planta.</summary>
