@@ -1352,13 +1352,13 @@ namespace ElbeRel.Ares {
             try
             {
                 if (!br.IsDynamicBlock) return "";
-                string v64 = "", v181 = "";
+                string flipState = "", flipState1 = "";
                 foreach (Teigha.DatabaseServices.DynamicBlockReferenceProperty p in br.DynamicBlockReferencePropertyCollection)
                 {
-                    if (p.PropertyName == "Flip state") v64 = p.Value?.ToString() ?? "";
-                    else if (p.PropertyName == "Flip state1") v181 = p.Value?.ToString() ?? "";
+                    if (p.PropertyName == "Flip state") flipState = p.Value?.ToString() ?? "";
+                    else if (p.PropertyName == "Flip state1") flipState1 = p.Value?.ToString() ?? "";
                 }
-                return v64 != "" ? v64 : v181;
+                return flipState != "" ? flipState : flipState1;
             }
             catch { return ""; }
         }
