@@ -161,11 +161,11 @@ namespace Geometry
                 };
                 var marks = ce.Estaq(opts);
 
-                // Expected walked stations: 46600..47400 inclusive step 100
-                //                          = 9 marks.
+                // Expected walked stations: 46500..47400 inclusive step 100
+                //                          = 10 marks.
                 //   + 46483.8985 (Initial) as extra leading mark
                 //   + 47483.8985 (Initial + Length) as extra trailing mark
-                // = 11 total.
+                // = 12 total.
                 Record("endpoints: at least 11 marks (9 + V0 + V_last)",
                     marks.Count >= 11,
                     $"got {marks.Count}");
