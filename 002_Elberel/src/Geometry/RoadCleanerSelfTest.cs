@@ -65,7 +65,7 @@ namespace Geometry
             Check("break → 3 pieces", r3.Pieces.Count == 3, r3.Pieces.Count.ToString());
             Check("break total length 100", NearD(TotalLen(r3), 100), TotalLen(r3).ToString());
 
-            // Folga encolhe a remoção: 30+5 / 70-5 → sobram 0-35 e 65-100.
+            // Folga alarga a remoção: 30-5 / 70+5 → sobram 0-25 e 75-100.
             RoadCleanResult r4 = RoadCleaner.Clean(MakeLine(), pStart, pEnd, RoadCleanMode.Trim,
                 inverse: false, distance: 5, maxDistance: 0, scale: 1e-9);
             Check("folga total length 50", NearD(TotalLen(r4), 50), TotalLen(r4).ToString());
