@@ -528,6 +528,7 @@ namespace ElbeRel.Core.Styles
 
             _onlineFull = result.Value.ToList();
             txtOnlineFilter.Clear();
+            lvOnline.Items.Clear();
             foreach (var name in _onlineFull)
                 lvOnline.Items.Add(new ListViewItem(name));
         }
