@@ -135,6 +135,15 @@ namespace ElbeRel.Core.Styles
 
         private void l_txtFilter_TextChanged(object sender, EventArgs e)
         {
+            // Cell edits live in the grid until written back: keep those of the rows shown now.
+            foreach (DataGridViewRow row in l_dgv.Rows)
+            {
+                if (row.Tag is not LayerEntry shown) continue;
+                shown.Name = SafeCell(row, "l_Name")?.ToString() ?? shown.Name;
+                shown.Plotable = SafeCell(row, "Plotable") is bool pl ? pl : false;
+                shown.Linetype = SafeCell(row, "Linetype")?.ToString() ?? shown.Linetype;
+                shown.Description = SafeCell(row, "Description")?.ToString() ?? shown.Description;
+            }
             string filter = l_txtFilter.Text.Trim().ToLower();
             var filtered = string.IsNullOrEmpty(filter)
                 ? (IEnumerable<LayerEntry>)_allLayers
