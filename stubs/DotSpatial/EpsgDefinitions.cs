@@ -149,7 +149,7 @@ namespace DotSpatial.Projections
             // Lisbon grid: origin 1 degree east of the Lisbon meridian (-9.131906111), given here from Greenwich.
             w[20790] = Tm(20790, "Lisbon / Portuguese National Grid", Hayford("Lisbon", -304.046, -60.576, 103.64), 39.66666666666666, -8.131906111111112, 1, 200000, 300000);
             w[6316] = Tm(6316, "MGI 1901 / Balkans zone 7", new Datum("MGI 1901", "Bessel 1841", 6377397.155, 299.1528128, 682, -203, 480), 0, 21, 0.9999, 7500000, 0);
-            w[6362] = Lcc2(6362, "Mexico ITRF92 / LCC", Grs80("Mexico ITRF92"), 17.5, 29.5, 12, -102, 2500000, 0);
+            w[6372] = Lcc2(6372, "Mexico ITRF2008 / LCC", Grs80("Mexico ITRF2008"), 17.5, 29.5, 12, -102, 2500000, 0);
             w[5367] = Tm(5367, "CR05 / CRTM05", new Datum("CR05", "WGS 84", 6378137, 298.257223563), 0, -84, 0.9999, 500000, 0);
 
             var oco = new Datum("Ocotepeque 1935", "Clarke 1866", 6378206.4, 294.9786982138982, 213.11, 9.37, -74.95);

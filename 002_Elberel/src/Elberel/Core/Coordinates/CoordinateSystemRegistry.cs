@@ -278,7 +278,7 @@ namespace Elberel.Core.Coordinates
 
             // ---- Mexico (ITRF2008 / ITRF92) ------------------------------------
             string[] mexico = { "mexico" };
-            list.Add(new CoordinateSystemInfo(6362, "Mexico ITRF2008 / LCC (national)",
+            list.Add(new CoordinateSystemInfo(6372, "Mexico ITRF2008 / LCC (national)",
                 "Mexico", "ITRF2008", mexico,
                 new[] { "itrf2008", "lcc", "official", "national" }));
             AddUtmRange(list, "UTM Mexico ITRF2008", "Mexico ITRF2008", 6355, 11, 16, false,
