@@ -80,6 +80,9 @@ namespace ElbeRel.Tests
                 if (KnownSystems.ConvertibleSystems(cat).Count != KnownSystems.Systems(cat).Count) bad.Add(cat);
             }
             Assert.Empty(bad);
+            // a listed system is loaded under its own datum
+            var mexico = CoordinateSystemRegistry.List().Single(c => c.Name.StartsWith("Mexico ITRF2008 / LCC"));
+            Assert.StartsWith("Mexico ITRF2008", CoordinateSystemRegistry.Get(mexico.Epsg).Name);
             // a national grid by its DS key, both ways (Wellington in NZTM2000)
             var nz = KnownSystems.Systems("NationalGridsNewZealand")[0];
             var w = CoordinateConverter.LatLngToProjected("DS:" + nz.Key, -41.2865, 174.7762);

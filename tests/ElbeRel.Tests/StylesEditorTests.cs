@@ -147,6 +147,19 @@ namespace ElbeRel.Tests
                     Assert.NotEmpty(names);
                     Assert.Equal(names.Distinct().Count(), names.Count);
 
+                    // Cloud list: refreshing while a filter is typed lists each style once
+                    Assert.True(new OnlineStyleService().SaveToCloud("dois", new CapStyleService().SerializeToJson(style)).Success);
+                    ((TextBox)form.Controls.Find("txtOnlineFilter", true)[0]).Text = "do";
+                    Call(form, "btnRefresh_Click", null, System.EventArgs.Empty);
+                    Assert.Single(((ListView)form.Controls.Find("lvOnline", true)[0]).Items);
+
+                    // Layers: a cell edited before the filter is typed reaches its layer
+                    var layerGrid = (DataGridView)form.Controls.Find("l_dgv", true)[0];
+                    var first = (LayerEntry)layerGrid.Rows[0].Tag;
+                    layerGrid.Rows[0].Cells["Description"].Value = "editada";
+                    ((TextBox)form.Controls.Find("l_txtFilter", true)[0]).Text = "zz";
+                    Assert.Equal("editada", first.Description);
+
                     // Property sets: moving a row up below a row with no Var moves that row
                     var data = (Dictionary<string, List<MainFormSingle.PsetPropertyItem>>)Field(form, "_psetData");
                     data["x"] = new[] { "a", "b", "c" }.Select(v => new MainFormSingle.PsetPropertyItem { Var = v, Name = v.ToUpper(), Type = "text", Default = "" }).ToList();
