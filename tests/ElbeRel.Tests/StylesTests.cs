@@ -87,6 +87,7 @@ namespace ElbeRel.Tests
             var co = FaixaLayer.Parse("SINA_HOR_BR_CO10_LFO3");
             Assert.Equal("cone/10", co.Tacha + "/" + co.CadenciaTacha);
             Assert.Equal("SINA_HOR_PR_30x20_TER+30", FaixaLayer.Rebuild("SINA_HOR_BR_30x20_TER+30", "PR"));
+            Assert.Equal("SINA_HOR_PR_TER+30", FaixaLayer.Rebuild("SINA_HOR_BR_TER+30", "PR"));
 
             Assert.False(FaixaLinetype.TryParse("CONTINUOUS", out _));
             Assert.True(FaixaLinetype.TryParse("TA0", out var ta) && ta.Name == "TA0");

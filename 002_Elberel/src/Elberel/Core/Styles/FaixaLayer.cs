@@ -257,9 +257,9 @@ namespace ElbeRel.Core.Styles
             // material: quarto ou quinto token contém '+'
             if (last >= 5)
             {
-                // With six or more tokens the fifth is checked, with exactly five the fifth then the fourth, and
-                // only a token holding '+' is taken; in "SINA_HOR_BR_20x05TA_+_FX001" this gives
-                // Material "+".
+                // With six or more tokens the fifth is checked, with exactly five the fifth then the fourth,
+                // with four the fourth, and only a token holding '+' is taken; in
+                // "SINA_HOR_BR_20x05TA_+_FX001" this gives Material "+".
                 if (parts[4].IndexOf('+') >= 0) info.Material = parts[4];
             }
             else if (last >= 4)
@@ -267,6 +267,7 @@ namespace ElbeRel.Core.Styles
                 if (parts[4].IndexOf('+') >= 0) info.Material = parts[4];
                 else if (parts[3].IndexOf('+') >= 0) info.Material = parts[3];
             }
+            else if (parts[3].IndexOf('+') >= 0) info.Material = parts[3];
 
             return info;
         }
